@@ -1,0 +1,73 @@
+using System;
+using UnityEngine;
+using UnityEngine.Serialization;
+using Gameplay.Views;
+using HfxLocalization.UI;
+
+[RequireComponent(typeof(StringParticleAnimator))]
+public class StringParticleManager : MonoBehaviour 
+{
+    [System.NonSerialized]
+    private StringParticleAnimator m_StringParticleAnim;
+
+    [FormerlySerializedAs("m_DamageParticleSpawnLocation")]
+    [Tooltip("Spawn location in screen relative space (left = 0, right = 1)")]
+    public Vector2 damageParticleSpawnLocation;
+
+    [Tooltip("Random spread in pixel space.")]
+    public Vector2 damageParticleRandomSpread = new Vector2(20, 20);
+
+    public string bonusGoldLocString;
+
+    public Vector2 bonusGoldLocation;
+
+    public Camera sceneCamera;
+
+    public Camera uiCamera;
+
+    public void Start()
+    {
+        m_StringParticleAnim = GetComponent<StringParticleAnimator>();
+    }
+
+    /// <summary>
+    /// Crits use effect index 1 and normal hits use 0.
+    /// </summary>
+    public void FireDamageParticle(double damage, bool isCrit)
+    {
+        int effectIndex = isCrit ? 1 : 0;
+
+        // The horizontal spread is divided by the UI camera aspect. At 16:9 an x spread of 20
+        // becomes about 11.25, which keeps the scatter visually even.
+        float spreadXHalf = damageParticleRandomSpread.x / uiCamera.aspect;
+
+        // Spread is added to a viewport position where the screen runs from 0 to 1, so large
+        // spread values push the spawn point far off screen.
+        Vector2 spawnPoint = damageParticleSpawnLocation + new Vector2(UnityEngine.Random.Range(-spreadXHalf, spreadXHalf), UnityEngine.Random.Range(-damageParticleRandomSpread.y, damageParticleRandomSpread.y));
+
+        Vector2 worldPoint = uiCamera.ViewportToWorldPoint(spawnPoint);
+        string fireDamageString = NumberStringGenerator.GetString(damage);
+        m_StringParticleAnim.FireParticle(fireDamageString, worldPoint, effectIndex);
+    }
+
+    public void FireBonusGoldParticle()
+    {
+        Vector2 spawnPoint = bonusGoldLocation;
+        // Bonus gold uses effect index 3. bonusGoldLocation is passed without conversion, so it
+        // must already be in UI world space.
+        m_StringParticleAnim.FireParticle(TextLocalizationHelper.ExpandLocPlaceholders(bonusGoldLocString), spawnPoint, 3);
+    }
+
+    /// <summary>
+    /// coinPosition is in scene-camera world space. It goes scene world, then screen, then UI
+    /// world, so the text appears over the coin.
+    /// </summary>
+    public void FireCoinParticle(string value, Vector2 coinPosition, bool wasTouched)
+    {
+        Vector2 screenPoint = sceneCamera.WorldToScreenPoint(coinPosition);
+        Vector2 worldPoint  = uiCamera.ScreenToWorldPoint(screenPoint);
+        // Touched coins use effect index 4 and auto-collected coins use 2.
+        int type = wasTouched ? 4 : 2;
+        m_StringParticleAnim.FireParticle(value, worldPoint, type);
+    }
+}

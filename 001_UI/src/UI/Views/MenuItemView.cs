@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace UI.Views
+{
+    public class MenuItemView : MonoBehaviour
+    {
+    }
+}

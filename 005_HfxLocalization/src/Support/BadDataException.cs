@@ -1,0 +1,12 @@
+using System;
+
+
+namespace HfxLocalization.Support
+{
+	public class BadDataException : Exception
+	{
+		public BadDataException(string message) : base(message)
+		{
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace HfxLocalization.Support
+{
+	public struct LoopLimiter
+	{
+		public LoopLimiter(uint limit)
+		{
+		}
+	}
+}
