@@ -7,7 +7,6 @@ using Data;
 using UI.Views;
 using Gameplay.Models;
 using BelroLix.Domain;
-using Assets.Scripts.JSON;
 using Assets.Scripts.Online.Controllers;
 
 // DataContainer is the main data structure for maintaining and updating views

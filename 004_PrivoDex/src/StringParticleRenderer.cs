@@ -4,7 +4,6 @@ using PrivoDex;
 using PrivoDex.Font;
 using PrivoDex.Support;
 using PrivoDex.TextMesh;
-using PrivoDex.Merge;
 
 /// <summary>
 /// Inherits all of its behaviour from the canvas-based renderer.

@@ -68,7 +68,21 @@ namespace Data
         TapsSidekick9,
         TapsSidekick10,
         TapsSidekick11,
-        TapsSidekick12
+        TapsSidekick12,
+        ErasCleared,
+        MoneyEarned,
+        TotalCriticalSkillUsage,
+        TotalSidekickSkillUsage,
+        TotalInstantSkillUsage,
+        bought_perks,
+        upgraded_perks,
+        consumableUsed,
+        consumableUsedGoldTap,
+        consumableUsedInstantBossKill,
+        consumableUsedExtraFleece,
+        consumableUsedResetCooldowns,
+        consumableUsedDamageMultiplier,
+        IncrementalUpgradesPurchased
   }
   }
 }

@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using SVGImporter; 
-using HfxFramework;
-using HfxFramework.Actions;
 
 namespace Gameplay.Views
 {

@@ -1,6 +1,5 @@
 using UI.Models;
 using UI.Views;
-using UI.Views.UpgradeView;
 using UnityEngine;
 using System.Collections.Generic;
 using Data;

@@ -24,7 +24,7 @@ namespace UI.Controllers
                 // CannonIsFiring and ignores the timer value.
                 m_SkillModelList[i].updateDurationTimer += SetTimer;
                 if ( m_SkillModelList[i].skillData.skillEffect == Data.SkillData.ESkillEffect.CriticalTaps ||
-                    m_SkillModelList[i].skillData.skillEffect == Data.SkillData.ESkillEffect.TapDamage ||
+                    m_SkillModelList[i].skillData.skillEffect == Data.SkillData.ESkillEffect.InstantDamage ||
                     m_SkillModelList[i].skillData.skillEffect == Data.SkillData.ESkillEffect.SidekickSpeedBoost )
                 {
                     m_SkillModelList[i].onSkillStart += ( int skill, bool cooldown ) =>

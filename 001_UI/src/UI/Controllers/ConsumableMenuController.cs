@@ -156,7 +156,7 @@ namespace UI.Controllers
 
             if(m_ShopMenuModel.unlockSlotPurchase != null)
             {
-                SecondaryShopItemView view = m_MainView.AddUnlockSlotItem(m_ShopMenuModel.unlockSlotPurchase, index++);
+                PrimaryShopItemView view = m_MainView.AddUnlockSlotItem(m_ShopMenuModel.unlockSlotPurchase, index++);
                 view.purchaseButton.onClick.AddListener(() =>
                 {
                     OnSlockUnlockClicked(m_ShopMenuModel.unlockSlotPurchase.primaryTradeId);

@@ -5,7 +5,6 @@ using UI.Models;
 using Assets.Scripts.Online.Controllers;
 using UI.Views;
 
-using BelroLix.Houston.ServiceInfos;
 using BelroLix.Houston.Services;
 
 namespace UI.Controllers

@@ -5,6 +5,7 @@ namespace UI.Controllers
     using UI;
     using UI.Views;
     using UI.Models;
+    using OnboardingSequences = UI.Models.OnboardingSequences;
     using UnityEngine;
     using UnityEngine.UI;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Data;
-using Gameplay.Telemetry;
 using UI.Models;
 using UI.Views;
 using UnityEngine;
@@ -319,7 +318,7 @@ namespace UI.Controllers
             HideView();
 
             //log that the player made an encore
-            m_StatTrackingModel[StatTrackingData.EStatType.encores]++;
+            m_StatTrackingModel[StatTrackingData.EStatType.Encores]++;
 
             //Grab the values to display on the moment view
             data.prestigePointsGained = m_RewindMenuModel.prestigeReward;

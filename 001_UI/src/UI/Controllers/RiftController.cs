@@ -1,6 +1,5 @@
 using System;
 using Data;
-using Gameplay.Telemetry;
 using UI.Models;
 using UI.Views;
 using UnityEngine;

@@ -3,8 +3,6 @@ using UnityEngine.UI;
 using UI.Views;
 using Data;
 using UnityEngine;
-using Audio;
-using Gameplay.Telemetry;
 
 namespace UI.Controllers
 {

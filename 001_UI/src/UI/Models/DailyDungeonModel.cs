@@ -185,7 +185,7 @@ namespace UI.Models
 				consecutiveDays = 0;
 			}
 
-			m_StatTrackingModel[Data.StatTrackingData.EStatType.CompleteDailyAchievement] += 1;
+			m_StatTrackingModel[Data.StatTrackingData.EStatType.DailyDungeonsFinished] += 1;
 		}
 
 		public void LeaveDungeon(bool succeed = false)

@@ -5,6 +5,7 @@ using Data;
 using BelroLix.Domain;
 using BelroLix.Houston.DataModel;
 using UnityEngine;
+using Scripts;
 
 namespace UI.Models
 {

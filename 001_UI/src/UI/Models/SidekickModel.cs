@@ -490,7 +490,7 @@ namespace UI.Models
 		{
 			level += numBonusLevels;
 			// This adds nextLevelIncrement, not numBonusLevels, to levels purchased.
-			m_StatTrackingModel[Data.StatTrackingData.EStatType.BandmateLevelsPurchased] += nextLevelIncrement;
+			m_StatTrackingModel[Data.StatTrackingData.EStatType.BandmateLevels] += nextLevelIncrement;
 			m_StatTrackingModel[Data.StatTrackingData.EStatType.HighestBandmateLevel] = Mathf.Max((int)m_StatTrackingModel[Data.StatTrackingData.EStatType.HighestBandmateLevel], level);
 
 			// See if we should unlock a skill
@@ -527,7 +527,7 @@ namespace UI.Models
 					onSidekickPurchasedCB.Invoke(m_ID); 
 				}
 
-				m_StatTrackingModel[Data.StatTrackingData.EStatType.BandmatePurchased]++;
+				m_StatTrackingModel[Data.StatTrackingData.EStatType.BandmatesRecuited]++;
 
 				if(!m_DataContainer.telemetryModel.charactersPreviouslyUnlocked.Contains( "-" + heroName + "-") ) 
 				{
@@ -541,7 +541,7 @@ namespace UI.Models
 			// UpdateModel must run before this to keep them matched to the current currency and
 			// denomination.
 			level += nextLevelIncrement; 
-			m_StatTrackingModel[Data.StatTrackingData.EStatType.BandmateLevelsPurchased ]+= nextLevelIncrement;
+			m_StatTrackingModel[Data.StatTrackingData.EStatType.BandmateLevels ]+= nextLevelIncrement;
 			m_StatTrackingModel[Data.StatTrackingData.EStatType.HighestBandmateLevel] = Mathf.Max((int)m_StatTrackingModel[Data.StatTrackingData.EStatType.HighestBandmateLevel], level);
 
 			// See if we should unlock a skill

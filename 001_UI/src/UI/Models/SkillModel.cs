@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using Scripts;
 using Data;
-using Assets.Scripts.Audio;
 
 namespace UI.Models
 {
@@ -303,7 +302,7 @@ namespace UI.Models
 			}
 
 			//track
-			m_StatTrackingModel [StatTrackingData.EStatType.TotalSkillsUsed]++;
+			m_StatTrackingModel [StatTrackingData.EStatType.SkillsUsed_Any]++;
 
 			// Adds the remaining duration to now, but EndEffect above leaves durationTimer
 			// unchanged, so a reactivation pushes the start forward by the time left.

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using BelroLix.Houston;
 using BelroLix.Houston.DataModel;
-using BelroLix.Time;
 using BelroLix.Houston.Services;
 using System;
 using Scripts;

@@ -5,7 +5,7 @@ using System.IO;
 using System.Collections.Generic;
 using Data;
 using System.Runtime.Serialization.Formatters.Binary;
-using Data.StatTrackingData;
+using static Data.StatTrackingData;
 using BelroLix.Houston.DataModel;
 using Scripts;
 using System.Linq;
@@ -497,7 +497,7 @@ namespace UI.Models
 
             if (MSDK.SocialConnection_IsConnected(networkId) == MSDK.MSDK_TRUE)
             {
-                MSDK.msdk_networkUser networkUser = MSDK.SocialConnection_GetInfo(networkId);
+                MSDK.msdk_UserInfo networkUser = MSDK.SocialConnection_GetInfo(networkId);
                 return networkUser.username;
             }
             else if (UnityEngine.Social.localUser.authenticated)

@@ -1,6 +1,6 @@
 using Assets.Scripts.Online.Controllers;
 using Data;
-using Data.StatTrackingData;
+using static Data.StatTrackingData;
 using BelroLix;
 using BelroLix.Houston.DataModel;
 using Scripts;

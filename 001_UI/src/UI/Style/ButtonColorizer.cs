@@ -95,6 +95,16 @@ namespace UI.Style {
             NeutralActive,
             Upgrade,
             Ascend,
+            Normal,
+            Primary,
+            AdWatchReady,
+            AdWatchNotReady,
+            HereoUpgradeAvailable,
+            HereoUpgradeNotAvailable,
+            // Other names callers use for the keys above; they share those keys' colours.
+            Positive = PositiveActive,
+            Negative = NegativeActive,
+            Disabled = Inactive,
         }
 
         [Serializable]
@@ -112,6 +122,12 @@ namespace UI.Style {
     public Entry neutralActive;
     public Entry upgrade;
     public Entry ascend;
+    public Entry normal;
+    public Entry primary;
+    public Entry adWatchReady;
+    public Entry adWatchNotReady;
+    public Entry heroUpgradeAvailable;
+    public Entry heroUpgradeNotAvailable;
     public float pressedTransitionTime = 0.1f;
     #endregion
 
@@ -133,6 +149,18 @@ namespace UI.Style {
                         return upgrade;
                     case EKey.Ascend:
                         return ascend;
+                    case EKey.Normal:
+                        return normal;
+                    case EKey.Primary:
+                        return primary;
+                    case EKey.AdWatchReady:
+                        return adWatchReady;
+                    case EKey.AdWatchNotReady:
+                        return adWatchNotReady;
+                    case EKey.HereoUpgradeAvailable:
+                        return heroUpgradeAvailable;
+                    case EKey.HereoUpgradeNotAvailable:
+                        return heroUpgradeNotAvailable;
                 }
             }
         }

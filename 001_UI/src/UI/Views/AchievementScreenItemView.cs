@@ -3,7 +3,6 @@ using UI.Controllers;
 using UI.Style;
 using System;
 using System.Collections.Generic;
-using Data.Localization;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -5,7 +5,6 @@ using Data;
 using GameClient.Localization;
 using GameClient.Localization.UI;
 using UI.Controllers;
-using UI.Util.Currency;
 
 namespace UI.Views
 {

@@ -1,5 +1,3 @@
-using UI.Popup;
-using UI.Popup.Events;
 using UnityEngine;
 using UnityEngine.UI;
 

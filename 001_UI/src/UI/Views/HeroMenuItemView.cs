@@ -36,7 +36,7 @@ namespace UI.Views
 
                 // Multiplier skills show their bonus as it stands; every other effect is scaled by
                 // 100 so a fraction reads as a percent, e.g. 0.25 becomes 25.
-                if (SkillEffect.Enum.Multiplier == model.skillData.skillEffect)
+                if (Data.SkillData.ESkillEffect.InstantDamage == model.skillData.skillEffect)
                 {
                     // Before unlock the starting bonus is shown, since currentBonus only applies
                     // once the skill is unlocked.

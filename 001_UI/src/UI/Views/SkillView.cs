@@ -1,5 +1,4 @@
 using UI.Models;
-using App;
 using UnityEngine;
 using UnityEngine.UI;
 using GameClient.Localization.UI;

@@ -12,7 +12,7 @@ namespace PrivoDex.Font
 		//
 		// Public Methods
 		//
-        public ICharInfo GetCharInfo( ushort c, ICharInfo defaultCharInfo )
+        public ICharInfo GetCharInfo( ushort c, ICharInfo defaultCharInfo = null )
         {
             ICharInfo charInfo;
             // Characters the font lacks resolve to the caller's default, which may be null.

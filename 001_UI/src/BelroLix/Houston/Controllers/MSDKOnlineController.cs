@@ -17,6 +17,8 @@ namespace BelroLix.Houston.Controllers
     public class MSDKOnlineController : Assets.Scripts.Online.Controllers.IOnlineController
     {
 
+        private const string k_HighestLevelReachedKey = "highest_level_reached";
+
         private MSDK.msdk_InitializationFields mSDKinitParams;
         private ICoroutineStarter m_CoroutineStarter;
         private DeviceSaveDataService m_SaveDataService;
@@ -472,7 +474,7 @@ namespace BelroLix.Houston.Controllers
 
         public string GetHighestLevelReachedKey()
         {
-            return null;
+            return k_HighestLevelReachedKey;
         }
 
         public void DisconnectSocialNetwork(OnAsynCallCompleteStatusDel callback = null)

@@ -72,7 +72,7 @@ namespace BelroLix.Houston.Services
 		/// <param name="achievementData"> The achievement to update.</param>
 		/// <param name="percentComplete"> The new completion percentage.</param>
 		/// <param name="achievementURL"> The achievement's URL.</param>
-		public void UpdateAchievement(OnAsynCallCompleteStatusDel callback, Data.StoreAchievementData achievementData, ushort percentComplete, string achievementURL)
+		public void UpdateAchievement(OnAsynCallCompleteStatusDel callback, global::Data.StoreAchievementData achievementData, ushort percentComplete, string achievementURL)
 		{
 			
 			ThrowIfParamNull(achievementData, "achievementData");
@@ -89,7 +89,7 @@ namespace BelroLix.Houston.Services
 		/// <param name="achievementData"> The achievement to update.</param>
 		/// <param name="percentComplete"> The new completion percentage.</param>
 		/// <param name="achievementURL"> The achievement's URL.</param>
-		public IEnumerator UpdateAchievementAsyn(OnAsynCallCompleteStatusDel callback, Data.StoreAchievementData achievementData, ushort percentComplete, string achievementURL)
+		public IEnumerator UpdateAchievementAsyn(OnAsynCallCompleteStatusDel callback, global::Data.StoreAchievementData achievementData, ushort percentComplete, string achievementURL)
 		{
 			MSDK.msdk_NetworkId network = MSDK.msdk_NetworkId.EMPTY;
 			#if UNITY_IOS

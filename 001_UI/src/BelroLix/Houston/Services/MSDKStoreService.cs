@@ -1,7 +1,7 @@
 namespace BelroLix.Houston.Services
 {
 	using Core;
-	using MSDK;
+	using static MSDK;
 	using Services.Helpers;
 	using System.Collections;
 

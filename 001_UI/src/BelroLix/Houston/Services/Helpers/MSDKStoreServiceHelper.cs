@@ -1,5 +1,5 @@
 using BelroLix.Houston.DataModel;
-using MSDK;
+using static MSDK;
 using System;
 using System.Collections.Generic;
 

@@ -1,0 +1,159 @@
+// Stand-in for the Unity engine: Animator and AudioSource record what they were told; AudioSettings' clock.
+using System;
+using System.Collections.Generic;
+using System.Text;
+
+namespace UnityEngine
+{
+    public struct AnimatorStateInfo
+    {
+        internal int m_Hash;
+        internal string m_Tag;
+
+        public int shortNameHash { get { return m_Hash; } }
+        public float normalizedTime { get; internal set; }
+
+        public bool IsTag(string tag)
+        {
+            return m_Tag == tag;
+        }
+    }
+
+    /// <summary>No animation runs: the parameters, triggers and last state played are kept for readers.</summary>
+    public class Animator : Behaviour
+    {
+        readonly Dictionary<string, object> m_Parameters = new Dictionary<string, object>();
+        readonly HashSet<string> m_Triggers = new HashSet<string>();
+        readonly Dictionary<int, string> m_States = new Dictionary<int, string>();
+        float m_StateStart;
+
+        /// <summary>State name -> tag, for AnimatorStateInfo.IsTag (the controller asset's tags; the host may fill it).</summary>
+        public Dictionary<string, string> stateTags { get; } = new Dictionary<string, string>();
+
+        public string lastState
+        {
+            get { return m_States.TryGetValue(0, out string s) ? s : null; }
+        }
+
+        public bool IsTriggerSet(string name)
+        {
+            return m_Triggers.Contains(name);
+        }
+
+        /// <summary>CRC-32 of the name, as the engine hashes state and parameter names.</summary>
+        public static int StringToHash(string name)
+        {
+            uint crc = 0xFFFFFFFF;
+            foreach (byte b in Encoding.UTF8.GetBytes(name))
+            {
+                crc ^= b;
+                for (int k = 0; k < 8; k++)
+                {
+                    crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320 : crc >> 1;
+                }
+            }
+            return (int)~crc;
+        }
+
+        public void SetTrigger(string name) { m_Triggers.Add(name); }
+        public void ResetTrigger(string name) { m_Triggers.Remove(name); }
+        public void SetBool(string name, bool value) { m_Parameters[name] = value; }
+        public bool GetBool(string name) { return m_Parameters.TryGetValue(name, out object v) && (bool)v; }
+        public void SetInteger(string name, int value) { m_Parameters[name] = value; }
+        public int GetInteger(string name) { return m_Parameters.TryGetValue(name, out object v) ? (int)v : 0; }
+
+        public void Play(string stateName)
+        {
+            Play(stateName, 0, 0);
+        }
+
+        public void Play(string stateName, int layer, float normalizedTime)
+        {
+            m_States[layer < 0 ? 0 : layer] = stateName;
+            m_StateStart = Time.time - normalizedTime;
+        }
+
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+        {
+            string state = m_States.TryGetValue(layerIndex, out string s) ? s : "";
+            return new AnimatorStateInfo
+            {
+                m_Hash = StringToHash(state),
+                m_Tag = stateTags.TryGetValue(state, out string tag) ? tag : "",
+                normalizedTime = Time.time - m_StateStart
+            };
+        }
+    }
+
+    public static class AudioSettings
+    {
+        /// <summary>The audio clock runs with the stand-in's unscaled clock.</summary>
+        public static double dspTime
+        {
+            get { return Time.s_UnscaledTime; }
+        }
+    }
+
+    /// <summary>Plays nothing: the clip, settings and play/stop times are kept; time follows the clock.</summary>
+    public sealed class AudioSource : Behaviour
+    {
+        double m_PlayStart = -1;
+        double m_ScheduledEnd = double.MaxValue;
+
+        public AudioClip clip { get; set; }
+        public float volume { get; set; } = 1;
+        public float pitch { get; set; } = 1;
+        public bool loop { get; set; }
+        public bool mute { get; set; }
+        public bool playOnAwake { get; set; } = true;
+        public bool bypassEffects { get; set; }
+        public bool bypassListenerEffects { get; set; }
+        public bool bypassReverbZones { get; set; }
+
+        double Elapsed
+        {
+            get { return (Math.Min(AudioSettings.dspTime, m_ScheduledEnd) - m_PlayStart) * pitch; }
+        }
+
+        public float time
+        {
+            get
+            {
+                if (m_PlayStart < 0 || clip == null || clip.length <= 0 || AudioSettings.dspTime < m_PlayStart)
+                {
+                    return 0;
+                }
+                double t = Elapsed;
+                return (float)(loop ? t % clip.length : Math.Min(t, clip.length));
+            }
+            set { m_PlayStart = AudioSettings.dspTime - value / pitch; }
+        }
+
+        public int timeSamples
+        {
+            get { return clip == null ? 0 : (int)(time * clip.frequency); }
+            set { time = clip == null ? 0 : value / (float)clip.frequency; }
+        }
+
+        public void Play()
+        {
+            PlayScheduled(AudioSettings.dspTime);
+        }
+
+        public void PlayScheduled(double time)
+        {
+            m_PlayStart = time;
+            m_ScheduledEnd = double.MaxValue;
+        }
+
+        public void SetScheduledEndTime(double time)
+        {
+            m_ScheduledEnd = time;
+        }
+
+        public void Stop()
+        {
+            m_PlayStart = -1;
+        }
+    }
+}
