@@ -17,8 +17,9 @@ namespace Examples
                 case "privodex": PrivoDexExample.Run(); return 0;
                 case "hfxlocalization": HfxLocalizationExample.Run(); return 0;
                 case "houston": HoustonExample.Run(); return 0;
+                case "game": GameExample.Run(); return 0;
                 default:
-                    Console.WriteLine("usage: dotnet run --project examples -- <obdenix|privodex|hfxlocalization|houston>");
+                    Console.WriteLine("usage: dotnet run --project examples -- <obdenix|privodex|hfxlocalization|houston|game>");
                     return 1;
             }
         }

@@ -33,8 +33,8 @@ public class CountUpView : MonoBehaviour
     private void LateUpdate()
     {
         var interp = Mathf.Clamp01(progress);
-        // Each part is rounded on its own, e.g. 0 to 10 at 0.25 gives 0 + 3 = 3; the ends give
-        // exactly start and end.
+        // Each part is rounded on its own, halves to even, e.g. 0 to 10 at 0.25 gives 0 + 2 = 2; the
+        // ends give exactly start and end.
         int value = Mathf.RoundToInt(startAmount * (1-interp)) + Mathf.RoundToInt(endAmount * interp);
         m_TextComponent.SetTemplateText(value.ToString());
     }

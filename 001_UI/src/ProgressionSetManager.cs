@@ -49,5 +49,8 @@ public class ProgressionSetManager : MonoBehaviour
 
     public void OnNumRabbidsChanged(int highestLevelRabbid)
     {
+        // Each threshold reached moves one background on in the current collection.
+        int level = m_Thresholds.FindAll(threshold => highestLevelRabbid >= threshold).Count;
+        m_BackgroundRenderer.sprite = m_BackgroundCollections[m_CurrentProgression].GetSprite(level);
     }
 }

@@ -1,5 +1,5 @@
-// Stands in for SVG Importer's SVGAsset (an imported vector graphic): only the gradients the game
-// recolours are kept; there is no vector data.
+// Stands in for SVG Importer's SVGAsset (an imported vector graphic): only the shapes' solid fill
+// colours and the gradients the game recolours are kept; there is no vector data.
 
 using System;
 using SVGImporter.Rendering;
@@ -11,6 +11,8 @@ namespace SVGImporter
     {
         [SerializeField]
         private CCGradient[] m_SharedGradients = new CCGradient[0];
+        [SerializeField]
+        private Color32[] m_FillColors = new Color32[0];
 
         /// <summary>
         /// The asset whose gradients m_SharedGradients are. A copy made by Instantiate starts out
@@ -23,6 +25,20 @@ namespace SVGImporter
         public SVGAsset()
         {
             m_GradientsOwner = this;
+        }
+
+        /// <summary>
+        /// An imported graphic: its shapes' solid fill colours and its gradients.
+        /// </summary>
+        public SVGAsset(Color32[] fillColors, params CCGradient[] gradients) : this()
+        {
+            m_FillColors = fillColors;
+            m_SharedGradients = gradients;
+        }
+
+        internal Color32[] fillColors
+        {
+            get { return m_FillColors; }
         }
 
         public CCGradient[] sharedGradients

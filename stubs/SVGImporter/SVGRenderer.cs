@@ -1,8 +1,8 @@
 // Stands in for SVG Importer's SVGRenderer (the component that draws an SVGAsset): it records the
-// asset, tint and material it is given, and builds its mesh from the asset's gradient colours.
+// asset, tint and material it is given, and builds its mesh from the asset's fill colours when it is
+// enabled and when it gets a new asset.
 
 using System;
-using System.Linq;
 using UnityEngine;
 
 namespace SVGImporter
@@ -23,6 +23,14 @@ namespace SVGImporter
         /// Called with the mesh just built, before it is drawn.
         /// </summary>
         public Action<Mesh, bool> OnPrepareForRendering;
+
+        /// <summary>
+        /// The mesh built last.
+        /// </summary>
+        public Mesh sharedMesh
+        {
+            get { return m_Mesh; }
+        }
 
         /// <summary>
         /// A new asset rebuilds the mesh.
@@ -49,15 +57,20 @@ namespace SVGImporter
             set { m_OpaqueMaterial = value; }
         }
 
+        private void OnEnable()
+        {
+            PrepareMesh();
+        }
+
         /// <summary>
-        /// One vertex colour per gradient key of the asset.
+        /// One vertex colour per solid fill of the asset (gradients are drawn from the atlas).
         /// </summary>
         private void PrepareMesh()
         {
             m_Mesh = new Mesh();
             if (m_VectorGraphics != null)
             {
-                m_Mesh.colors32 = m_VectorGraphics.sharedGradients.SelectMany(x => x.colorKeys).Select(x => x.color).ToArray();
+                m_Mesh.colors32 = (Color32[])m_VectorGraphics.fillColors.Clone();
             }
 
             if (OnPrepareForRendering != null)

@@ -21,6 +21,19 @@ namespace SVGImporter.Rendering
         [NonSerialized]
         private int m_Hash;
 
+        public CCGradient()
+        {
+        }
+
+        /// <summary>
+        /// A gradient through the given colours.
+        /// </summary>
+        public CCGradient(params Color32[] colors)
+        {
+            m_ColorKeys = Array.ConvertAll(colors, x => new CCGradientColorKey { color = x });
+            UpdateHash();
+        }
+
         /// <summary>
         /// The keys themselves: edit them, then call UpdateHash.
         /// </summary>

@@ -24,7 +24,7 @@ namespace UI.Controllers
             m_DataContainer = dataContainer;
             m_MainView = view;
 
-            m_MainView.tapButton.onClick.AddListener(OnTap);
+            m_MainView.tapTrigger.Init(OnTap);
             m_MainView.fightBossButton.onClick.AddListener(OnFightBoss);
             m_MainView.leaveBossButton.onClick.AddListener(OnLeaveBoss);
             // The boss scene played in reverse ends with this.

@@ -92,7 +92,6 @@ namespace UI.Models
 			m_PerkModelList.ForEach(x => x.Init());
 
 			m_DataContainer.gameplayModel.SetGameplayState(EGameplayState.Progression);
-			m_HeroModel.UpdateModel();
 			m_DataContainer.mainHeroMenuModel.Rewind();
 			m_DataContainer.sidekickMenuModel.Rewind();
 			m_DataContainer.callToActionModel.UpdateNotifications();

@@ -9,7 +9,7 @@ namespace UI.Views
     {
         public Button okButton;
 
-        void Awake()
+        void Start()
         {
             okButton.onClick.AddListener(ClosePopup);
         }

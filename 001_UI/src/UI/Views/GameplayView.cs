@@ -17,7 +17,10 @@ namespace UI.Views
         [NonSerialized]
         public Action triggerLeaveBoss;
 
-        public Button tapButton;
+        /// <summary>
+        /// The tap area over the enemy.
+        /// </summary>
+        public Gameplay.TouchTrigger tapTrigger;
         public Button fightBossButton;
         public Button leaveBossButton;
 

@@ -37,7 +37,7 @@ namespace UI.Views
         private float m_Elapsed;
         private bool m_RewindDone;
 
-        void Awake()
+        void Start()
         {
             continueButton.onClick.AddListener(() => gameObject.SetActive(false));
         }

@@ -11,9 +11,9 @@ namespace UI.Views
         public Button claimButton;
         public TournamentPrizeView prizeView;
 
-        protected override void Awake()
+        protected override void Start()
         {
-            base.Awake();
+            base.Start();
             claimButton.onClick.AddListener(ClosePopup);
         }
 

@@ -13,7 +13,7 @@ namespace UI.Views
         public TournamentPrizeView secondPrizeView;
         public TournamentPrizeView thirdPrizeView;
 
-        void Awake()
+        void Start()
         {
             confirmButton.onClick.AddListener(ClosePopup);
         }

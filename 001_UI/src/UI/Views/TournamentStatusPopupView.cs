@@ -19,7 +19,7 @@ namespace UI.Views
 
         private List<TournamentRankItemView> m_Items = new List<TournamentRankItemView>();
 
-        protected virtual void Awake()
+        protected virtual void Start()
         {
             closeButton.onClick.AddListener(ClosePopup);
         }

@@ -12,7 +12,7 @@ namespace UI.Views
         public Button closeButton;
         public string storeUrl = "https://play.google.com/store/apps/details?id=com.valdemex.rockgods";
 
-        void Awake()
+        void Start()
         {
             updateButton.onClick.AddListener(OnUpdateClicked);
             closeButton.onClick.AddListener(ClosePopup);

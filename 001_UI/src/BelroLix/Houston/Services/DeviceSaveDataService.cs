@@ -37,6 +37,8 @@ namespace BelroLix.Houston.Services
 			this.m_PublicSavedObjects.Clear();
 			this.m_AllDataStates.Clear();
 			this.FlushToDisk();
+			Array.ForEach(Directory.GetFiles(this.m_PrivatePath), File.Delete);
+			Array.ForEach(Directory.GetFiles(this.m_PublicPath), File.Delete);
 		}
 
 		private void SavePersistentValue(string key, bool isPrivate)

@@ -1,0 +1,82 @@
+using System;
+using System.IO;
+using System.Linq;
+using Start;
+using UI.Views;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Game
+{
+    /// <summary>
+    /// The game built and run through the start program's own scene code (GameScene), with typed
+    /// commands, on a fresh save folder.
+    /// </summary>
+    public class StartTests : IDisposable
+    {
+        private readonly string m_Save = Path.Combine(Path.GetTempPath(), "game_save_" + Guid.NewGuid().ToString("N"));
+
+        public StartTests()
+        {
+            UnityHost.Reset();
+            UnityHost.silent = true;
+        }
+
+        public void Dispose()
+        {
+            UnityHost.Reset();
+            Directory.Delete(m_Save, true);
+        }
+
+        private GameScene StartGame()
+        {
+            var scene = new GameScene(Program.FindResources(), m_Save);
+            scene.Start();
+            return scene;
+        }
+
+        private static string ScreenOf(GameScene scene)
+        {
+            return string.Join("\n", scene.Show());
+        }
+
+        [Fact]
+        public void TheGameStartsOnceThePrivacyPolicyIsAccepted()
+        {
+            GameScene scene = StartGame();
+            Assert.NotNull(LoadingScreen.current);
+            Assert.Equal("buttons: privacyPolicyButton, continueButton", ScreenOf(scene));
+
+            Assert.True(scene.Command("click continueButton", Console.Out));
+
+            Assert.Null(LoadingScreen.current);
+            DataContainer data = scene.dataContainer;
+            string screen = ScreenOf(scene);
+            Assert.Contains("GameplayView/stageText: Gig 1", screen);
+            Assert.Contains("GameplayView/enemyHealthText: " + data.formulaData.CalculateEnemyHealth(1), screen);
+            Assert.Contains("GameplayView/softCurrencyText: 0", screen);
+            Assert.Contains("GameplayView/hardCurrencyText: 0", screen);
+            Assert.True(UnityHost.Roots().Single(root => root.name == "HeroSpawn").GetComponentsInChildren<HeroView>().Length == 1);
+            Assert.Empty(UnityHost.exceptions);
+        }
+
+        [Fact]
+        public void ASaveWrittenOnQuitIsResumedByTheNextRun()
+        {
+            GameScene first = StartGame();
+            first.Command("click continueButton", Console.Out);
+            first.Command("tap 20", Console.Out);
+            double gold = first.dataContainer.currencyModel.softCurrency;
+            int battle = first.dataContainer.progressionModel.battleProgression;
+            Assert.True(gold > 0);
+            Assert.False(first.Command("quit", Console.Out));
+
+            GameScene second = StartGame();
+
+            Assert.Null(LoadingScreen.current);
+            Assert.Equal(gold, second.dataContainer.currencyModel.softCurrency);
+            Assert.Equal(battle, second.dataContainer.progressionModel.battleProgression);
+            Assert.Contains("GameplayView/softCurrencyText: " + NumberStringGenerator.GetString(gold), ScreenOf(second));
+        }
+    }
+}
