@@ -19,10 +19,10 @@ using UnityEngine.UI;
 namespace Start
 {
     /// <summary>
-    /// The host's part of the game: builds the scenes the game loads by name ("LoadScreen", "Main",
-    /// "ResetToLoadingScene") the way Unity would load them, runs frames on the stand-in's clock and
-    /// carries out the typed commands (Command). The game itself starts from the loading scene:
-    /// LoadingScreen loads the string table and then the "Main" scene, AppLayer wires the game.
+    /// The host's part of the game: builds the scenes the game loads by name ("Permission", "LoadScreen",
+    /// "Main", "ResetToLoadingScene") the way Unity would load them, runs frames on the stand-in's clock and
+    /// carries out the typed commands (Command). The game itself starts from the permission scene, which
+    /// loads the loading scene once the permission is granted: LoadingScreen loads the string table and then the "Main" scene, AppLayer wires the game.
     /// </summary>
     public class GameScene
     {
@@ -34,6 +34,9 @@ namespace Start
         /// The inventory slots on screen: the collectable manager flies consumables to three slot tags.
         /// </summary>
         private const int k_InventorySlots = 3;
+        private const int k_CreditLines = 6;
+        private const string k_PermissionGranter = "AndroidPermissionGranter";
+        private const string k_PermissionPlugin = "com.valdemex.hfx.unityplugins.AndroidPermissionGranter";
 
         /// <summary>
         /// Objects a scene's saved views carry beside their own component (by component type) or beside
@@ -50,7 +53,8 @@ namespace Start
             { "AchievementScreenItemView", new[] { typeof(Image) } },
             { "CustomizationItemView", new[] { typeof(Image) } },
             { "SidekickMenuItemView", new[] { typeof(UnlockEffectView) } },
-            { "SidekickView", new[] { typeof(HeroAttackEffect) } },
+            { "SidekickView", new[] { typeof(HeroAttackEffect), typeof(SVGImporter.SVGRenderer) } },
+            { "HeroView", new[] { typeof(SVGImporter.SVGRenderer) } },
             { "AdQueryPopupDialogView.yesButton", new[] { typeof(ButtonColorizer) } },
             { "PrestigeMenuView.purchasePerksButton", new[] { typeof(ButtonColorizer) } },
             { "SidekickMenuView.sidekickItemPrefab", new[] { typeof(SidekickMenuItemView) } },
@@ -87,11 +91,15 @@ namespace Start
         {
             typeof(HeroInfoView), typeof(SidekickInfoView), typeof(StatsScreenView), typeof(EraTransistionView),
             typeof(AchievementNotificationView), typeof(BuffPopupView), typeof(IdleGoldPopupView),
-            typeof(PrestigeMomentView), typeof(FakeAdView),
+            typeof(PrestigeMomentView), typeof(FakeAdView), typeof(CloseApplicationPopupDialogView),
         };
 
         private readonly string m_Resources;
         private readonly bool m_DebugMenu;
+        /// <summary>
+        /// The platform's state of the game's permission: granted, or asked of the player at the start.
+        /// </summary>
+        private bool m_PermissionGranted;
         private readonly List<GameObject> m_SceneRoots = new List<GameObject>();
         private DataContainer m_DataContainer;
         private GameplayView m_GameplayView;
@@ -102,10 +110,11 @@ namespace Start
         /// A fresh engine whose persistentDataPath is saveFolder and whose Resources are resourcesFolder;
         /// debugMenu builds the development scene, which also holds the debug menu.
         /// </summary>
-        public GameScene(string resourcesFolder, string saveFolder, bool debugMenu = false)
+        public GameScene(string resourcesFolder, string saveFolder, bool debugMenu = false, bool askPermission = false)
         {
             m_Resources = resourcesFolder;
             m_DebugMenu = debugMenu;
+            m_PermissionGranted = !askPermission;
             Directory.CreateDirectory(saveFolder);
             UnityHost.Reset();
             UnityHost.SetFolders(Path.GetFullPath(saveFolder), resourcesFolder);
@@ -115,12 +124,12 @@ namespace Start
         public DataContainer dataContainer { get { return m_DataContainer; } }
 
         /// <summary>
-        /// Loads the first scene and runs a second of frames: the game is up, unless the privacy
-        /// policy popup of a first run waits for its continue button.
+        /// Loads the first scene and runs a second of frames: the game is up, unless the permission
+        /// popup (when asked) or the privacy policy popup of a first run waits.
         /// </summary>
         public void Start()
         {
-            LoadScene("LoadScreen");
+            LoadScene("Permission");
             UnityHost.AdvanceTime(1f, k_FrameTime);
         }
 
@@ -131,6 +140,9 @@ namespace Start
         {
             switch (name)
             {
+                case "Permission":
+                    BuildPermissionScene();
+                    break;
                 case "LoadScreen":
                     BuildLoadingScene();
                     break;
@@ -158,6 +170,43 @@ namespace Start
             var privacy = NewRoot("PrivacyPolicyPopupView").AddComponent<PrivacyPolicyPopupView>();
             filler.Fill(privacy, privacy.transform);
             ActivateRoots();
+        }
+
+        /// <summary>
+        /// The first scene on Android: AndroidPermissionGranter asks the platform for the game's
+        /// permission, shows its popups while it is refused and loads "LoadScreen" once granted. The
+        /// platform's part is the host's: the plugin's answers (UnitySendMessage a frame later) and
+        /// its permission dialog (allow, deny, deny and don't ask again).
+        /// </summary>
+        private void BuildPermissionScene()
+        {
+            GameObject ui = NewRoot("PermissionUI");
+            var filler = new SceneFiller(key => -1, s_Companions, new Dictionary<string, object>());
+            filler.Fill(ui.AddComponent<PopupNavigationController>(), ui.transform);
+            filler.Fill(NewRoot(k_PermissionGranter).AddComponent<AndroidPermissionGranter>(), ui.transform);
+            var dialog = new GameObject("PermissionDialog");
+            dialog.SetActive(false);
+            AddOpener(dialog.transform, "allowButton", () => AnswerPermission(dialog, true, "PermissionRequestCallbackInternal"));
+            AddOpener(dialog.transform, "denyButton", () => AnswerPermission(dialog, false, "PermissionRequestCallbackInternal"));
+            AddOpener(dialog.transform, "neverAskAgainButton", () => AnswerPermission(dialog, false, "PermissionRequestDontAskAgainCallback"));
+            UnityHost.SetJavaAnswer(k_PermissionPlugin, "checkPermissions", args => AnswerPermission(null, m_PermissionGranted, "CheckPermissionsCallback"));
+            UnityHost.SetJavaAnswer(k_PermissionPlugin, "grantPermission", args => { dialog.SetActive(true); return null; });
+            ActivateRoots();
+        }
+
+        private object AnswerPermission(GameObject dialog, bool granted, string callback)
+        {
+            dialog?.SetActive(false);
+            m_PermissionGranted = granted;
+            GameObject.Find(k_PermissionGranter).GetComponent<AndroidPermissionGranter>()
+                .StartCoroutine(NativeCallback(callback, granted ? "PERMISSION_GRANTED" : "PERMISSION_DENIED"));
+            return null;
+        }
+
+        private static System.Collections.IEnumerator NativeCallback(string method, string message)
+        {
+            yield return null;
+            UnityHost.SendMessage(k_PermissionGranter, method, message);
         }
 
         private void BuildMainScene()
@@ -188,6 +237,8 @@ namespace Start
                 filler.Fill(debug, debug.transform);
                 // Its sliders span every amount they show.
                 debug.GetComponentsInChildren<Slider>(true).ToList().ForEach(slider => slider.maxValue = float.MaxValue);
+                // The development scene's button that shows the debug menu.
+                AddOpener(app.uiRoot.transform, "debugMenuButton", () => debug.gameObject.SetActive(true));
             }
             app.genericPopupView = filler.Share(filler.Place<PopupBaseView>(app.uiRoot.transform, "GenericPopupView"));
             filler.Share(MakeStringParticles(app.uiRoot.transform, camera));
@@ -207,27 +258,38 @@ namespace Start
             }
             views.Add(filler.Place<RiftView>(app.fullSceneGameplayObjects, "RiftView"));
             views.Add(filler.Place<CrowdView>(app.fullSceneGameplayObjects, "CrowdView"));
-            app.collectableManagerViews = filler.Place<CollectableManagerView>(app.fullSceneGameplayObjects, "CollectableManagerView");
+            // Its own root (AppLayer gets it by reference): the coins still fly while the boss scene hides the full scene.
+            app.collectableManagerViews = filler.Place<CollectableManagerView>(NewRoot("Collectables").transform, "CollectableManagerView");
             views.Add(app.collectableManagerViews);
             for (int i = 0; i < m_DataContainer.skillDataList.Count; i++)
             {
-                filler.Add<CannonView>(app.fullSceneGameplayObjects, "CannonView" + i);
+                var cannon = filler.Add<CannonView>(app.fullSceneGameplayObjects, "CannonView" + i);
+                // Off until its skill fires it; it stands on the stage part of its skill's perk (the
+                // Shred Cannon, ShredCooldownReduction, for SkillShred); fires once for a skill without duration.
+                cannon.firingEffect.SetActive(false);
+                SkillData skill = m_DataContainer.skillDataList[i];
+                cannon.stagePartNeeded = m_DataContainer.perkTiers.SelectMany(tier => tier.m_Perks).First(perk => ("Skill" + perk.m_Buff).StartsWith(skill.name)).stagePartNumber;
+                cannon.isInstant = skill.baseDuration <= 0;
             }
 
             app.sidekickSpawnPoints = app.sidekickSpawn = NewRoot("SidekickSpawnPoints").transform;
             for (int i = 0; i < m_DataContainer.sidekickDataList.Count; i++)
             {
                 var sidekick = filler.Add<SidekickView>(app.sidekickSpawnPoints, "SidekickView" + i);
-                filler.Add<CharacterFlashView>(sidekick.transform, "Tint");
+                // The flash view sits on the character, above its art (its renderers).
+                filler.Fill(sidekick.gameObject.AddComponent<CharacterFlashView>(), sidekick.transform);
                 // Off stage until hired: SidekickController shows it then.
                 sidekick.gameObject.SetActive(false);
             }
             app.fullSceneHeroSpawn = NewRoot("HeroSpawn").transform;
-            filler.Add<CharacterFlashView>(filler.Add<HeroView>(app.fullSceneHeroSpawn, "HeroView").transform, "Tint");
+            var hero = filler.Add<HeroView>(app.fullSceneHeroSpawn, "HeroView");
+            filler.Fill(hero.gameObject.AddComponent<CharacterFlashView>(), hero.transform);
 
             app.bossSceneGameplayObjects = NewRoot("BossScene").transform;
             var boss = filler.Share(filler.Place<BossSceneView>(app.bossSceneGameplayObjects, "BossSceneView"));
             boss.fullSceneGameObjects = app.fullSceneGameplayObjects.gameObject;
+            // Not serialized: the boss's animator is handed to the view from outside it.
+            boss.bossAnimator = filler.Add<Animator>(app.bossSceneGameplayObjects, "BossAnimator");
             views.Add(boss);
             filler.Add<BossSceneTrigger>(app.bossSceneGameplayObjects, "BossSceneTrigger");
 
@@ -236,6 +298,13 @@ namespace Start
             // Onboarding points at the gameplay screen's own fight boss button.
             views.OfType<OnboardingView>().First().fightBossButton = m_GameplayView.fightBossButton;
             views.ForEach(view => filler.Fill(view, view.transform));
+            // The boss scene's layers wait hidden until a boss fight starts its sequence.
+            new[] { boss.stageAnimator, boss.bossAnimator, boss.heroAnimator, boss.flareAnimator }.ToList().ForEach(layer => layer.gameObject.SetActive(false));
+            WireOptionsMenu(filler, (OptionsMenuView)views.First(v => v is OptionsMenuView));
+            // The original scene's openers of the achievement screen and, on it, the stat screen.
+            var achievements = (AchievementScreenView)views.First(v => v is AchievementScreenView);
+            AddOpener(m_GameplayView.transform, "achievementsButton", achievements.OpenPopup);
+            AddOpener(achievements.transform, "statsButton", () => views.OfType<StatsScreenView>().First().gameObject.SetActive(true));
             m_GameplayView.bossTimerText.transform.SetParent(m_GameplayView.bossTimerRoot.transform, false);
             m_GameplayView.bossTimerBar.transform.SetParent(m_GameplayView.bossTimerRoot.transform, false);
             m_GameplayView.softCurrencyText.tag = app.collectableManagerViews.scCollectionPointTag;
@@ -244,16 +313,61 @@ namespace Start
             slots[0].tag = app.collectableManagerViews.consummableCP0Tag;
             slots[1].tag = app.collectableManagerViews.consummableCP1Tag;
             slots[2].tag = app.collectableManagerViews.consummableCP2Tag;
+            // The encore ticket's animator controller: the rip the confirm popup waits for ends in a
+            // state tagged Complete.
+            Animator ticket = app.uiRoot.GetComponentsInChildren<ConfirmPrestigePopupView>(true)[0].GetComponent<Animator>();
+            ticket.triggerStates["StartTicketRip"] = "TicketRipped";
+            ticket.stateTags["TicketRipped"] = "Complete";
             // The data assets the scene's views point at.
             FacebookPopupView facebook = ((HeroInfoView)views.First(v => v is HeroInfoView)).facebookPopup;
             facebook.facebookBandana = m_DataContainer.bandanaVariationData.Find(IsFacebookOutfit);
             facebook.facebookShirt = m_DataContainer.bodyVariationData.Find(IsFacebookOutfit);
             facebook.facebookGuitar = m_DataContainer.guitarVariationData.Find(IsFacebookOutfit);
+            // The era transition's vehicle changes with each perk tier's first perk; the last once all are bought.
+            var era = (EraTransistionView)views.First(v => v is EraTransistionView);
+            era.transportationChangingPerks = m_DataContainer.perkTiers.Select(tier => tier.m_Perks[0]).ToList();
+            era.transportationSprites = Enumerable.Range(0, era.transportationChangingPerks.Count + 1).Select(i => new Sprite { name = "Transport" + i }).ToList();
             foreach (string wired in s_EditorWiredButtons)
             {
                 WireButtons(wired.Split('.')[0], wired.Split('.')[1]);
             }
             ActivateRoots();
+        }
+
+        /// <summary>
+        /// What the original scene wired in the editor: the gameplay screen's options button, the
+        /// credits screen and its button, the reset buttons and the platform groups of the buttons.
+        /// </summary>
+        private void WireOptionsMenu(SceneFiller filler, OptionsMenuView options)
+        {
+            AddOpener(m_GameplayView.transform, "optionsButton", options.OpenPopup);
+            var credits = filler.Add<CreditsView>(options.transform, "CreditsView");
+            // The menu's popups sit beside it: the popup navigation hides the menu while one is open.
+            foreach (PopupBaseView popup in options.GetComponentsInChildren<PopupBaseView>(true).Where(p => p != options))
+            {
+                popup.transform.SetParent(options.transform.parent, false);
+            }
+            AddOpener(options.transform, "creditsButton", credits.OpenPopup);
+            AddOpener(credits.transform, "creditsCloseButton", credits.ClosePopup);
+            options.resetSaveButton.onClick.AddListener(() => options.SendMessage("OnResetSave"));
+            options.resetConfirmationView.yesButton.onClick.AddListener(() => options.SendMessage("OnResetSaveConfirm"));
+            options.resetConfirmationView.noButton.onClick.AddListener(options.resetConfirmationView.ClosePopup);
+            options.restartAfterSaveView.okButton.onClick.AddListener(() => OnlineServiceFacade.instance.ResetSaveData());
+            foreach (Button button in new[] { options.rateButton, options.gameCenterConnectButton, options.gameCenterConnectedButton })
+            {
+                button.transform.SetParent(options.otherPlatformParent.transform, false);
+            }
+            foreach (Button button in new[] { options.androidRateButton, options.gameServicesConnectButton, options.gameServicesDisonnectButton })
+            {
+                button.transform.SetParent(options.androidPlatformParent.transform, false);
+            }
+        }
+
+        private static void AddOpener(Transform parent, string name, UnityEngine.Events.UnityAction open)
+        {
+            var button = new GameObject(name).AddComponent<Button>();
+            button.transform.SetParent(parent, false);
+            button.onClick.AddListener(open);
         }
 
         private static bool IsFacebookOutfit(HeroVariationData variation)
@@ -278,6 +392,7 @@ namespace Start
                 { "ConfirmPrestigePopupView.prestigeMessage", "$[4004]" },
                 { "NotificationView.idleGoldNotificationMessage", "$[4010]" },
                 { "NotificationView.idleAbilityNotificationMessage", "$[4011]" },
+                { "NotificationView.hoursUntilIdleGoldNotifications", new[] { 2, 8 } },
                 { "NotificationView.newTournamentNotificationMessage", "$[4012]" },
                 { "NotificationView.endTournamentNotificationMessage", "$[4013]" },
                 { "NotificationView.newDailyDungeonNotificationMessage", "$[4014]" },
@@ -299,8 +414,21 @@ namespace Start
                 { "OnboardingView.startTappingText", "$[4035]" },
                 { "OptionsMenuView.notificationOnMessage", "$[4050]" },
                 { "OptionsMenuView.notificationOffMessage", "$[4051]" },
+                { "CreditsView.creditsFile", "Credits" },
+                { "CreditsView.scrollSpeed", 40f },
+                { "CreditsView.threshHoldHeight", 200f },
+                { "CreditsView.creditSpacing", 40f },
                 { "CrowdView.m_IdleAnimationNames", new List<string> { "Idle" } },
                 { "ShopMenuView.rarityData", rarity },
+                // AudioView's Reset() values: a strum launches the guitar's volume, which falls back.
+                { "AudioView.debugIntensity", -1 },
+                { "AudioView.warmUpTime", 1.0 },
+                { "AudioView.guitarLaunchVelocity", 1f },
+                { "AudioView.guitarGravity", -1f },
+                // CharacterFlashView's Reset() values: a white flash fading out over half a second.
+                { "CharacterFlashView.m_FlashColor", Color.white },
+                { "CharacterFlashView.m_FlashCurve", AnimationCurve.EaseInOut(0, 1, 1, 0) },
+                { "CharacterFlashView.m_Duration", 0.5f },
             };
         }
 
@@ -313,6 +441,7 @@ namespace Start
             switch (field)
             {
                 case "InventoryView.m_ConsumableViewList": return k_InventorySlots;
+                case "CreditsView.creditLines": return k_CreditLines;
                 case "HeroView.bodyVariations": return d.bodyVariationData.Count;
                 case "HeroView.guitarVariations": return d.guitarVariationData.Count;
                 case "HeroView.bandanaVariations": return d.bandanaVariationData.Count;

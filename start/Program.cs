@@ -6,7 +6,7 @@ namespace Start
 {
     /// <summary>
     /// Starts the game and reads typed commands, one a line (see README, "Start the game").
-    /// Usage: dotnet run --project start -- [--save &lt;folder&gt;] [--resources &lt;folder&gt;] [--log] [--debug]
+    /// Usage: dotnet run --project start -- [--save &lt;folder&gt;] [--resources &lt;folder&gt;] [--log] [--debug] [--ask-permission]
     /// The save folder (persistentDataPath) also comes from GAME_SAVE_DIR; it defaults to ./save.
     /// </summary>
     public static class Program
@@ -17,6 +17,7 @@ namespace Start
             string resources = null;
             bool log = false;
             bool debug = false;
+            bool askPermission = false;
             for (int i = 0; i < args.Length; i++)
             {
                 switch (args[i])
@@ -25,12 +26,13 @@ namespace Start
                     case "--resources": resources = args[++i]; break;
                     case "--log": log = true; break;
                     case "--debug": debug = true; break;
+                    case "--ask-permission": askPermission = true; break;
                     default:
-                        Console.Error.WriteLine("usage: dotnet run --project start -- [--save <folder>] [--resources <folder>] [--log] [--debug]");
+                        Console.Error.WriteLine("usage: dotnet run --project start -- [--save <folder>] [--resources <folder>] [--log] [--debug] [--ask-permission]");
                         return 1;
                 }
             }
-            var scene = new GameScene(resources ?? FindResources(), save, debug);
+            var scene = new GameScene(resources ?? FindResources(), save, debug, askPermission);
             UnityHost.silent = !log;
             scene.Start();
             Console.WriteLine(GameScene.k_Commands);

@@ -116,7 +116,7 @@ namespace Start
             }
             else if (IsRecord(type))
             {
-                f.SetValue(owner, value ?? MakeRecord(type, f.Name, host, depth));
+                f.SetValue(owner, value != null && !type.IsValueType ? value : MakeRecord(type, f.Name, host, depth));
             }
             else if (value == null && (element != null || type == typeof(string)))
             {
@@ -176,7 +176,8 @@ namespace Start
                 return null;
             }
             bool prefab = name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
-            GameObject go = prefab ? UnityHost.NewPrefab(name) : new GameObject(name);
+            // A UI graphic's object has a RectTransform, as in the editor.
+            GameObject go = prefab ? UnityHost.NewPrefab(name) : new GameObject(name, typeof(UnityEngine.UI.Graphic).IsAssignableFrom(type) ? typeof(RectTransform) : typeof(Transform));
             if (!prefab)
             {
                 go.transform.SetParent(parent, false);
@@ -224,11 +225,12 @@ namespace Start
         }
 
         /// <summary>
-        /// A [Serializable] class of the scripts (not an asset), e.g. one row of a view's table.
+        /// A [Serializable] class of the scripts (not an asset), e.g. one row of a view's table, or
+        /// such a struct that holds scene objects.
         /// </summary>
         private static bool IsRecord(Type type)
         {
-            return type.IsClass && type.IsSerializable && !typeof(Object).IsAssignableFrom(type) && IsScript(type) && !typeof(Delegate).IsAssignableFrom(type);
+            return (type.IsClass || Array.Exists(type.GetFields(), f => IsFilled(f.FieldType))) && type.IsSerializable && !typeof(Object).IsAssignableFrom(type) && IsScript(type) && !typeof(Delegate).IsAssignableFrom(type);
         }
     }
 }

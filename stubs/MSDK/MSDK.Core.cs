@@ -75,6 +75,7 @@ public partial class MSDK
 			}
 			s_Completed.Clear();
 			s_Connected = false;
+			s_PushRegistered = false;
 			s_GameData = LoadGameData();
 			s_Catalogue = null;
 		}

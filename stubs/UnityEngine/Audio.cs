@@ -30,6 +30,9 @@ namespace UnityEngine
         /// <summary>State name -> tag, for AnimatorStateInfo.IsTag (the controller asset's tags; the host may fill it).</summary>
         public Dictionary<string, string> stateTags { get; } = new Dictionary<string, string>();
 
+        /// <summary>Trigger -> the state it leads to (the controller asset's transitions; the host may fill it).</summary>
+        public Dictionary<string, string> triggerStates { get; } = new Dictionary<string, string>();
+
         public string lastState
         {
             get { return m_States.TryGetValue(0, out string s) ? s : null; }
@@ -55,7 +58,21 @@ namespace UnityEngine
             return (int)~crc;
         }
 
-        public void SetTrigger(string name) { m_Triggers.Add(name); }
+        /// <summary>Back to the default state with no trigger set.</summary>
+        public void Rebind()
+        {
+            m_States.Clear();
+            m_Triggers.Clear();
+        }
+
+        public void SetTrigger(string name)
+        {
+            m_Triggers.Add(name);
+            if (triggerStates.TryGetValue(name, out string state))
+            {
+                Play(state);
+            }
+        }
         public void ResetTrigger(string name) { m_Triggers.Remove(name); }
         public void SetBool(string name, bool value) { m_Parameters[name] = value; }
         public bool GetBool(string name) { return m_Parameters.TryGetValue(name, out object v) && (bool)v; }

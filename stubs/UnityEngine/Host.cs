@@ -413,6 +413,11 @@ namespace UnityEngine
             {
                 foreach (Component c in node.m_Components.ToArray())
                 {
+                    // An animator leaves its state on disable, as the engine's does by default.
+                    if (!active && c is Animator animator)
+                    {
+                        animator.Rebind();
+                    }
                     if (c.m_Destroyed || !(c is MonoBehaviour b))
                     {
                         continue;

@@ -83,16 +83,25 @@ namespace UI.Controllers
             // remainder above 59 rounds up to 60, so 59.5 shows as "00:60".
             int minutes = Mathf.FloorToInt(timer / 60F);
             int seconds = Mathf.CeilToInt(timer - minutes * 60);
-            // Throws KeyNotFoundException if an update arrives before a start with startTimer
-            // true, or after the stop.
-            m_MainView.UpdateTimer(m_ActiveSkillTimers[index], minutes.ToString("D2") + ":" + seconds.ToString("D2"));
+            // The model ticks every frame but its start reaches here through the view update queue
+            // at the end of the frame, so the first tick finds no timer yet.
+            int timerId;
+            if (m_ActiveSkillTimers.TryGetValue(index, out timerId))
+            {
+                m_MainView.UpdateTimer(timerId, minutes.ToString("D2") + ":" + seconds.ToString("D2"));
+            }
         }
 
         void UpdateConsumableTimer(int index, float timer)
         {
             int minutes = Mathf.FloorToInt(timer / 60F);
             int seconds = Mathf.CeilToInt(timer - minutes * 60);
-            m_MainView.UpdateTimer(m_ActiveConsumableTimers[index], minutes.ToString("D2") + ":" + seconds.ToString("D2"));
+            // A timed consumable without a countdown of its own (a gold pile) ticks with no timer.
+            int timerId;
+            if (m_ActiveConsumableTimers.TryGetValue(index, out timerId))
+            {
+                m_MainView.UpdateTimer(timerId, minutes.ToString("D2") + ":" + seconds.ToString("D2"));
+            }
         }
         
         void StopConsumableTimer(int index)

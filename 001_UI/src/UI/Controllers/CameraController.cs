@@ -24,6 +24,7 @@ namespace UI.Controllers
         {
             m_MainCamera = main;
             m_DataContainer = dataContainer;
+            m_HeroModelList.ForEach(x => x.onSidekickPurchasedCB += OnHeroPurchased);
         }
 
         List<SidekickModel> m_HeroModelList

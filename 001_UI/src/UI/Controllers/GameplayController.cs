@@ -86,6 +86,12 @@ namespace UI.Controllers
             if (isBoss)
             {
                 m_MainView.SetBossTimer(m_EnemyModel.bossTimeLimit, m_EnemyModel.bossTimeLimit);
+                m_MainView.bossSceneView.StartSequence(BossSceneView.EBossSceenSequence.StageIntro);
+            }
+            else if (m_MainView.bossSceneView.stageAnimator.gameObject.activeSelf)
+            {
+                // The boss fight is over: the scene plays back out and its last event ends it.
+                m_MainView.bossSceneView.StartSequence(BossSceneView.EBossSceenSequence.StageIntro, true);
             }
             UpdateStage();
             UpdateBossState();

@@ -176,7 +176,7 @@ namespace UI.Controllers
 
             // For example, criticalChance 0.05 shows as "5%". This value is not passed through
             // NumberStringGenerator, unlike damage.
-            string critChanceString = (100.0 * m_HeroModel.criticalChance).ToString() + "%";
+            string critChanceString = (100.0 * m_HeroModel.criticalChance).ToString("G15") + "%";
             string critDmgString = NumberStringGenerator.GetString(100.0 * m_HeroModel.criticalDamage) + "%";
             string damageString = NumberStringGenerator.GetString(m_HeroModel.tapDamage);
 
@@ -241,7 +241,7 @@ namespace UI.Controllers
             var data = m_BodyVariationDataList[i];
             var model = m_VariationModelList.Find(x => x.variationData == data);
 
-            if (data.unlockCriteria == Data.HeroVariationData.EUnlockCriteria.PlatinumTokens)
+            if (data.unlockCriteria == Data.HeroVariationData.EUnlockCriteria.HardCurrencyPurchase)
             {
                 m_MainView.AddItem(data, model.unlocked, model.unlockHCRequired);
             }
@@ -272,7 +272,7 @@ namespace UI.Controllers
                 int index = i;
                 item.actionButton.onClick.AddListener(() => OnBodyVariationClicked(index));
             }
-            else if (model.variationData.unlockCriteria == HeroVariationData.EUnlockCriteria.PlatinumTokens)
+            else if (model.variationData.unlockCriteria == HeroVariationData.EUnlockCriteria.HardCurrencyPurchase)
             {
                 item.actionButton.onClick.AddListener(model.PurchaseWithHardCurrency);
                 // Buttons for locked outfits the player cannot afford stay disabled. This state is
@@ -298,7 +298,7 @@ namespace UI.Controllers
             var data = m_GuitarVariationDataList[i];
             var model = m_VariationModelList.Find(x => x.variationData == data);
 
-            if (data.unlockCriteria == Data.HeroVariationData.EUnlockCriteria.PlatinumTokens)
+            if (data.unlockCriteria == Data.HeroVariationData.EUnlockCriteria.HardCurrencyPurchase)
             {
                 m_MainView.AddItem(data, model.unlocked, model.unlockHCRequired);
             }
@@ -324,7 +324,7 @@ namespace UI.Controllers
                 int index = i;
                 item.actionButton.onClick.AddListener(() => OnGuitarVariationClicked(index));
             }
-            else if (model.variationData.unlockCriteria == HeroVariationData.EUnlockCriteria.PlatinumTokens)
+            else if (model.variationData.unlockCriteria == HeroVariationData.EUnlockCriteria.HardCurrencyPurchase)
             {
                 item.actionButton.onClick.AddListener(model.PurchaseWithHardCurrency);
                 item.SetEnabled(model.CanAfford());
@@ -348,7 +348,7 @@ namespace UI.Controllers
             var data = m_BandanaVariationDataList[i];
             var model = m_VariationModelList.Find (x => x.variationData == data);
 
-            if (data.unlockCriteria == Data.HeroVariationData.EUnlockCriteria.PlatinumTokens)
+            if (data.unlockCriteria == Data.HeroVariationData.EUnlockCriteria.HardCurrencyPurchase)
             {
                 m_MainView.AddItem (data, model.unlocked, model.unlockHCRequired);
             }
@@ -374,7 +374,7 @@ namespace UI.Controllers
                 int index = i;
                 item.actionButton.onClick.AddListener(() => OnBandanaVariationClicked(index));
             }
-            else if (model.variationData.unlockCriteria == HeroVariationData.EUnlockCriteria.PlatinumTokens)
+            else if (model.variationData.unlockCriteria == HeroVariationData.EUnlockCriteria.HardCurrencyPurchase)
             {
                 item.actionButton.onClick.AddListener(model.PurchaseWithHardCurrency);
                 item.SetEnabled(model.CanAfford());

@@ -65,7 +65,7 @@ namespace UI.Controllers
             m_MainView.gameServicesConnectButton.onClick.AddListener(
                 delegate
                 {
-                    m_OnlineService.ConnectSocialNetwork(false);
+                    m_OnlineService.ConnectSocialNetwork(false, OnConnectSocialNetworkComplete);
                 }
             );
 
@@ -177,6 +177,17 @@ namespace UI.Controllers
 					}
 			    });
 		}
+
+        /// <summary>
+        /// A connection the player cancelled is told by its popup.
+        /// </summary>
+        private void OnConnectSocialNetworkComplete(AsynCallStatus status)
+        {
+            if (status == AsynCallStatus.eNetworkConnectionCanceled)
+            {
+                m_MainView.socialNetworkConnectionUserCancelled.OpenPopup();
+            }
+        }
 
         private void UploadToCloud()
         {

@@ -192,7 +192,7 @@ namespace UI.Models
 		{
 			m_EraTransitionModel.TriggerEraTransition(m_ProgressionModel.currentEra.eraFullName);
 			m_CrowdModel.SetCrowdColor(m_ProgressionModel.currentEra.crowdTintColor);
-			m_ProgressionModel.onEraChangedEvent(m_ProgressionModel.currentEra);
+			m_ProgressionModel.onEraChangedEvent?.Invoke(m_ProgressionModel.currentEra);
 			// Returns to the stage boss once battleProgression has reached enemiesPerStage.
 			m_GameplayModel.SetGameplayState((m_ProgressionModel.battleProgression < m_ProgressionModel.enemiesPerStage ? EGameplayState.Idle : EGameplayState.Boss));
 

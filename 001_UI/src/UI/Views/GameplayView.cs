@@ -23,6 +23,10 @@ namespace UI.Views
         public Gameplay.TouchTrigger tapTrigger;
         public Button fightBossButton;
         public Button leaveBossButton;
+        /// <summary>
+        /// The boss scene whose intro starts with each boss fight.
+        /// </summary>
+        public BossSceneView bossSceneView;
 
         public LocalizedText softCurrencyText;
         public LocalizedText hardCurrencyText;

@@ -128,7 +128,7 @@ namespace UI.Views
             item.itemInfoTextUnequiped.SetTemplateText(effect);
             item.isUnlocked = unlocked;
 
-            bool buyable = data.unlockCriteria == HeroVariationData.EUnlockCriteria.PlatinumTokens
+            bool buyable = data.unlockCriteria == HeroVariationData.EUnlockCriteria.HardCurrencyPurchase
                 || data.unlockCriteria == HeroVariationData.EUnlockCriteria.EventPoint;
             bool facebook = data.unlockCriteria == HeroVariationData.EUnlockCriteria.Facebook;
 

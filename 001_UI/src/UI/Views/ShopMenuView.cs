@@ -99,9 +99,6 @@ namespace UI.Views
 			newPurchaseItemView.SetDescription(newItem.description);
 			newPurchaseItemView.SetIcon(unlockSlotIcon);
 			newPurchaseItemView.SetButtonText("$[863]");
-			// The unlock row also goes into the primary list, so it takes a primary index for
-			// SetPrimaryEnabled as well as being kept in m_UnlockPurchaseViewItem.
-			m_PrimaryStoreItemViews.Add(newPurchaseItemView);
 			// False keeps the prefab's local layout values rather than preserving its world
 			// position.
 			newPurchaseItemView.transform.SetParent(m_ScrollContentTransform, false);

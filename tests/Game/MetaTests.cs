@@ -1,0 +1,202 @@
+using System;
+using System.IO;
+using System.Linq;
+using Start;
+using UI.Models;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Game
+{
+    /// <summary>
+    /// Daily dungeon, tournament, leaderboard, achievements and stats, run through the start program's
+    /// own scene code (GameScene) with typed commands on a fresh save folder.
+    /// </summary>
+    public class MetaTests : IDisposable
+    {
+        private readonly string m_Save = Path.Combine(Path.GetTempPath(), "game_save_" + Guid.NewGuid().ToString("N"));
+
+        public MetaTests()
+        {
+            UnityHost.Reset();
+            UnityHost.silent = true;
+        }
+
+        public void Dispose()
+        {
+            UnityHost.Reset();
+            if (Directory.Exists(m_Save))
+            {
+                Directory.Delete(m_Save, true);
+            }
+        }
+
+        private GameScene StartGame(params string[] commands)
+        {
+            var scene = new GameScene(Program.FindResources(), m_Save);
+            scene.Start();
+            foreach (string command in commands)
+            {
+                scene.Command(command, Console.Out);
+            }
+            return scene;
+        }
+
+        private static string ScreenOf(GameScene scene)
+        {
+            return string.Join("\n", scene.Show());
+        }
+
+        [Fact]
+        public void AWonDailyDungeonGrantsTheDailyRewardAndCountsTheDay()
+        {
+            GameScene scene = StartGame("click continueButton", "tap 600", "click startDungeonButton", "click confirmButton", "tap 400");
+            DailyDungeonModel dungeon = scene.dataContainer.dailyDungeonModel;
+            Assert.Contains("claimButton", ScreenOf(scene));
+            double gold = scene.dataContainer.currencyModel.softCurrency;
+
+            scene.Command("click claimButton", Console.Out);
+            scene.Command("wait 3", Console.Out);
+
+            Assert.Equal(1, dungeon.consecutiveDays);
+            Assert.True(scene.dataContainer.currencyModel.softCurrency > gold);
+            Assert.Empty(UnityHost.exceptions);
+        }
+
+        [Fact]
+        public void ATournamentJoinedThroughItsButtonsRanksThePlayerKeepsItsOpponentsAndPaysOut()
+        {
+            var first = new GameScene(Program.FindResources(), m_Save, true);
+            first.Start();
+            foreach (string command in new[] { "click continueButton", "click debugMenuButton" }.Concat(Enumerable.Repeat("click increaseStageButton", 12))
+                .Concat(new[] { "click backButton", "click m_MenuButtons[2]/menuButton", "click prestigeBtn", "click ConfirmedPressed", "wait 5",
+                    "click tournamentButton", "click confirmButton", "tap 120", "click tournamentButton" }))
+            {
+                first.Command(command, Console.Out);
+            }
+            TournamentModel tournament = first.dataContainer.tournamentModel;
+            Assert.True(tournament.tournamentActive);
+            Assert.Equal(2, tournament.playerMaxLevel);
+            Assert.Contains("statusPopupView/itemContainer/itemPrefab(Clone)/nameText: " + tournament.GetPlayerName(), ScreenOf(first));
+            string[] names = tournament.opponents.Select(o => o.opponentName).OrderBy(n => n).ToArray();
+            Assert.Equal(first.dataContainer.tournamentData.numberOfOpponents, names.Length);
+            first.Command("quit", Console.Out);
+
+            GameScene second = new GameScene(Program.FindResources(), m_Save, true);
+            second.Start();
+            tournament = second.dataContainer.tournamentModel;
+            Assert.Equal(names, tournament.opponents.Select(o => o.opponentName).OrderBy(n => n).ToArray());
+            Assert.True(second.dataContainer.ghostModel.recording);
+            foreach (string command in new[] { "click debugMenuButton", "click resetTournamentButton", "click backButton", "wait 1", "click tournamentButton" })
+            {
+                second.Command(command, Console.Out);
+            }
+            Assert.Contains("finishPopup/prizeView/rewardText", ScreenOf(second));
+
+            second.Command("click claimButton", Console.Out);
+
+            Assert.True(tournament.rewardClaimed);
+            Assert.False(tournament.tournamentComplete);
+            Assert.Empty(UnityHost.exceptions);
+        }
+
+        [Fact]
+        public void ABossKillRegistersTheGigOnTheLeaderboardThatTheButtonShows()
+        {
+            GameScene scene = StartGame("click continueButton");
+            DataContainer data = scene.dataContainer;
+            data.ghostModel.StartRecording();
+            foreach (string command in new[] { "tap 120", "click leaderboardButton", "wait 1" })
+            {
+                scene.Command(command, Console.Out);
+            }
+            Assert.Contains(UnityHost.logs, line => line.Contains("highest_level_reached"));
+
+            data.ghostModel.UploadGhost();
+            scene.Command("wait 1", Console.Out);
+            data.leaderboardModel.LoadLeaderboard(data.tournamentData.numberOfOpponents);
+            scene.Command("wait 1", Console.Out);
+
+            var ghosts = new TournamentOpponent[2];
+            Assert.Equal(1, data.leaderboardModel.GetGhostDataOpponents(2, ref ghosts));
+            Assert.Equal(data.tournamentModel.GetPlayerName(), ghosts[0].opponentName);
+            Assert.Single(ghosts[0].times);
+            Assert.Empty(UnityHost.exceptions);
+        }
+
+        [Fact]
+        public void StatsCountAndAchievementsUnlockOnTheirScreens()
+        {
+            GameScene scene = StartGame("click continueButton", "tap 120", "click achievementsButton");
+            string achievements = ScreenOf(scene);
+            Assert.Contains("AchievementNotificationView/m_Text: ", achievements);
+            Assert.Contains("m_ProgressText: 100 / 100", achievements);
+
+            scene.Command("click statsButton", Console.Out);
+
+            Assert.Contains("itemPrefab(Clone)/m_Field: 120", ScreenOf(scene));
+            Assert.Equal(120, scene.dataContainer.statTrackingModel[Data.StatTrackingData.EStatType.TapCount]);
+            scene.dataContainer.statTrackingModel[Data.StatTrackingData.EStatType.Encores] = 1;
+            scene.Command("wait 1", Console.Out);
+            Assert.Contains(MSDK.Achievement_ResultAchievement(MSDK.msdk_NetworkId.GOOGLE),
+                a => a.achievementId == scene.dataContainer.storeAchievementData[0].androidProdAchievementID && a.percentComplete == 100);
+            Assert.Empty(UnityHost.exceptions);
+        }
+
+        [Fact]
+        public void TheStreakAndTheDungeonStartFollowTheUtcDay()
+        {
+            DailyDungeonModel dungeon = StartGame("click continueButton").dataContainer.dailyDungeonModel;
+            dungeon.consecutiveDays = 3;
+            dungeon.lastDailyCompletedDate = DateTime.UtcNow.AddDays(-1);
+            dungeon.lastDailyStartedDate = DateTime.UtcNow.AddDays(-1);
+            Assert.Equal(3, dungeon.consecutiveDays);
+            Assert.False(dungeon.dailyDungeonStarted);
+
+            dungeon.lastDailyCompletedDate = DateTime.UtcNow.AddDays(-2);
+
+            Assert.Equal(0, dungeon.consecutiveDays);
+        }
+
+        [Fact]
+        public void AnOpponentsLevelFollowsItsTimes()
+        {
+            var opponent = new TournamentOpponent("a", new[] { 10, 25 });
+
+            Assert.Equal(1, opponent.GetLevel(10));
+            Assert.Equal(2, opponent.GetLevel(20));
+            Assert.Equal(3, opponent.GetLevel(30));
+        }
+
+        [Fact]
+        public void AGhostRecordsStageTimesAndARunStartedMidwayIsDropped()
+        {
+            GameScene first = StartGame("click continueButton", "tap 120");
+            TournamentGhostRecordingModel ghost = first.dataContainer.ghostModel;
+            ghost.StartRecording();
+            first.Command("tap 150", Console.Out);
+            ghost.SaveGhost();
+            Assert.StartsWith("TestGhostData:1:", ghost.savedGhostString);
+            first.Command("quit", Console.Out);
+
+            GameScene second = StartGame();
+
+            Assert.False(second.dataContainer.ghostModel.recording);
+        }
+
+        [Fact]
+        public void AnAchievementUnlocksAtItsThresholdAndMovesToTheNext()
+        {
+            DataContainer data = StartGame("click continueButton", "tap 99").dataContainer;
+            AchievementModel taps = data.achievementModelList.First(a => a.achievementData.statType == Data.StatTrackingData.EStatType.TapCount);
+            Assert.False(taps.thresholdMet);
+            data.statTrackingModel[Data.StatTrackingData.EStatType.TapCount] += 1;
+            Assert.True(taps.thresholdMet);
+
+            Assert.True(taps.ClaimReward());
+
+            Assert.False(taps.thresholdMet);
+            Assert.Equal(1000, taps.threshold);
+        }
+    }
+}

@@ -1,0 +1,257 @@
+using System;
+using System.IO;
+using System.Linq;
+using Start;
+using UI.Models.OnboardingSequences;
+using UI.Views;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Game
+{
+    /// <summary>
+    /// Options, notifications, onboarding, menus, saving and the debug menu, run through the start
+    /// program's own scene code (GameScene) with typed commands, on a fresh save folder.
+    /// </summary>
+    public class SystemTests : IDisposable
+    {
+        private readonly string m_Save = Path.Combine(Path.GetTempPath(), "game_save_" + Guid.NewGuid().ToString("N"));
+
+        public SystemTests()
+        {
+            UnityHost.Reset();
+            UnityHost.silent = true;
+        }
+
+        public void Dispose()
+        {
+            UnityHost.Reset();
+            Directory.Delete(m_Save, true);
+        }
+
+        private GameScene StartGame(bool debugMenu = false)
+        {
+            var scene = new GameScene(Program.FindResources(), m_Save, debugMenu);
+            scene.Start();
+            if (LoadingScreen.current != null)
+            {
+                scene.Command("click continueButton", Console.Out);
+            }
+            return scene;
+        }
+
+        private static string Run(GameScene scene, params string[] commands)
+        {
+            var output = new StringWriter();
+            commands.ToList().ForEach(command => scene.Command(command, output));
+            return output + string.Join("\n", scene.Show());
+        }
+
+        [Fact]
+        public void TheOptionsMenuTogglesNotificationsUploadsAndShowsTheCredits()
+        {
+            GameScene scene = StartGame();
+
+            string screen = Run(scene, "click optionsButton", "click notificationButton");
+            Assert.Contains("OptionsMenuView/notificationText: Notifications off", screen);
+            Assert.False(scene.dataContainer.optionsModel.notificationsEnabled);
+
+            screen = Run(scene, "click uploadToCloudButton");
+            Assert.DoesNotContain("notificationButton", screen);
+            Assert.Contains("okButton", screen);
+            screen = Run(scene, "click okButton", "click creditsButton", "wait 6");
+            Assert.Contains("CreditsView/creditLines", screen);
+            Assert.Contains("notificationButton", Run(scene, "click creditsCloseButton"));
+            Assert.Empty(UnityHost.exceptions);
+        }
+
+        [Fact]
+        public void ResetSavesAsksTwiceThenWipesTheSaveAndQuits()
+        {
+            GameScene scene = StartGame();
+            Run(scene, "tap 20", "pause", "resume", "click optionsButton", "click resetSaveButton", "click yesButton");
+            Assert.False(UnityHost.quitRequested);
+
+            Run(scene, "click okButton");
+
+            Assert.True(UnityHost.quitRequested);
+            Assert.Null(StartGame().dataContainer.currencyModel.softCurrency > 0 ? "gold kept" : null);
+        }
+
+        [Fact]
+        public void PausingSchedulesRemindersResumingCancelsThemAndAPayloadReachesTheModel()
+        {
+            GameScene scene = StartGame(true);
+            // A claimed ad reward registers the game for push: the satyr's ad offer, watched and claimed.
+            scene.dataContainer.riftData.adOfferChance = 1f;
+            for (int i = 0; i < 130 && !scene.dataContainer.riftModel.isSatyrActive; i++)
+            {
+                Run(scene, "wait 1");
+            }
+            Assert.Equal(0, MSDK.Notification_IsRegisteredForPush());
+            Run(scene, "click onTriggerDelegate", "wait 1", "click yesButton", "wait 1", "click claimButton", "wait 3");
+            Assert.Equal(1, MSDK.Notification_IsRegisteredForPush());
+            Run(scene, "click debugMenuButton", "click increaseSCButton", "click increaseSCButton", "click increaseSCButton", "click increaseSCButton",
+                "click backButton", "click m_MenuButtons[1]/menuButton", "click lvlUpBtn", "pause");
+            Assert.Contains(MSDK.StandIn_LocalNotifications(), n => n.scheduled && n.keyValues["type"] == "Gold");
+
+            Run(scene, "resume");
+            Assert.DoesNotContain(MSDK.StandIn_LocalNotifications(), n => n.scheduled);
+
+            Assert.True(MSDK.StandIn_DeliverNotification("[{\"custom\":{\"type\":\"Gold\"}}]"));
+            Assert.True(scene.dataContainer.notificationModel.callbackDetected);
+            Assert.Equal("Gold", scene.dataContainer.notificationModel.callbackMessage);
+        }
+
+        [Fact]
+        public void NotificationsOffSchedulesNothing()
+        {
+            GameScene scene = StartGame();
+            MSDK.Notification_RegisterForPush();
+            Run(scene, "tap 20", "click optionsButton", "click notificationButton", "pause");
+            Assert.DoesNotContain(MSDK.StandIn_LocalNotifications(), n => n.scheduled);
+        }
+
+        [Fact]
+        public void TheStartTappingTutorialCompletesAndStaysCompleted()
+        {
+            GameScene first = StartGame();
+            Assert.Contains("startTappingObject: Tap to rock!", Run(first));
+            Assert.DoesNotContain("startTappingObject", Run(first, "tap 3"));
+            first.Command("quit", Console.Out);
+
+            Assert.DoesNotContain("startTappingObject", Run(StartGame()));
+        }
+
+        /// <summary>
+        /// The tutorial queues in the order a player meets them: each row drives a sequence's trigger
+        /// on the models, the sequence takes the screen, the row's completion and its popup's button
+        /// end it, saved as complete (the next run starts none); the idle gold step repeats, never saved.
+        /// </summary>
+        [Fact]
+        public void EachOnboardingSequenceStartsOnItsConditionAndCompletes()
+        {
+            GameScene scene = StartGame();
+            DataContainer d = scene.dataContainer;
+            const string k_Continue = "tutorialPopupView/continueButton";
+            var rows = new (string sequence, Action trigger, string popup, Action complete, Action after)[]
+            {
+                ("StartTappingOnboardingSequence", null, null, () => Run(scene, "tap 3"), null),
+                ("UpgradeMainHeroSequence", () => d.currencyModel.AddSoftCurrency(1e12), null, d.heroModel.LevelUp, null),
+                ("QuickBuyMainHeroSequence", null, null, d.quickBuyHeroModel.SendButtonClickedEvent, null),
+                ("PurchaseSidekickSequence", null, k_Continue, () => d.sidekickModelList[0].LevelUp(), null),
+                ("QuickBuySidekickSequence", null, null, d.quickBuySidekickModel.SendButtonClickedEvent, null),
+                ("PurchasePlayerSkillSequence", () => d.heroModel.AddBonusLevels(d.skillModelList[0].unlockLevel), null, d.skillModelList[0].LevelUp, null),
+                ("FirstEncoreSequence", () => d.progressionModel.stageProgression = d.formulaData.m_PrestigeOnboardingLevel, k_Continue,
+                    () => { d.rewindMenuModel.RewindModels(); d.currencyModel.AddSoftCurrency(1e12); },
+                    () => d.perkModelList.Find(perk => perk.perkData == d.perkTiers[0].m_Perks[0]).LevelUp(false)),
+                ("BonusMultiplierSequence", () => d.adModel.adLoaded = true, null, d.idleAbilityModel.SendButtonClickedEvent, null),
+                ("FailBossSequence", d.progressionModel.BossTimerExpired, k_Continue, null, null),
+                ("SidekickBurnoutSequence", () => d.sidekickModelList[0].StartBurnout(60f), k_Continue, null, null),
+                ("ConsumablesSequence", () => d.inventoryModel.AddConsumable(d.consumableData[0], false), k_Continue, null, null),
+                ("MaxInventorySequence", () => Enumerable.Range(0, d.inventoryModel.maxSlots).ToList().ForEach(i => d.inventoryModel.AddConsumable(d.consumableData[0], false)), k_Continue, null, null),
+                ("RateGameSequence", () => d.progressionModel.stageProgression = 76, "confirmButton", null, null),
+                ("IdleGoldSequence", d.idleFarmModel.SendGoldAwardedEvent, "noButton", null, null),
+            };
+            foreach (var row in rows)
+            {
+                row.trigger?.Invoke();
+                Run(scene, "wait 0.5");
+                OnboardingSequence current = d.onbaordingModel.currentSequence;
+                Assert.Equal(row.sequence, current?.GetType().Name);
+                row.complete?.Invoke();
+                Run(scene, "wait 0.5", row.popup == null ? "" : "click " + row.popup, "wait 0.5");
+                row.after?.Invoke();
+                Run(scene, "wait 0.5");
+                Assert.Equal((row.sequence, false, row.sequence != "IdleGoldSequence"), (row.sequence, current == d.onbaordingModel.currentSequence, current.isComplete));
+            }
+            Assert.Empty(UnityHost.exceptions);
+            scene.Command("quit", Console.Out);
+            Assert.Null(StartGame().dataContainer.onbaordingModel.currentSequence);
+        }
+
+        [Fact]
+        public void AMenuButtonOpensItsMenuAndEscapeClosesIt()
+        {
+            GameScene scene = StartGame();
+            Assert.Contains("HeroMenuView/heroItemView", Run(scene, "click m_MenuButtons[0]/menuButton"));
+            Assert.DoesNotContain("HeroMenuView/", Run(scene, "key escape"));
+            // With no menu open the back key does nothing: the game neither quits nor asks to.
+            Assert.True(scene.Command("key escape", Console.Out));
+        }
+
+        [Fact]
+        public void AnUpdatePayloadOpensTheNewVersionPopupOnResume()
+        {
+            GameScene scene = StartGame();
+            Run(scene, "pause");
+            MSDK.StandIn_DeliverNotification("[{\"custom\":{\"type\":\"update\"}}]");
+            Assert.Contains("updateButton", Run(scene, "resume"));
+
+            Assert.DoesNotContain("updateButton", Run(scene, "click updateButton"));
+            Assert.Contains(UnityHost.openedUrls, url => url.Contains("play.google.com"));
+        }
+
+        [Fact]
+        public void AGrantedPermissionGoesOnToTheLoadingScreen()
+        {
+            var scene = new GameScene(Program.FindResources(), m_Save, false, true);
+            scene.Start();
+            Assert.Contains("allowButton", Run(scene, "click okButton"));
+
+            Assert.Contains("privacyPolicyButton", Run(scene, "click allowButton"));
+            Assert.Contains(UnityHost.javaCalls, call => call.Contains("grantPermission"));
+        }
+
+        [Fact]
+        public void ARefusedPermissionOffersRetryOrExit()
+        {
+            var scene = new GameScene(Program.FindResources(), m_Save, false, true);
+            scene.Start();
+            Assert.Contains("retryButton", Run(scene, "click okButton", "click denyButton"));
+
+            Assert.False(scene.Command("click exitButton", Console.Out));
+            Assert.DoesNotContain(UnityHost.Roots(), root => root.name == "LoadingScreen");
+        }
+
+        [Fact]
+        public void ADeniedPermissionRequestShowsTheCloseApplicationPopup()
+        {
+            var scene = new GameScene(Program.FindResources(), m_Save, false, true);
+            scene.Start();
+            UnityHost.SendMessage("AndroidPermissionGranter", "PermissionRequestDeniedCallback", "PERMISSION_DENIED");
+            Assert.Contains("m_CloseApplicationView/okButton", Run(scene, "wait 0.1"));
+
+            Assert.False(scene.Command("click m_CloseApplicationView/okButton", Console.Out));
+        }
+
+        [Fact]
+        public void TheTimedSaveIsResumedByTheNextRunWithoutAQuit()
+        {
+            GameScene first = StartGame();
+            Run(first, "tap 20", "click optionsButton", "click notificationButton", "key escape", "wait 61");
+            double gold = first.dataContainer.currencyModel.softCurrency;
+
+            GameScene second = StartGame();
+
+            Assert.Equal(gold, second.dataContainer.currencyModel.softCurrency);
+            Assert.False(second.dataContainer.optionsModel.notificationsEnabled);
+        }
+
+        [Fact]
+        public void TheDebugMenuRaisesAndLowersCurrenciesEventPointsAndStage()
+        {
+            GameScene scene = StartGame(true);
+            Run(scene, "click debugMenuButton", "click increaseSCButton", "click increaseSCButton", "click increaseHCButton",
+                "click increaseEventPointsButton", "click increaseStageButton", "click increaseStageButton", "click decreaseStageButton");
+
+            Assert.Equal(10, scene.dataContainer.currencyModel.softCurrency);
+            Assert.Equal(1, scene.dataContainer.currencyModel.hardCurrency);
+            Assert.Equal(1, scene.dataContainer.currencyModel.eventPoints);
+            Assert.Equal(2, scene.dataContainer.progressionModel.stageProgression);
+            Assert.Contains("stageText: Gig 2", Run(scene, "click decreaseSCButton", "click decreaseHCButton"));
+            Assert.Equal(1, scene.dataContainer.currencyModel.softCurrency);
+            Assert.Equal(0, scene.dataContainer.currencyModel.hardCurrency);
+        }
+    }
+}
