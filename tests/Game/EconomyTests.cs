@@ -165,7 +165,9 @@ namespace Tests.Game
             Assert.True(data.sidekickMenuModel.totalSidekickDps > 0d);
             double gold = data.currencyModel.softCurrency;
 
-            Run(scene, "pause", "wait 3", "resume");
+            Run(scene, "pause");
+            data.idleFarmModel.dateTime = DateTime.UtcNow.AddMinutes(-10);
+            Run(scene, "resume");
 
             Assert.True(data.idleFarmModel.IdleCurrencyAccumulated >= 1d);
             Assert.Equal(gold + data.idleFarmModel.IdleCurrencyAccumulated, data.currencyModel.softCurrency, 6);
