@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Start;
 using UI.Models;
@@ -13,45 +12,27 @@ namespace Tests.Game
     /// The core loop through the start program's scene (GameScene): taps, enemies, gold, bosses,
     /// eras, and the audio and camera that follow them.
     /// </summary>
-    public class CoreLoopTests : IDisposable
+    public class CoreLoopTests : GameTestBase
     {
-        private readonly string m_Save = Path.Combine(Path.GetTempPath(), "game_save_" + Guid.NewGuid().ToString("N"));
-        private GameScene m_Scene;
+        private readonly GameScene m_Scene;
 
         public CoreLoopTests()
         {
-            UnityHost.Reset();
-            UnityHost.silent = true;
-            m_Scene = new GameScene(Program.FindResources(), m_Save);
-            m_Scene.Start();
-            m_Scene.Command("click continueButton", Console.Out);
+            m_Scene = StartGame();
         }
 
-        public void Dispose()
-        {
-            UnityHost.Reset();
-            Directory.Delete(m_Save, true);
-        }
-
-        private DataContainer Data { get { return m_Scene.dataContainer; } }
-
-        private string Screen { get { return string.Join("\n", m_Scene.Show()); } }
-
-        private T Find<T>() where T : Component
-        {
-            return UnityHost.Roots().SelectMany(root => root.GetComponentsInChildren<T>(true)).First();
-        }
+        private DataContainer data { get { return m_Scene.dataContainer; } }
 
         /// <summary>
         /// Taps until the stage's boss fight is on.
         /// </summary>
         private void TapToBoss()
         {
-            for (int i = 0; i < 200 && !Data.gameplayModel.isBossFight; i++)
+            for (int i = 0; i < 200 && !data.gameplayModel.isBossFight; i++)
             {
                 m_Scene.Command("tap", Console.Out);
             }
-            Assert.True(Data.gameplayModel.isBossFight);
+            Assert.True(data.gameplayModel.isBossFight);
         }
 
         private AudioSource SourceOf(string clipName)
@@ -62,23 +43,23 @@ namespace Tests.Game
         [Fact]
         public void TapsKillEnemiesWhoseCoinsAreCollectedAndTheStageAdvances()
         {
-            double health = Data.enemyModel.enemyHealth;
+            double health = data.enemyModel.enemyHealth;
 
             m_Scene.Command("tap", Console.Out);
 
-            bool crit = Data.statTrackingModel[global::Data.StatTrackingData.EStatType.TotalCriticalStrums] > 0;
-            double damage = crit ? Data.heroModel.tapDamage * Data.heroModel.criticalDamage : Data.heroModel.tapDamage;
-            Assert.Equal(health - damage, Data.enemyModel.enemyHealth);
+            bool crit = data.statTrackingModel[Data.StatTrackingData.EStatType.TotalCriticalStrums] > 0;
+            double damage = crit ? data.heroModel.tapDamage * data.heroModel.criticalDamage : data.heroModel.tapDamage;
+            Assert.Equal(health - damage, data.enemyModel.enemyHealth);
             Assert.True(Find<StringParticleAnimator>().GetNumParticles() > 0);
-            for (int i = 0; i < 300 && (Data.progressionModel.stageProgression == 1 || Data.gameplayModel.isBossFight); i++)
+            for (int i = 0; i < 300 && (data.progressionModel.stageProgression == 1 || data.gameplayModel.isBossFight); i++)
             {
                 m_Scene.Command("tap", Console.Out);
             }
             m_Scene.Command("wait 3", Console.Out);
-            Assert.True(Data.currencyModel.softCurrency > 0);
-            Assert.Contains("GameplayView/softCurrencyText: " + NumberStringGenerator.GetString(Data.currencyModel.softCurrency), Screen);
-            Assert.Contains("GameplayView/stageText: Gig 2", Screen);
-            Assert.Contains("GameplayView/battleProgressText: 0/5", Screen);
+            Assert.True(data.currencyModel.softCurrency > 0);
+            Assert.Contains("GameplayView/softCurrencyText: " + NumberStringGenerator.GetString(data.currencyModel.softCurrency), ScreenOf(m_Scene));
+            Assert.Contains("GameplayView/stageText: Gig 2", ScreenOf(m_Scene));
+            Assert.Contains("GameplayView/battleProgressText: 0/5", ScreenOf(m_Scene));
             Assert.Empty(UnityHost.exceptions);
         }
 
@@ -90,27 +71,27 @@ namespace Tests.Game
             Assert.Null(boss.stageAnimator.lastState);
             TapToBoss();
 
-            Assert.Equal(EGameplayState.MiniBoss, Data.gameplayModel.currentState);
-            Assert.Equal(Math.Ceiling(Data.formulaData.CalculateEnemyHealth(1) * Data.formulaData.m_BossHealthMultiplier), Data.enemyModel.enemyMaxHealth);
+            Assert.Equal(EGameplayState.MiniBoss, data.gameplayModel.currentState);
+            Assert.Equal(Math.Ceiling(data.formulaData.CalculateEnemyHealth(1) * data.formulaData.m_BossHealthMultiplier), data.enemyModel.enemyMaxHealth);
             Assert.Equal("IntroAnimation", boss.stageAnimator.lastState);
-            Assert.Contains("bossTimerText: 30", Screen);
+            Assert.Contains("bossTimerText: 30", ScreenOf(m_Scene));
             // The boss scene's clips call these as animation events.
             Find<BossSceneTrigger>().TriggerAnimation(BossSceneView.EBossSceenSequence.BossIntro);
             Find<BossSceneTrigger>().SwapFullScene();
             Assert.False(boss.fullSceneGameObjects.activeSelf);
 
-            for (int i = 0; i < 100 && Data.gameplayModel.isBossFight; i++)
+            for (int i = 0; i < 100 && data.gameplayModel.isBossFight; i++)
             {
                 m_Scene.Command("tap", Console.Out);
             }
 
-            Assert.Equal(2, Data.progressionModel.stageProgression);
+            Assert.Equal(2, data.progressionModel.stageProgression);
             Assert.Equal("Outtro", boss.stageAnimator.lastState);
             Find<BossSceneTrigger>().SwapFullScene();
             Find<BossSceneTrigger>().HideBossScene();
             Assert.False(boss.stageAnimator.gameObject.activeSelf);
             Assert.True(boss.fullSceneGameObjects.activeSelf);
-            Assert.Equal(EGameplayState.Progression, Data.gameplayModel.currentState);
+            Assert.Equal(EGameplayState.Progression, data.gameplayModel.currentState);
             Assert.True(UnityHost.exceptions.Count == 0, string.Join("\n", UnityHost.exceptions));
         }
 
@@ -123,18 +104,18 @@ namespace Tests.Game
             m_Scene.Command("click heroItemView/upgradeButton", Console.Out);
             m_Scene.Command("click closeBtn", Console.Out);
 
-            m_Scene.Command("wait " + (Data.enemyModel.bossTimeLimit + 1), Console.Out);
+            m_Scene.Command("wait " + (data.enemyModel.bossTimeLimit + 1), Console.Out);
 
-            Assert.Equal(EGameplayState.Grind, Data.gameplayModel.currentState);
-            Assert.Equal(1, Data.progressionModel.stageProgression);
-            Assert.Equal(Data.formulaData.CalculateEnemyHealth(1), Data.enemyModel.enemyMaxHealth);
-            Assert.DoesNotContain("bossTimerText", Screen);
+            Assert.Equal(EGameplayState.Grind, data.gameplayModel.currentState);
+            Assert.Equal(1, data.progressionModel.stageProgression);
+            Assert.Equal(data.formulaData.CalculateEnemyHealth(1), data.enemyModel.enemyMaxHealth);
+            Assert.DoesNotContain("bossTimerText", ScreenOf(m_Scene));
             m_Scene.Command("click levelUpButton", Console.Out);
             m_Scene.Command("wait 1", Console.Out);
-            Assert.Contains("OnboardingView/tutorialPopupView/titleText", Screen);
+            Assert.Contains("OnboardingView/tutorialPopupView/titleText", ScreenOf(m_Scene));
             m_Scene.Command("click continueButton", Console.Out);
             Assert.True(m_Scene.Command("click fightBossButton", Console.Out));
-            Assert.Equal(EGameplayState.MiniBoss, Data.gameplayModel.currentState);
+            Assert.Equal(EGameplayState.MiniBoss, data.gameplayModel.currentState);
             Assert.Empty(UnityHost.exceptions);
         }
 
@@ -142,17 +123,17 @@ namespace Tests.Game
         public void BeatingTheEraBossPlaysTheEraTransitionWithTheTransportOfThePerksBought()
         {
             EraTransistionView view = Find<EraTransistionView>();
-            Data.perkModelList.First(perk => perk.perkData == view.transportationChangingPerks[0]).LevelUp(false);
-            Data.progressionModel.stageProgression = 5;
-            Data.enemyModel.oneTapKill = true;
+            data.perkModelList.First(perk => perk.perkData == view.transportationChangingPerks[0]).LevelUp(false);
+            data.progressionModel.stageProgression = 5;
+            data.enemyModel.oneTapKill = true;
 
             TapToBoss();
-            Assert.Equal(EGameplayState.MainBoss, Data.gameplayModel.currentState);
+            Assert.Equal(EGameplayState.MainBoss, data.gameplayModel.currentState);
             m_Scene.Command("tap", Console.Out);
 
-            Assert.Equal(1, Data.progressionModel.eraProgression);
-            Assert.Equal(6, Data.progressionModel.stageProgression);
-            Assert.Contains("EraTransistionView/eraText: ", Screen);
+            Assert.Equal(1, data.progressionModel.eraProgression);
+            Assert.Equal(6, data.progressionModel.stageProgression);
+            Assert.Contains("EraTransistionView/eraText: ", ScreenOf(m_Scene));
             Assert.Same(view.transportationSprites[1], view.transportationImage.overrideSprite);
             m_Scene.Command("wait " + view.secondsToShow, Console.Out);
             Assert.False(view.gameObject.activeSelf);
@@ -167,36 +148,36 @@ namespace Tests.Game
             Assert.True(SourceOf("Song").volume > 0f);
             Assert.Null(SourceOf("Band0"));
 
-            Data.currencyModel.AddSoftCurrency(Data.sidekickModelList[0].nextLevelCost);
+            data.currencyModel.AddSoftCurrency(data.sidekickModelList[0].nextLevelCost);
             m_Scene.Command("click m_MenuButtons[1]/menuButton", Console.Out);
             Assert.True(m_Scene.Command("click sidekickItemPrefab(Clone)/lvlUpBtn", Console.Out));
             m_Scene.Command("wait 2", Console.Out);
 
             Assert.NotNull(SourceOf("Band0"));
-            Assert.Equal(Data.cameraData.GetCameraSize(Data.sidekickDataList[0].cameraPosition), Find<Camera>().orthographicSize);
+            Assert.Equal(data.cameraData.GetCameraSize(data.sidekickDataList[0].cameraPosition), Find<Camera>().orthographicSize);
             Assert.Empty(UnityHost.exceptions);
         }
 
         [Fact]
         public void EnemyHealthGrowsByStageAndTapDamageByHeroLevel()
         {
-            FormulaData formula = Data.formulaData;
-            Data.progressionModel.stageProgression = 3;
-            Data.gameplayModel.SetGameplayState(EGameplayState.Progression);
-            Data.heroModel.AddBonusLevels(1);
+            FormulaData formula = data.formulaData;
+            data.progressionModel.stageProgression = 3;
+            data.gameplayModel.SetGameplayState(EGameplayState.Progression);
+            data.heroModel.AddBonusLevels(1);
 
             double growth = 1d + formula.m_EnemyHealthGrowthRate.m_PercentPerLevel / 100d;
-            Assert.Equal(Math.Ceiling(formula.m_BaseEnemyHealth * growth * growth), Data.enemyModel.enemyMaxHealth);
-            Assert.Equal(formula.m_HeroBaseTapDamage * 2, Data.heroModel.tapDamage);
+            Assert.Equal(Math.Ceiling(formula.m_BaseEnemyHealth * growth * growth), data.enemyModel.enemyMaxHealth);
+            Assert.Equal(formula.m_HeroBaseTapDamage * 2, data.heroModel.tapDamage);
         }
 
         [Fact]
         public void TheEraAfterTheLastWrapsBackToTheFirst()
         {
-            Data.progressionModel.SetEra(Data.eraDataList.Count);
+            data.progressionModel.SetEra(data.eraDataList.Count);
             m_Scene.Command("wait 1", Console.Out);
 
-            Assert.Equal(0, Data.progressionModel.eraProgression);
+            Assert.Equal(0, data.progressionModel.eraProgression);
             Assert.True(Find<EraTransistionView>().gameObject.activeSelf);
         }
     }

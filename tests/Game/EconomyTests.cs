@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Data;
 using Start;
@@ -14,49 +13,8 @@ namespace Tests.Game
     /// Prestige, perks, shop, inventory, idle gold and ads, run through the start program's own
     /// scene (GameScene) with typed commands on a fresh save folder.
     /// </summary>
-    public class EconomyTests : IDisposable
+    public class EconomyTests : GameTestBase
     {
-        private readonly string m_Save = Path.Combine(Path.GetTempPath(), "economy_save_" + Guid.NewGuid().ToString("N"));
-
-        public EconomyTests()
-        {
-            UnityHost.Reset();
-            UnityHost.silent = true;
-        }
-
-        public void Dispose()
-        {
-            MSDK.StandIn_SetPurchasesPaid(false);
-            UnityHost.Reset();
-            Directory.Delete(m_Save, true);
-        }
-
-        private GameScene StartGame(bool debugMenu = false)
-        {
-            var scene = new GameScene(Program.FindResources(), m_Save, debugMenu);
-            scene.Start();
-            scene.Command("click continueButton", Console.Out);
-            return scene;
-        }
-
-        private static void Run(GameScene scene, params string[] commands)
-        {
-            foreach (string command in commands)
-            {
-                scene.Command(command, Console.Out);
-            }
-        }
-
-        private static string ScreenOf(GameScene scene)
-        {
-            return string.Join("\n", scene.Show());
-        }
-
-        private static bool FullInventoryWarningOpen()
-        {
-            return UnityHost.Roots().SelectMany(r => r.GetComponentsInChildren<FullInventoryPurchaseWarningPopupView>(true)).Single().isOpen;
-        }
-
         [Fact]
         public void AnEncoreResetsTheGigAndGrantsItsFansWhichBuyAPerk()
         {
@@ -117,10 +75,10 @@ namespace Tests.Game
             {
                 Run(scene, "click m_SecondaryItemViewPrefab(Clone)/purchaseButton#6");
             }
-            Assert.False(FullInventoryWarningOpen());
+            Assert.False(Find<FullInventoryPurchaseWarningPopupView>().isOpen);
 
             Run(scene, "click m_SecondaryItemViewPrefab(Clone)/purchaseButton#6");
-            Assert.True(FullInventoryWarningOpen());
+            Assert.True(Find<FullInventoryPurchaseWarningPopupView>().isOpen);
 
             int level = data.heroModel.level;
             Run(scene, "click cancelButton", "click toggleHeightBtn", "click m_ConsumableViewList0");

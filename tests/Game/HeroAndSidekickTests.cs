@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Start;
 using UI.Models;
@@ -12,65 +11,36 @@ namespace Tests.Game
     /// Hero menu, sidekicks, quick buy, active skills and buffs, hero customization: each job
     /// through the start program's scene (GameScene) with typed commands, then the rules they rest on.
     /// </summary>
-    public class HeroAndSidekickTests : IDisposable
+    public class HeroAndSidekickTests : GameTestBase
     {
-        private readonly string m_Save = Path.Combine(Path.GetTempPath(), "hero_save_" + Guid.NewGuid().ToString("N"));
-        private GameScene m_Scene;
+        private readonly GameScene m_Scene;
 
         public HeroAndSidekickTests()
         {
-            UnityHost.Reset();
-            UnityHost.silent = true;
-            m_Scene = new GameScene(Program.FindResources(), m_Save);
-            m_Scene.Start();
-            m_Scene.Command("click continueButton", Console.Out);
-        }
-
-        public void Dispose()
-        {
-            UnityHost.Reset();
-            Directory.Delete(m_Save, true);
+            m_Scene = StartGame();
         }
 
         private DataContainer data { get { return m_Scene.dataContainer; } }
-
-        private string Screen()
-        {
-            return string.Join("\n", m_Scene.Show());
-        }
-
-        private void Run(params string[] commands)
-        {
-            foreach (string command in commands)
-            {
-                m_Scene.Command(command, Console.Out);
-            }
-        }
-
-        private T Find<T>(string name) where T : Component
-        {
-            return UnityHost.Roots().SelectMany(x => x.GetComponentsInChildren<T>(true)).First(x => x.name == name);
-        }
 
         [Fact]
         public void TheHeroMenuLevelsTheHeroAndUnlocksASkill()
         {
             data.currencyModel.AddSoftCurrency(100);
-            Run("click m_MenuButtons[0]/menuButton", "click heroItemView/upgradeButton");
+            Run(m_Scene, "click m_MenuButtons[0]/menuButton", "click heroItemView/upgradeButton");
 
             Assert.Equal(2, data.heroModel.level);
             Assert.Equal(95, data.currencyModel.softCurrency);
-            Assert.Contains("HeroMenuView/heroItemView/itemLevelText: Lv. 2", Screen());
+            Assert.Contains("HeroMenuView/heroItemView/itemLevelText: Lv. 2", ScreenOf(m_Scene));
 
-            Run("click amountToggleBtn");
-            Assert.Contains("HeroMenuView/denominationText: x10", Screen());
+            Run(m_Scene, "click amountToggleBtn");
+            Assert.Contains("HeroMenuView/denominationText: x10", ScreenOf(m_Scene));
 
-            Run("click amountToggleBtn", "click amountToggleBtn", "click heroItemView/upgradeButton");
-            Assert.Contains("HeroMenuView/denominationText: Max", Screen());
+            Run(m_Scene, "click amountToggleBtn", "click amountToggleBtn", "click heroItemView/upgradeButton");
+            Assert.Contains("HeroMenuView/denominationText: Max", ScreenOf(m_Scene));
             Assert.True(data.heroModel.level >= data.skillModelList[0].unlockLevel);
 
             data.currencyModel.AddSoftCurrency(data.skillModelList[0].nextLevelCost);
-            Run("wait 0.1", "click skillItemPrefab(Clone)/upgradeButton");
+            Run(m_Scene, "wait 0.1", "click skillItemPrefab(Clone)/upgradeButton");
             Assert.Equal(1, data.skillModelList[0].level);
             Assert.Empty(UnityHost.exceptions);
         }
@@ -79,17 +49,17 @@ namespace Tests.Game
         public void AHiredSidekickAttacksOnItsOwnAndShowsItsInfo()
         {
             data.currencyModel.AddSoftCurrency(100);
-            Run("click m_MenuButtons[1]/menuButton", "click lvlUpBtn");
+            Run(m_Scene, "click m_MenuButtons[1]/menuButton", "click lvlUpBtn");
             Assert.Equal(1, data.sidekickModelList[0].level);
 
             double health = data.enemyModel.enemyHealth;
-            Run("wait 2");
+            Run(m_Scene, "wait 2");
             Assert.True(data.enemyModel.enemyHealth < health);
 
-            Run("click heroBtn");
-            Assert.Contains("SidekickInfoView/sidekickNameText", Screen());
-            Run("click closeViewBtn");
-            Assert.DoesNotContain("SidekickInfoView", Screen());
+            Run(m_Scene, "click heroBtn");
+            Assert.Contains("SidekickInfoView/sidekickNameText", ScreenOf(m_Scene));
+            Run(m_Scene, "click closeViewBtn");
+            Assert.DoesNotContain("SidekickInfoView", ScreenOf(m_Scene));
             Assert.Empty(UnityHost.exceptions);
         }
 
@@ -97,10 +67,10 @@ namespace Tests.Game
         public void QuickBuyLevelsTheHeroAndTheNextSidekick()
         {
             data.currencyModel.AddSoftCurrency(100);
-            Run("click m_MenuButtons[0]/menuButton", "click heroItemView/upgradeButton", "click closeBtn", "click QuickBuyMainHeroView/levelUpButton");
+            Run(m_Scene, "click m_MenuButtons[0]/menuButton", "click heroItemView/upgradeButton", "click closeBtn", "click QuickBuyMainHeroView/levelUpButton");
             Assert.Equal(3, data.heroModel.level);
 
-            Run("click m_MenuButtons[1]/menuButton", "click lvlUpBtn", "click closeButton", "click QuickBuySidekickView/levelUpButton");
+            Run(m_Scene, "click m_MenuButtons[1]/menuButton", "click lvlUpBtn", "click closeButton", "click QuickBuySidekickView/levelUpButton");
             Assert.Equal(2, data.sidekickModelList[0].level);
             Assert.Empty(UnityHost.exceptions);
         }
@@ -112,13 +82,16 @@ namespace Tests.Game
             skill.level = 1;
             double chance = data.heroModel.criticalChance;
 
-            Run("wait 0.5", "click SkillView" + data.skillModelList.IndexOf(skill), "wait 1");
+            Run(m_Scene, "wait 0.5", "click SkillView" + data.skillModelList.IndexOf(skill), "wait 1");
 
             Assert.True(skill.IsActive());
             Assert.Equal(chance + skill.currentBonus, data.heroModel.criticalChance, 6);
-            string screen = Screen();
+            string screen = ScreenOf(m_Scene);
             Assert.Contains("BuffPopupView/abilityName: Power Chords", screen);
             Assert.Matches("ActiveAbility.*: 0\\d:\\d\\d", screen);
+            // The countdown shows minutes and rounded-up seconds.
+            skill.startOfActivation = DateTime.UtcNow.AddSeconds(125.3 - skill.skillDuration);
+            Assert.Contains(": 02:06", Run(m_Scene, "wait 0.1"));
             Assert.Empty(UnityHost.exceptions);
         }
 
@@ -128,13 +101,13 @@ namespace Tests.Game
             VariationModel outfit = data.variationModelList.First(x => x.variationData.unlockCriteria == Data.HeroVariationData.EUnlockCriteria.HardCurrencyPurchase);
             data.currencyModel.AddHardCurrency(outfit.unlockHCRequired);
             double critDamage = data.heroModel.criticalDamage;
-            Run("click m_MenuButtons[0]/menuButton", "click customizeHeroButton", "click bandanaTab/toggleButton");
-            Assert.Contains("HeroInfoView/critChanceText: 5%", Screen());
+            Run(m_Scene, "click m_MenuButtons[0]/menuButton", "click customizeHeroButton", "click bandanaTab/toggleButton");
+            Assert.Contains("HeroInfoView/critChanceText: 5%", ScreenOf(m_Scene));
 
             UnityEngine.UI.Button buy = UnityHost.Roots().SelectMany(x => x.GetComponentsInChildren<UI.Views.CustomizationItemView>())
                 .Where(x => x.actionButton.IsInteractable()).Last().actionButton;
             UnityHost.Click(buy);
-            Run("wait 0.1");
+            Run(m_Scene, "wait 0.1");
             Assert.True(outfit.unlocked);
             Assert.Equal(0, data.currencyModel.hardCurrency);
             Assert.Equal(critDamage + outfit.variationData.buffAmount, data.heroModel.criticalDamage, 6);
@@ -146,14 +119,14 @@ namespace Tests.Game
         {
             UI.Views.CannonView cannon = Find<UI.Views.CannonView>("CannonView0");
             data.skillModelList[0].level = 1;
-            Run("wait 0.5", "click SkillView0", "wait 0.1");
+            Run(m_Scene, "wait 0.5", "click SkillView0", "wait 0.1");
             Assert.False(cannon.firingEffect.activeSelf);
 
             data.perkModelList.First(x => x.perkData.stagePartNumber == cannon.stagePartNeeded).LevelUp(false);
             data.skillModelList[0].startOfCooldown = DateTime.MinValue;
-            Run("wait 0.1", "click SkillView0", "wait 0.1");
+            Run(m_Scene, "wait 0.1", "click SkillView0", "wait 0.1");
             Assert.True(cannon.firingEffect.activeSelf);
-            Run("wait " + (cannon.instantFireDuration + 0.1f));
+            Run(m_Scene, "wait " + (cannon.instantFireDuration + 0.1f));
             Assert.False(cannon.firingEffect.activeSelf);
             Assert.Empty(UnityHost.exceptions);
         }
@@ -164,10 +137,10 @@ namespace Tests.Game
             CharacterFlashView heroFlash = Find<UI.Views.HeroView>("HeroView").GetComponentsInChildren<CharacterFlashView>(true)[0];
             CharacterFlashView sidekickFlash = Find<UI.Views.SidekickView>("SidekickView0").GetComponentsInChildren<CharacterFlashView>(true)[0];
             data.currencyModel.AddSoftCurrency(100);
-            Run("click m_MenuButtons[0]/menuButton", "click heroItemView/upgradeButton", "wait 0.1");
+            Run(m_Scene, "click m_MenuButtons[0]/menuButton", "click heroItemView/upgradeButton", "wait 0.1");
             Assert.True(heroFlash.GetComponentsInChildren<SVGImporter.SVGRenderer>(true)[0].opaqueMaterial.GetFloat("_Intensity") > 0);
 
-            Run("click closeBtn", "click m_MenuButtons[1]/menuButton", "click lvlUpBtn", "wait 0.1");
+            Run(m_Scene, "click closeBtn", "click m_MenuButtons[1]/menuButton", "click lvlUpBtn", "wait 0.1");
             Assert.True(sidekickFlash.GetComponentsInChildren<SVGImporter.SVGRenderer>(true)[0].opaqueMaterial.GetFloat("_Intensity") > 0);
             Assert.Empty(UnityHost.exceptions);
         }
@@ -178,7 +151,7 @@ namespace Tests.Game
             Gameplay.Views.CrowdMemberView[] members() => Find<Gameplay.Views.CrowdView>("CrowdView").GetComponentsInChildren<Gameplay.Views.CrowdMemberView>();
             int before = members().Length;
             data.progressionModel.prestigePoints = 30;
-            Run("wait 0.1");
+            Run(m_Scene, "wait 0.1");
             Assert.Equal(before + 3, members().Length);
             Assert.Empty(UnityHost.exceptions);
         }
@@ -197,10 +170,10 @@ namespace Tests.Game
             Assert.Equal(damage + 0.15, data.heroModel.damageMultiplier, 6);
             Assert.Equal(fans + 0.1, data.progressionModel.prestigeBonus, 6);
 
-            Run("wait 0.1", "click m_MenuButtons[0]/menuButton", "click customizeHeroButton", "click bandanaTab/toggleButton");
+            Run(m_Scene, "wait 0.1", "click m_MenuButtons[0]/menuButton", "click customizeHeroButton", "click bandanaTab/toggleButton");
             UnityHost.Click(UnityHost.Roots().SelectMany(x => x.GetComponentsInChildren<UI.Views.CustomizationItemView>())
                 .First(x => x.itemNameText.text == "Flame Bandana").actionButton);
-            Run("wait 0.1");
+            Run(m_Scene, "wait 0.1");
             int flame = data.bandanaVariationData.FindIndex(x => x.name == "BandanaFlame");
             Assert.Equal(flame, data.heroModel.currentBandanaVariationID);
             Assert.True(Find<UI.Views.HeroView>("HeroView").bandanaVariations[flame].activeSelf);
@@ -211,7 +184,7 @@ namespace Tests.Game
         public void AGoldPileUsedFromTheInventoryTicksWithoutACountdown()
         {
             int slot = data.inventoryModel.AddConsumable(data.consumableData.First(x => x.name == "GoldPile"));
-            Run("wait 0.1", "click m_ConsumableViewList" + slot, "wait 1");
+            Run(m_Scene, "wait 0.1", "click m_ConsumableViewList" + slot, "wait 1");
             Assert.Empty(UnityHost.exceptions);
         }
 
@@ -237,7 +210,7 @@ namespace Tests.Game
         [Fact]
         public void WithoutEnoughGoldTheHeroCannotLevel()
         {
-            Run("click m_MenuButtons[0]/menuButton");
+            Run(m_Scene, "click m_MenuButtons[0]/menuButton");
             Assert.False(m_Scene.Click("heroItemView/upgradeButton"));
 
             data.mainHeroMenuModel.NextDenomination();
@@ -263,21 +236,9 @@ namespace Tests.Game
             Assert.True(skill.IsActive());
 
             skill.startOfActivation = DateTime.UtcNow.AddSeconds(-skill.skillDuration);
-            Run("wait 0.2");
+            Run(m_Scene, "wait 0.2");
             Assert.False(skill.IsActive());
             Assert.Equal(chance, data.heroModel.criticalChance, 6);
-        }
-
-        [Fact]
-        public void TheBuffCountdownShowsMinutesAndRoundedUpSeconds()
-        {
-            SkillModel skill = data.skillModelList.First(x => x.skillData.skillEffect == Data.SkillData.ESkillEffect.CriticalTaps);
-            skill.level = 1;
-            skill.Activate(1, true);
-            skill.startOfActivation = DateTime.UtcNow.AddSeconds(125.3 - skill.skillDuration);
-            Run("wait 0.1");
-
-            Assert.Contains(": 02:06", Screen());
         }
     }
 }

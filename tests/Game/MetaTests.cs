@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Start;
 using UI.Models;
@@ -12,45 +11,13 @@ namespace Tests.Game
     /// Daily dungeon, tournament, leaderboard, achievements and stats, run through the start program's
     /// own scene code (GameScene) with typed commands on a fresh save folder.
     /// </summary>
-    public class MetaTests : IDisposable
+    public class MetaTests : GameTestBase
     {
-        private readonly string m_Save = Path.Combine(Path.GetTempPath(), "game_save_" + Guid.NewGuid().ToString("N"));
-
-        public MetaTests()
-        {
-            UnityHost.Reset();
-            UnityHost.silent = true;
-        }
-
-        public void Dispose()
-        {
-            UnityHost.Reset();
-            if (Directory.Exists(m_Save))
-            {
-                Directory.Delete(m_Save, true);
-            }
-        }
-
-        private GameScene StartGame(params string[] commands)
-        {
-            var scene = new GameScene(Program.FindResources(), m_Save);
-            scene.Start();
-            foreach (string command in commands)
-            {
-                scene.Command(command, Console.Out);
-            }
-            return scene;
-        }
-
-        private static string ScreenOf(GameScene scene)
-        {
-            return string.Join("\n", scene.Show());
-        }
-
         [Fact]
         public void AWonDailyDungeonGrantsTheDailyRewardAndCountsTheDay()
         {
-            GameScene scene = StartGame("click continueButton", "tap 600", "click startDungeonButton", "click confirmButton", "tap 400");
+            GameScene scene = StartGame();
+            Run(scene, "tap 600", "click startDungeonButton", "click confirmButton", "tap 400");
             DailyDungeonModel dungeon = scene.dataContainer.dailyDungeonModel;
             Assert.Contains("claimButton", ScreenOf(scene));
             double gold = scene.dataContainer.currencyModel.softCurrency;
@@ -66,14 +33,10 @@ namespace Tests.Game
         [Fact]
         public void ATournamentJoinedThroughItsButtonsRanksThePlayerKeepsItsOpponentsAndPaysOut()
         {
-            var first = new GameScene(Program.FindResources(), m_Save, true);
-            first.Start();
-            foreach (string command in new[] { "click continueButton", "click debugMenuButton" }.Concat(Enumerable.Repeat("click increaseStageButton", 12))
+            GameScene first = StartGame(true);
+            Run(first, new[] { "click debugMenuButton" }.Concat(Enumerable.Repeat("click increaseStageButton", 12))
                 .Concat(new[] { "click backButton", "click m_MenuButtons[2]/menuButton", "click prestigeBtn", "click ConfirmedPressed", "wait 5",
-                    "click tournamentButton", "click confirmButton", "tap 120", "click tournamentButton" }))
-            {
-                first.Command(command, Console.Out);
-            }
+                    "click tournamentButton", "click confirmButton", "tap 120", "click tournamentButton" }).ToArray());
             TournamentModel tournament = first.dataContainer.tournamentModel;
             Assert.True(tournament.tournamentActive);
             Assert.Equal(2, tournament.playerMaxLevel);
@@ -82,16 +45,11 @@ namespace Tests.Game
             Assert.Equal(first.dataContainer.tournamentData.numberOfOpponents, names.Length);
             first.Command("quit", Console.Out);
 
-            GameScene second = new GameScene(Program.FindResources(), m_Save, true);
-            second.Start();
+            GameScene second = NewGame(true);
             tournament = second.dataContainer.tournamentModel;
             Assert.Equal(names, tournament.opponents.Select(o => o.opponentName).OrderBy(n => n).ToArray());
             Assert.True(second.dataContainer.ghostModel.recording);
-            foreach (string command in new[] { "click debugMenuButton", "click resetTournamentButton", "click backButton", "wait 1", "click tournamentButton" })
-            {
-                second.Command(command, Console.Out);
-            }
-            Assert.Contains("finishPopup/prizeView/rewardText", ScreenOf(second));
+            Assert.Contains("finishPopup/prizeView/rewardText", Run(second, "click debugMenuButton", "click resetTournamentButton", "click backButton", "wait 1", "click tournamentButton"));
 
             second.Command("click claimButton", Console.Out);
 
@@ -103,13 +61,10 @@ namespace Tests.Game
         [Fact]
         public void ABossKillRegistersTheGigOnTheLeaderboardThatTheButtonShows()
         {
-            GameScene scene = StartGame("click continueButton");
+            GameScene scene = StartGame();
             DataContainer data = scene.dataContainer;
             data.ghostModel.StartRecording();
-            foreach (string command in new[] { "tap 120", "click leaderboardButton", "wait 1" })
-            {
-                scene.Command(command, Console.Out);
-            }
+            Run(scene, "tap 120", "click leaderboardButton", "wait 1");
             Assert.Contains(UnityHost.logs, line => line.Contains("highest_level_reached"));
 
             data.ghostModel.UploadGhost();
@@ -127,8 +82,8 @@ namespace Tests.Game
         [Fact]
         public void StatsCountAndAchievementsUnlockOnTheirScreens()
         {
-            GameScene scene = StartGame("click continueButton", "tap 120", "click achievementsButton");
-            string achievements = ScreenOf(scene);
+            GameScene scene = StartGame();
+            string achievements = Run(scene, "tap 120", "click achievementsButton");
             Assert.Contains("AchievementNotificationView/m_Text: ", achievements);
             Assert.Contains("m_ProgressText: 100 / 100", achievements);
 
@@ -146,7 +101,7 @@ namespace Tests.Game
         [Fact]
         public void TheStreakAndTheDungeonStartFollowTheUtcDay()
         {
-            DailyDungeonModel dungeon = StartGame("click continueButton").dataContainer.dailyDungeonModel;
+            DailyDungeonModel dungeon = StartGame().dataContainer.dailyDungeonModel;
             dungeon.consecutiveDays = 3;
             dungeon.lastDailyCompletedDate = DateTime.UtcNow.AddDays(-1);
             dungeon.lastDailyStartedDate = DateTime.UtcNow.AddDays(-1);
@@ -171,7 +126,8 @@ namespace Tests.Game
         [Fact]
         public void AGhostRecordsStageTimesAndARunStartedMidwayIsDropped()
         {
-            GameScene first = StartGame("click continueButton", "tap 120");
+            GameScene first = StartGame();
+            Run(first, "tap 120");
             TournamentGhostRecordingModel ghost = first.dataContainer.ghostModel;
             ghost.StartRecording();
             first.Command("tap 150", Console.Out);
@@ -187,7 +143,9 @@ namespace Tests.Game
         [Fact]
         public void AnAchievementUnlocksAtItsThresholdAndMovesToTheNext()
         {
-            DataContainer data = StartGame("click continueButton", "tap 99").dataContainer;
+            GameScene scene = StartGame();
+            Run(scene, "tap 99");
+            DataContainer data = scene.dataContainer;
             AchievementModel taps = data.achievementModelList.First(a => a.achievementData.statType == Data.StatTrackingData.EStatType.TapCount);
             Assert.False(taps.thresholdMet);
             data.statTrackingModel[Data.StatTrackingData.EStatType.TapCount] += 1;

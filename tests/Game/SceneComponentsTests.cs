@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using Assets.Scripts;
@@ -6,6 +5,7 @@ using BelroLix.Domain;
 using GameClient.Localization.UI;
 using SVGImporter;
 using SVGImporter.Rendering;
+using Start;
 using UI.Views;
 using UnityEngine;
 using Xunit;
@@ -16,24 +16,8 @@ namespace Tests.Game
     /// The game's scene components that no code reaches (job 27), run by the engine stand-in as a scene
     /// would hold them, and the reset scene of job 19's reset and cloud download.
     /// </summary>
-    public class SceneComponentsTests : IDisposable
+    public class SceneComponentsTests : GameTestBase
     {
-        readonly string m_Device = Path.Combine(Path.GetTempPath(), "SceneComponentsTests-" + Guid.NewGuid().ToString("N"));
-
-        public SceneComponentsTests()
-        {
-            UnityHost.Reset();
-            UnityHost.silent = true;
-        }
-
-        public void Dispose()
-        {
-            if (Directory.Exists(m_Device))
-            {
-                Directory.Delete(m_Device, true);
-            }
-        }
-
         [Fact]
         public void CircleGraphicBuildsATriangleFanOfItsResolution()
         {
@@ -161,7 +145,7 @@ namespace Tests.Game
             UnityHost.RunFrames(3);
 
             Assert.True(UnityHost.quitRequested);
-            Assert.Empty(Directory.GetFiles(Path.Combine(m_Device, "GameSave", "Private")));
+            Assert.Empty(Directory.GetFiles(Path.Combine(m_Save, "GameSave", "Private")));
         }
 
         [Fact]
@@ -176,7 +160,7 @@ namespace Tests.Game
             UnityHost.RunFrames(3);
 
             Assert.True(UnityHost.quitRequested);
-            string saved = File.ReadAllText(Path.Combine(m_Device, "GameSave", "Private", "gameplay_model"));
+            string saved = File.ReadAllText(Path.Combine(m_Save, "GameSave", "Private", "gameplay_model"));
             Assert.Equal(12, PersistentData.CreatePersistentDataFromJSon(saved, null).GetValue("stage", 0));
         }
 
@@ -186,12 +170,7 @@ namespace Tests.Game
         /// </summary>
         OnlineServiceFacade StartOnlineServices()
         {
-            string root = AppContext.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(root, "001_UI", "Resources")))
-            {
-                root = Path.GetDirectoryName(root);
-            }
-            UnityHost.SetFolders(m_Device, Path.Combine(root, "001_UI", "Resources"));
+            UnityHost.SetFolders(m_Save, Program.FindResources());
             UnityHost.sceneLoader = scene => new GameObject(scene).AddComponent<ResetToLoadingScene>();
             var facade = new GameObject("OnlineServices").AddComponent<OnlineServiceFacade>();
             bool ready = false;

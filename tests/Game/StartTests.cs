@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Start;
 using UI.Views;
@@ -12,38 +11,12 @@ namespace Tests.Game
     /// The game built and run through the start program's own scene code (GameScene), with typed
     /// commands, on a fresh save folder.
     /// </summary>
-    public class StartTests : IDisposable
+    public class StartTests : GameTestBase
     {
-        private readonly string m_Save = Path.Combine(Path.GetTempPath(), "game_save_" + Guid.NewGuid().ToString("N"));
-
-        public StartTests()
-        {
-            UnityHost.Reset();
-            UnityHost.silent = true;
-        }
-
-        public void Dispose()
-        {
-            UnityHost.Reset();
-            Directory.Delete(m_Save, true);
-        }
-
-        private GameScene StartGame()
-        {
-            var scene = new GameScene(Program.FindResources(), m_Save);
-            scene.Start();
-            return scene;
-        }
-
-        private static string ScreenOf(GameScene scene)
-        {
-            return string.Join("\n", scene.Show());
-        }
-
         [Fact]
         public void TheGameStartsOnceThePrivacyPolicyIsAccepted()
         {
-            GameScene scene = StartGame();
+            GameScene scene = NewGame();
             Assert.NotNull(LoadingScreen.current);
             Assert.Equal("buttons: privacyPolicyButton, continueButton", ScreenOf(scene));
 
@@ -64,14 +37,13 @@ namespace Tests.Game
         public void ASaveWrittenOnQuitIsResumedByTheNextRun()
         {
             GameScene first = StartGame();
-            first.Command("click continueButton", Console.Out);
             first.Command("tap 20", Console.Out);
             double gold = first.dataContainer.currencyModel.softCurrency;
             int battle = first.dataContainer.progressionModel.battleProgression;
             Assert.True(gold > 0);
             Assert.False(first.Command("quit", Console.Out));
 
-            GameScene second = StartGame();
+            GameScene second = NewGame();
 
             Assert.Null(LoadingScreen.current);
             Assert.Equal(gold, second.dataContainer.currencyModel.softCurrency);

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Start;
 using UI.Models.OnboardingSequences;
@@ -13,40 +12,8 @@ namespace Tests.Game
     /// Options, notifications, onboarding, menus, saving and the debug menu, run through the start
     /// program's own scene code (GameScene) with typed commands, on a fresh save folder.
     /// </summary>
-    public class SystemTests : IDisposable
+    public class SystemTests : GameTestBase
     {
-        private readonly string m_Save = Path.Combine(Path.GetTempPath(), "game_save_" + Guid.NewGuid().ToString("N"));
-
-        public SystemTests()
-        {
-            UnityHost.Reset();
-            UnityHost.silent = true;
-        }
-
-        public void Dispose()
-        {
-            UnityHost.Reset();
-            Directory.Delete(m_Save, true);
-        }
-
-        private GameScene StartGame(bool debugMenu = false)
-        {
-            var scene = new GameScene(Program.FindResources(), m_Save, debugMenu);
-            scene.Start();
-            if (LoadingScreen.current != null)
-            {
-                scene.Command("click continueButton", Console.Out);
-            }
-            return scene;
-        }
-
-        private static string Run(GameScene scene, params string[] commands)
-        {
-            var output = new StringWriter();
-            commands.ToList().ForEach(command => scene.Command(command, output));
-            return output + string.Join("\n", scene.Show());
-        }
-
         [Fact]
         public void TheOptionsMenuTogglesNotificationsUploadsAndShowsTheCredits()
         {
@@ -112,31 +79,22 @@ namespace Tests.Game
             Assert.DoesNotContain(MSDK.StandIn_LocalNotifications(), n => n.scheduled);
         }
 
-        [Fact]
-        public void TheStartTappingTutorialCompletesAndStaysCompleted()
-        {
-            GameScene first = StartGame();
-            Assert.Contains("startTappingObject: Tap to rock!", Run(first));
-            Assert.DoesNotContain("startTappingObject", Run(first, "tap 3"));
-            first.Command("quit", Console.Out);
-
-            Assert.DoesNotContain("startTappingObject", Run(StartGame()));
-        }
-
         /// <summary>
         /// The tutorial queues in the order a player meets them: each row drives a sequence's trigger
         /// on the models, the sequence takes the screen, the row's completion and its popup's button
-        /// end it, saved as complete (the next run starts none); the idle gold step repeats, never saved.
+        /// end it, saved as complete (the next run starts none, nor shows the start tapping prompt); the
+        /// idle gold step repeats, never saved.
         /// </summary>
         [Fact]
         public void EachOnboardingSequenceStartsOnItsConditionAndCompletes()
         {
             GameScene scene = StartGame();
+            Assert.Contains("startTappingObject: Tap to rock!", Run(scene));
             DataContainer d = scene.dataContainer;
             const string k_Continue = "tutorialPopupView/continueButton";
             var rows = new (string sequence, Action trigger, string popup, Action complete, Action after)[]
             {
-                ("StartTappingOnboardingSequence", null, null, () => Run(scene, "tap 3"), null),
+                ("StartTappingOnboardingSequence", null, null, () => Assert.DoesNotContain("startTappingObject", Run(scene, "tap 3")), null),
                 ("UpgradeMainHeroSequence", () => d.currencyModel.AddSoftCurrency(1e12), null, d.heroModel.LevelUp, null),
                 ("QuickBuyMainHeroSequence", null, null, d.quickBuyHeroModel.SendButtonClickedEvent, null),
                 ("PurchaseSidekickSequence", null, k_Continue, () => d.sidekickModelList[0].LevelUp(), null),
@@ -167,7 +125,9 @@ namespace Tests.Game
             }
             Assert.Empty(UnityHost.exceptions);
             scene.Command("quit", Console.Out);
-            Assert.Null(StartGame().dataContainer.onbaordingModel.currentSequence);
+            GameScene next = StartGame();
+            Assert.Null(next.dataContainer.onbaordingModel.currentSequence);
+            Assert.DoesNotContain("startTappingObject", Run(next));
         }
 
         [Fact]
@@ -195,8 +155,7 @@ namespace Tests.Game
         [Fact]
         public void AGrantedPermissionGoesOnToTheLoadingScreen()
         {
-            var scene = new GameScene(Program.FindResources(), m_Save, false, true);
-            scene.Start();
+            GameScene scene = NewGame(false, true);
             Assert.Contains("allowButton", Run(scene, "click okButton"));
 
             Assert.Contains("privacyPolicyButton", Run(scene, "click allowButton"));
@@ -206,8 +165,7 @@ namespace Tests.Game
         [Fact]
         public void ARefusedPermissionOffersRetryOrExit()
         {
-            var scene = new GameScene(Program.FindResources(), m_Save, false, true);
-            scene.Start();
+            GameScene scene = NewGame(false, true);
             Assert.Contains("retryButton", Run(scene, "click okButton", "click denyButton"));
 
             Assert.False(scene.Command("click exitButton", Console.Out));
@@ -217,8 +175,7 @@ namespace Tests.Game
         [Fact]
         public void ADeniedPermissionRequestShowsTheCloseApplicationPopup()
         {
-            var scene = new GameScene(Program.FindResources(), m_Save, false, true);
-            scene.Start();
+            GameScene scene = NewGame(false, true);
             UnityHost.SendMessage("AndroidPermissionGranter", "PermissionRequestDeniedCallback", "PERMISSION_DENIED");
             Assert.Contains("m_CloseApplicationView/okButton", Run(scene, "wait 0.1"));
 

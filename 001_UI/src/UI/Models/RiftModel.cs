@@ -88,7 +88,7 @@ namespace UI.Models
 		/// <summary>
 		/// Play time left until the next satyr; below zero when none is planned yet.
 		/// </summary>
-		private double timeUntilNextRift
+		private double m_TimeUntilNextRift
 		{
 			get { return m_PersistentData.GetValue(k_TimeUntilNextRiftKey, -1d); }
 			set { m_PersistentData.SetValue(k_TimeUntilNextRiftKey, value); }
@@ -107,7 +107,7 @@ namespace UI.Models
 
 		private void ScheduleNextRift()
 		{
-			timeUntilNextRift = Random.Range(m_RiftData.minSpawnTime, m_RiftData.maxSpawnTime);
+			m_TimeUntilNextRift = Random.Range(m_RiftData.minSpawnTime, m_RiftData.maxSpawnTime);
 		}
 
 		/// <summary>
@@ -137,14 +137,14 @@ namespace UI.Models
 				return;
 			}
 
-			if (timeUntilNextRift < 0d)
+			if (m_TimeUntilNextRift < 0d)
 			{
 				ScheduleNextRift();
 				return;
 			}
 
-			timeUntilNextRift -= Time.deltaTime;
-			if (timeUntilNextRift <= 0d)
+			m_TimeUntilNextRift -= Time.deltaTime;
+			if (m_TimeUntilNextRift <= 0d)
 			{
 				SpawnRift();
 			}

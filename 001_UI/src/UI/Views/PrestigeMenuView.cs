@@ -88,18 +88,7 @@ namespace UI.Views
         /// </summary>
         public void SetPurchasedPerks(List<PerkData> perks, List<int> levels, List<int> upgradeCosts, List<int> upgradeHCCosts)
         {
-            while (purchasedPerks.Count < perks.Count)
-            {
-                PurchasedPerkItemView row = Instantiate(purchasedPerkPrefab);
-                row.transform.SetParent(purchasedPerksContainer, false);
-                purchasedPerks.Add(row);
-            }
-            while (purchasedPerks.Count > perks.Count)
-            {
-                Destroy(purchasedPerks[purchasedPerks.Count - 1].gameObject);
-                purchasedPerks.RemoveAt(purchasedPerks.Count - 1);
-            }
-
+            SetRowCount(purchasedPerks, perks.Count, purchasedPerkPrefab, purchasedPerksContainer);
             for (int i = 0; i < perks.Count; i++)
             {
                 purchasedPerks[i].SetPerk(perks[i].m_PerkName, levels[i], upgradeCosts[i], upgradeHCCosts[i]);
@@ -117,18 +106,7 @@ namespace UI.Views
         /// </summary>
         public void SetPerksForSale(IList<PerkData> perks, List<int> costs)
         {
-            while (perksForSale.Count < perks.Count)
-            {
-                PurchasePerkItemView row = Instantiate(perkForSalePrefab);
-                row.transform.SetParent(perksForSaleContainer, false);
-                perksForSale.Add(row);
-            }
-            while (perksForSale.Count > perks.Count)
-            {
-                Destroy(perksForSale[perksForSale.Count - 1].gameObject);
-                perksForSale.RemoveAt(perksForSale.Count - 1);
-            }
-
+            SetRowCount(perksForSale, perks.Count, perkForSalePrefab, perksForSaleContainer);
             for (int i = 0; i < perks.Count; i++)
             {
                 perksForSale[i].itemNameText.SetTemplateText(perks[i].m_PerkName);
@@ -187,6 +165,24 @@ namespace UI.Views
         {
             purchasePopup.ClosePopup();
             SetPanelHeight(m_MinHeight);
+        }
+
+        /// <summary>
+        /// Adds rows of the prefab under the container, or removes the last ones, until there are count.
+        /// </summary>
+        private static void SetRowCount<T>(List<T> rows, int count, T prefab, Transform container) where T : Component
+        {
+            while (rows.Count < count)
+            {
+                T row = Instantiate(prefab);
+                row.transform.SetParent(container, false);
+                rows.Add(row);
+            }
+            while (rows.Count > count)
+            {
+                Destroy(rows[rows.Count - 1].gameObject);
+                rows.RemoveAt(rows.Count - 1);
+            }
         }
 
         private void SetPanelHeight(float height)

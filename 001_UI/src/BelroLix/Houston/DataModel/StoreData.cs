@@ -46,7 +46,10 @@ namespace BelroLix.Houston.DataModel
             }
         }
 
-        public class PrimaryTrade
+        /// <summary>
+        /// What both kinds of trade hold: the items it gives, when it is on sale, its categories and promos.
+        /// </summary>
+        public class Trade
         {
             public uint id;
             public string icon;
@@ -56,19 +59,15 @@ namespace BelroLix.Houston.DataModel
             public List<uint> categoryIds;
             public List<uint> promoIds;
             public Dictionary<string, string> args;
+        }
+
+        public class PrimaryTrade : Trade
+        {
             public string productId;
         }
 
-        public class SecondaryTrade
+        public class SecondaryTrade : Trade
         {
-            public uint id;
-            public string icon;
-            public DateTime startDate;
-            public DateTime endDate;
-            public List<ItemQuantity> gettings;
-            public List<uint> categoryIds;
-            public List<uint> promoIds;
-            public Dictionary<string, string> args;
             public ItemQuantity cost;
         }
 
