@@ -67,7 +67,7 @@ namespace Tests.Game
         public void TheBossSceneRunsWithTheBossFightAndABossBeatenInTimeMovesOn()
         {
             BossSceneView boss = Find<BossSceneView>();
-            m_Scene.Command("tap 12", Console.Out);
+            m_Scene.Command("tap " + (data.formulaData.m_BaseEnemiesPerStage - 1), Console.Out);
             Assert.Null(boss.stageAnimator.lastState);
             TapToBoss();
 

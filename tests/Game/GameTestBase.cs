@@ -65,6 +65,17 @@ namespace Tests.Game
             return output + ScreenOf(scene);
         }
 
+        /// <summary>
+        /// Runs the command until done holds, at most 300 times.
+        /// </summary>
+        protected static void RunUntil(GameScene scene, string command, Func<bool> done)
+        {
+            for (int i = 0; i < 300 && !done(); i++)
+            {
+                scene.Command(command, Console.Out);
+            }
+        }
+
         protected static string ScreenOf(GameScene scene)
         {
             return string.Join("\n", scene.Show());

@@ -53,7 +53,7 @@ namespace Tests.Game
             Assert.Equal(1, data.sidekickModelList[0].level);
 
             double health = data.enemyModel.enemyHealth;
-            Run(m_Scene, "wait 2");
+            RunUntil(m_Scene, "wait 0.1", () => data.enemyModel.enemyHealth < health);
             Assert.True(data.enemyModel.enemyHealth < health);
 
             Run(m_Scene, "click heroBtn");

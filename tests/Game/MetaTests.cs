@@ -36,7 +36,9 @@ namespace Tests.Game
             GameScene first = StartGame(true);
             Run(first, new[] { "click debugMenuButton" }.Concat(Enumerable.Repeat("click increaseStageButton", 12))
                 .Concat(new[] { "click backButton", "click m_MenuButtons[2]/menuButton", "click prestigeBtn", "click ConfirmedPressed", "wait 5",
-                    "click tournamentButton", "click confirmButton", "tap 120", "click tournamentButton" }).ToArray());
+                    "click tournamentButton", "click confirmButton" }).ToArray());
+            RunUntil(first, "tap", () => first.dataContainer.progressionModel.stageProgression == 2);
+            first.Command("click tournamentButton", Console.Out);
             TournamentModel tournament = first.dataContainer.tournamentModel;
             Assert.True(tournament.tournamentActive);
             Assert.Equal(2, tournament.playerMaxLevel);
@@ -64,7 +66,8 @@ namespace Tests.Game
             GameScene scene = StartGame();
             DataContainer data = scene.dataContainer;
             data.ghostModel.StartRecording();
-            Run(scene, "tap 120", "click leaderboardButton", "wait 1");
+            RunUntil(scene, "tap", () => data.progressionModel.stageProgression == 2);
+            Run(scene, "click leaderboardButton", "wait 1");
             Assert.Contains(UnityHost.logs, line => line.Contains("highest_level_reached"));
 
             data.ghostModel.UploadGhost();
@@ -127,10 +130,11 @@ namespace Tests.Game
         public void AGhostRecordsStageTimesAndARunStartedMidwayIsDropped()
         {
             GameScene first = StartGame();
-            Run(first, "tap 120");
+            ProgressionModel progression = first.dataContainer.progressionModel;
+            RunUntil(first, "tap", () => progression.stageProgression == 2);
             TournamentGhostRecordingModel ghost = first.dataContainer.ghostModel;
             ghost.StartRecording();
-            first.Command("tap 150", Console.Out);
+            RunUntil(first, "tap", () => progression.stageProgression == 3);
             ghost.SaveGhost();
             Assert.StartsWith("TestGhostData:1:", ghost.savedGhostString);
             first.Command("quit", Console.Out);
