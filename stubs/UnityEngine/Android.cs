@@ -42,11 +42,7 @@ namespace UnityEngine
             return r == null ? default(T) : (T)r;
         }
 
-        public void Call(string methodName, params object[] args) { Answer(methodName, args); }
-        public T Call<T>(string methodName, params object[] args) { return Result<T>(methodName, args); }
         public void CallStatic(string methodName, params object[] args) { Answer(methodName, args); }
-        public T CallStatic<T>(string methodName, params object[] args) { return Result<T>(methodName, args); }
-        public T Get<T>(string fieldName) { return Result<T>(fieldName, null); }
         public T GetStatic<T>(string fieldName) { return Result<T>(fieldName, null); }
 
         public IntPtr GetRawObject()

@@ -135,11 +135,6 @@ namespace UnityEngine
         {
             Set(key, value.ToString(CultureInfo.InvariantCulture));
         }
-
-        public static int GetInt(string key, int defaultValue = 0)
-        {
-            return s_Values.TryGetValue(key, out string v) && int.TryParse(v, NumberStyles.Integer, CultureInfo.InvariantCulture, out int i) ? i : defaultValue;
-        }
     }
 
     public class WWW
@@ -173,16 +168,6 @@ namespace UnityEngine.SocialPlatforms.Impl
     {
         public bool authenticated { get; private set; }
         public string userName { get; private set; } = "";
-
-        public void SetAuthenticated(bool value)
-        {
-            authenticated = value;
-        }
-
-        public void SetUserName(string name)
-        {
-            userName = name;
-        }
     }
 }
 

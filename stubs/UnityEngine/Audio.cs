@@ -11,7 +11,6 @@ namespace UnityEngine
         internal string m_Tag;
 
         public int shortNameHash { get { return m_Hash; } }
-        public float normalizedTime { get; internal set; }
 
         public bool IsTag(string tag)
         {
@@ -25,7 +24,6 @@ namespace UnityEngine
         readonly Dictionary<string, object> m_Parameters = new Dictionary<string, object>();
         readonly HashSet<string> m_Triggers = new HashSet<string>();
         readonly Dictionary<int, string> m_States = new Dictionary<int, string>();
-        float m_StateStart;
 
         /// <summary>State name -> tag, for AnimatorStateInfo.IsTag (the controller asset's tags; the host may fill it).</summary>
         public Dictionary<string, string> stateTags { get; } = new Dictionary<string, string>();
@@ -75,9 +73,7 @@ namespace UnityEngine
         }
         public void ResetTrigger(string name) { m_Triggers.Remove(name); }
         public void SetBool(string name, bool value) { m_Parameters[name] = value; }
-        public bool GetBool(string name) { return m_Parameters.TryGetValue(name, out object v) && (bool)v; }
         public void SetInteger(string name, int value) { m_Parameters[name] = value; }
-        public int GetInteger(string name) { return m_Parameters.TryGetValue(name, out object v) ? (int)v : 0; }
 
         public void Play(string stateName)
         {
@@ -87,7 +83,6 @@ namespace UnityEngine
         public void Play(string stateName, int layer, float normalizedTime)
         {
             m_States[layer < 0 ? 0 : layer] = stateName;
-            m_StateStart = Time.time - normalizedTime;
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
@@ -96,8 +91,7 @@ namespace UnityEngine
             return new AnimatorStateInfo
             {
                 m_Hash = StringToHash(state),
-                m_Tag = stateTags.TryGetValue(state, out string tag) ? tag : "",
-                normalizedTime = Time.time - m_StateStart
+                m_Tag = stateTags.TryGetValue(state, out string tag) ? tag : ""
             };
         }
     }
@@ -121,7 +115,6 @@ namespace UnityEngine
         public float volume { get; set; } = 1;
         public float pitch { get; set; } = 1;
         public bool loop { get; set; }
-        public bool mute { get; set; }
         public bool playOnAwake { get; set; } = true;
         public bool bypassEffects { get; set; }
         public bool bypassListenerEffects { get; set; }

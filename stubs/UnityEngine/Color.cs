@@ -34,7 +34,6 @@ namespace UnityEngine
         }
 
         public static Color operator *(Color a, Color b) { return new Color(a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a); }
-        public static Color operator *(Color a, float d) { return new Color(a.r * d, a.g * d, a.b * d, a.a * d); }
         public static bool operator ==(Color a, Color b) { return a.r == b.r && a.g == b.g && a.b == b.b && a.a == b.a; }
         public static bool operator !=(Color a, Color b) { return !(a == b); }
 
@@ -169,11 +168,6 @@ namespace UnityEngine
         public AnimationCurve(params Keyframe[] keys)
         {
             this.keys = keys;
-        }
-
-        public int length
-        {
-            get { return keys.Length; }
         }
 
         public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)

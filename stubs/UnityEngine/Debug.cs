@@ -24,27 +24,12 @@ namespace UnityEngine
             Write("Log", message);
         }
 
-        public static void Log(object message, Object context)
-        {
-            Write("Log", message);
-        }
-
         public static void LogWarning(object message)
         {
             Write("Warning", message);
         }
 
-        public static void LogWarning(object message, Object context)
-        {
-            Write("Warning", message);
-        }
-
         public static void LogError(object message)
-        {
-            Write("Error", message);
-        }
-
-        public static void LogError(object message, Object context)
         {
             Write("Error", message);
         }
@@ -57,11 +42,6 @@ namespace UnityEngine
         public static void DrawLine(Vector3 start, Vector3 end, Color color)
         {
             UnityHost.debugLines.Add(start + " - " + end + " " + color);
-        }
-
-        public static void DrawLine(Vector3 start, Vector3 end)
-        {
-            DrawLine(start, end, Color.white);
         }
     }
 }

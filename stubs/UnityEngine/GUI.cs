@@ -18,11 +18,6 @@ namespace UnityEngine
 
     public static class GUI
     {
-        public static void Label(Rect position, string text)
-        {
-            UnityHost.guiLabels.Add(text);
-        }
-
         public static void Label(Rect position, string text, GUIStyle style)
         {
             UnityHost.guiLabels.Add(text);

@@ -7,8 +7,8 @@
 //   UnityHost.RunFrames(int frames, float deltaTime = 1/60f) - Start, Update, Invokes, coroutines, LateUpdate,
 //                                                         OnPreRender, graphic rebuild, OnGUI, destroys, scene load
 //   UnityHost.AdvanceTime(float seconds, float deltaTime = 0.1f) - runs frames until that much time has passed
-//   UnityHost.PressKey(KeyCode key)                      - Input.GetKeyDown/GetKey during the next frame
-//   UnityHost.Tap(Vector2 position, int button = 0)      - mouse button down and one touch during the next frame
+//   UnityHost.PressKey(KeyCode key)                      - Input.GetKeyDown during the next frame
+//   UnityHost.Tap(Vector2 position, int button = 0)      - mouse button down during the next frame
 //   UnityHost.Click(Button button)                       - a click on an active, interactable button (onClick)
 //   UnityHost.sceneLoader                                - Action<string> called by SceneManager.LoadScene
 //   UnityHost.Roots()                                    - the scene's root GameObjects

@@ -12,19 +12,6 @@ namespace UnityEngine
         Mouse0 = 323, Mouse1, Mouse2
     }
 
-    public enum TouchPhase
-    {
-        Began, Moved, Stationary, Ended, Canceled
-    }
-
-    public struct Touch
-    {
-        public int fingerId { get; set; }
-        public Vector2 position { get; set; }
-        public TouchPhase phase { get; set; }
-        public int tapCount { get; set; }
-    }
-
     public static class Input
     {
         internal static readonly HashSet<KeyCode> s_PendingKeys = new HashSet<KeyCode>();
@@ -32,27 +19,11 @@ namespace UnityEngine
         internal static int s_PendingButton;
         static readonly HashSet<KeyCode> s_Keys = new HashSet<KeyCode>();
         static int s_Button = -1;
-        static readonly List<Touch> s_Touches = new List<Touch>();
 
         public static Vector3 mousePosition { get; private set; }
 
-        public static int touchCount
-        {
-            get { return s_Touches.Count; }
-        }
-
-        public static Touch GetTouch(int index)
-        {
-            return s_Touches[index];
-        }
-
         /// <summary>A key sent by the host is down (and held) during the one frame that follows.</summary>
         public static bool GetKeyDown(KeyCode key)
-        {
-            return s_Keys.Contains(key);
-        }
-
-        public static bool GetKey(KeyCode key)
         {
             return s_Keys.Contains(key);
         }
@@ -76,7 +47,6 @@ namespace UnityEngine
                 mousePosition = s_PendingTap.Value;
                 s_Button = s_PendingButton;
                 s_Keys.Add(KeyCode.Mouse0 + s_PendingButton);
-                s_Touches.Add(new Touch { position = s_PendingTap.Value, phase = TouchPhase.Began, tapCount = 1 });
                 s_PendingTap = null;
             }
         }
@@ -84,7 +54,6 @@ namespace UnityEngine
         internal static void EndFrame()
         {
             s_Keys.Clear();
-            s_Touches.Clear();
             s_Button = -1;
         }
 

@@ -23,54 +23,14 @@ namespace UnityEngine
             return routine == null ? null : UnityHost.StartCoroutine(this, routine, methodName);
         }
 
-        public void StopCoroutine(Coroutine routine)
-        {
-            UnityHost.StopCoroutines(this, c => c == routine);
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            UnityHost.StopCoroutines(this, c => c.m_Stack.Count > 0 && c.m_Stack.ToArray()[c.m_Stack.Count - 1] == routine);
-        }
-
-        public void StopCoroutine(string methodName)
-        {
-            UnityHost.StopCoroutines(this, c => c.m_Name == methodName);
-        }
-
-        public void StopAllCoroutines()
-        {
-            UnityHost.StopCoroutines(this, c => true);
-        }
-
-        public void Invoke(string methodName, float time)
-        {
-            UnityHost.s_Invokes.Add(new UnityHost.Invocation { owner = this, method = methodName, due = Time.s_Time + time, rate = -1 });
-        }
-
         public void InvokeRepeating(string methodName, float time, float repeatRate)
         {
             UnityHost.s_Invokes.Add(new UnityHost.Invocation { owner = this, method = methodName, due = Time.s_Time + time, rate = repeatRate });
         }
 
-        public void CancelInvoke()
-        {
-            UnityHost.s_Invokes.RemoveAll(i => i.owner == (object)this);
-        }
-
         public void CancelInvoke(string methodName)
         {
             UnityHost.s_Invokes.RemoveAll(i => i.owner == (object)this && i.method == methodName);
-        }
-
-        public bool IsInvoking()
-        {
-            return UnityHost.s_Invokes.Exists(i => i.owner == (object)this);
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return UnityHost.s_Invokes.Exists(i => i.owner == (object)this && i.method == methodName);
         }
     }
 

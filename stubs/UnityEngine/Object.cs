@@ -81,20 +81,9 @@ namespace UnityEngine
             }
         }
 
-        public static Object Instantiate(Object original)
-        {
-            return Cloner.Clone(original);
-        }
-
         public static T Instantiate<T>(T original) where T : Object
         {
             return (T)Cloner.Clone(original);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            T clone = (T)Cloner.Clone(original, parent);
-            return clone;
         }
 
         /// <summary>Plain objects (assets) are cloned field by field.</summary>

@@ -87,21 +87,11 @@ namespace UnityEngine
             set { m_RenderQueue = value; }
         }
 
-        public Color color
-        {
-            get { return GetColor("_Color"); }
-            set { SetColor("_Color", value); }
-        }
-
-
         public void SetFloat(string name, float value) { m_Values[name] = value; }
         public void SetFloat(int nameID, float value) { SetFloat(Shader.NameOf(nameID), value); }
         public float GetFloat(string name) { return m_Values.TryGetValue(name, out object v) ? (float)v : 0; }
-        public float GetFloat(int nameID) { return GetFloat(Shader.NameOf(nameID)); }
         public void SetColor(string name, Color value) { m_Values[name] = value; }
         public void SetColor(int nameID, Color value) { SetColor(Shader.NameOf(nameID), value); }
-        public Color GetColor(string name) { return m_Values.TryGetValue(name, out object v) ? (Color)v : Color.white; }
-        public Color GetColor(int nameID) { return GetColor(Shader.NameOf(nameID)); }
 
         internal override Object CloneObject()
         {
@@ -112,10 +102,7 @@ namespace UnityEngine
     public sealed class Mesh : Object
     {
         public Vector3[] vertices { get; set; } = new Vector3[0];
-        public Vector3[] normals { get; set; } = new Vector3[0];
         public Color32[] colors32 { get; set; } = new Color32[0];
-        public Vector2[] uv { get; set; } = new Vector2[0];
-        public Vector2[] uv2 { get; set; } = new Vector2[0];
         public int[] triangles { get; set; } = new int[0];
 
         public int vertexCount
@@ -126,10 +113,7 @@ namespace UnityEngine
         public void Clear()
         {
             vertices = new Vector3[0];
-            normals = new Vector3[0];
             colors32 = new Color32[0];
-            uv = new Vector2[0];
-            uv2 = new Vector2[0];
             triangles = new int[0];
         }
     }
@@ -138,8 +122,6 @@ namespace UnityEngine
     {
         Material[] m_SharedMaterials = new Material[0];
         bool m_Instanced;
-
-        public bool enabled { get; set; } = true;
 
         public Material[] sharedMaterials
         {
@@ -167,12 +149,6 @@ namespace UnityEngine
             get { return m_SharedMaterials.Length > 0 ? m_SharedMaterials[0] : null; }
             set { sharedMaterials = new[] { value }; }
         }
-
-        public Material material
-        {
-            get { Material[] m = materials; return m.Length > 0 ? m[0] : null; }
-            set { materials = new[] { value }; }
-        }
     }
 
     public class MeshRenderer : Renderer
@@ -189,27 +165,16 @@ namespace UnityEngine
         public Color color { get; set; } = Color.white;
     }
 
-    /// <summary>Keeps the mesh, material and colour the UI last gave it.</summary>
+    /// <summary>Keeps the mesh and material the UI last gave it.</summary>
     public sealed class CanvasRenderer : Component
     {
         Mesh m_Mesh;
         Material m_Material;
         Texture m_Texture;
-        Color m_Color = Color.white;
 
         public void SetMesh(Mesh mesh) { m_Mesh = mesh; }
         public Mesh GetMesh() { return m_Mesh; }
         public void SetMaterial(Material material, Texture texture) { m_Material = material; m_Texture = texture; }
-        public Material GetMaterial() { return m_Material; }
-        public void SetColor(Color color) { m_Color = color; }
-        public Color GetColor() { return m_Color; }
-
-        public void Clear()
-        {
-            m_Mesh = null;
-            m_Material = null;
-            m_Texture = null;
-        }
     }
 
     /// <summary>An orthographic camera looking down +z; screen = Screen.width x Screen.height.</summary>
@@ -279,14 +244,13 @@ namespace UnityEngine
     {
         public Vector3 position;
         public Vector3 normal;
-        public Vector4 tangent;
         public Color32 color;
         public Vector2 uv0;
         public Vector2 uv1;
 
         public static UIVertex simpleVert
         {
-            get { return new UIVertex { normal = Vector3.back, tangent = new Vector4(1, 0, 0, -1), color = Color.white }; }
+            get { return new UIVertex { normal = Vector3.back, color = Color.white }; }
         }
     }
 }

@@ -108,14 +108,6 @@ namespace UnityEngine
     {
         readonly byte[] m_Bytes;
 
-        public TextAsset() : this(new byte[0])
-        {
-        }
-
-        public TextAsset(string text) : this(Encoding.UTF8.GetBytes(text))
-        {
-        }
-
         internal TextAsset(byte[] bytes)
         {
             m_Bytes = bytes;
@@ -152,7 +144,6 @@ namespace UnityEngine
     {
         public int samples { get; private set; }
         public int frequency { get; private set; } = 44100;
-        public int channels { get; private set; } = 1;
         public AudioDataLoadState loadState { get; private set; } = AudioDataLoadState.Unloaded;
 
         public float length
@@ -162,7 +153,7 @@ namespace UnityEngine
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
-            return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, loadState = AudioDataLoadState.Loaded };
+            return new AudioClip { name = name, samples = lengthSamples, frequency = frequency, loadState = AudioDataLoadState.Loaded };
         }
 
         /// <summary>A RIFF/WAVE file gives its real length; any other file a clip of no samples.</summary>
@@ -178,7 +169,6 @@ namespace UnityEngine
                     string id = Encoding.ASCII.GetString(b, i, 4);
                     if (id == "fmt ")
                     {
-                        clip.channels = BitConverter.ToInt16(b, i + 10);
                         clip.frequency = BitConverter.ToInt32(b, i + 12);
                         blockAlign = Math.Max(1, (int)BitConverter.ToInt16(b, i + 20));
                     }

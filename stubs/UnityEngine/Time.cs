@@ -8,14 +8,8 @@ namespace UnityEngine
         internal static double s_LevelLoadTime;
 
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1.0f;
-
-        public static float time
-        {
-            get { return (float)s_Time; }
-        }
 
         public static float timeSinceLevelLoad
         {
@@ -24,7 +18,6 @@ namespace UnityEngine
 
         internal static void Advance(float dt)
         {
-            unscaledDeltaTime = dt;
             deltaTime = dt * timeScale;
             s_UnscaledTime += dt;
             s_Time += deltaTime;
@@ -34,7 +27,7 @@ namespace UnityEngine
         internal static void Reset()
         {
             s_Time = s_UnscaledTime = s_LevelLoadTime = 0;
-            deltaTime = unscaledDeltaTime = 0;
+            deltaTime = 0;
             frameCount = 0;
             timeScale = 1.0f;
         }

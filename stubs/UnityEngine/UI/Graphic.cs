@@ -18,7 +18,6 @@ namespace UnityEngine.UI
             set { m_Color = value; SetVerticesDirty(); }
         }
 
-        public Material material { get; set; }
         protected bool useLegacyMeshGeneration { get; set; } = true;
 
         public RectTransform rectTransform
@@ -113,8 +112,6 @@ namespace UnityEngine.UI
                 }
             }
         }
-
-        public TextAnchor alignment { get; set; }
     }
 
     /// <summary>Vertex and index lists that FillMesh copies into a Mesh.</summary>
@@ -157,10 +154,7 @@ namespace UnityEngine.UI
         {
             mesh.Clear();
             mesh.vertices = m_Verts.ConvertAll(v => v.position).ToArray();
-            mesh.normals = m_Verts.ConvertAll(v => v.normal).ToArray();
             mesh.colors32 = m_Verts.ConvertAll(v => v.color).ToArray();
-            mesh.uv = m_Verts.ConvertAll(v => v.uv0).ToArray();
-            mesh.uv2 = m_Verts.ConvertAll(v => v.uv1).ToArray();
             mesh.triangles = m_Indices.ToArray();
         }
 

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Selectable, Button, Slider, Toggle, ScrollRect, ColorBlock.
+// Stand-in for the Unity engine: Selectable, Button, Slider, ScrollRect, ColorBlock.
 using System;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
@@ -80,31 +80,6 @@ namespace UnityEngine.UI
                 {
                     m_Value = v;
                     onValueChanged.Invoke(v);
-                }
-            }
-        }
-    }
-
-    public class Toggle : Selectable
-    {
-        [Serializable]
-        public class ToggleEvent : UnityEvent<bool>
-        {
-        }
-
-        bool m_IsOn;
-
-        public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
-
-        public bool isOn
-        {
-            get { return m_IsOn; }
-            set
-            {
-                if (m_IsOn != value)
-                {
-                    m_IsOn = value;
-                    onValueChanged.Invoke(value);
                 }
             }
         }
