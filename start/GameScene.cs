@@ -57,8 +57,37 @@ namespace Start
             { "HeroView", new[] { typeof(SVGImporter.SVGRenderer) } },
             { "AdQueryPopupDialogView.yesButton", new[] { typeof(ButtonColorizer) } },
             { "PrestigeMenuView.purchasePerksButton", new[] { typeof(ButtonColorizer) } },
-            { "SidekickMenuView.sidekickItemPrefab", new[] { typeof(SidekickMenuItemView) } },
+            { "SidekickMenuView.sidekickItemPrefab", new[] { typeof(UnlockEffectView), typeof(SidekickMenuItemView) } },
             { "LocalizedGameObject.m_DefaultObject", new[] { typeof(Button) } },
+        };
+
+        /// <summary>
+        /// The objects the code shows or hides as a group ("Type.field"), and the fields of the same
+        /// owner whose objects they hold.
+        /// </summary>
+        private static readonly Dictionary<string, string[]> s_Groups = new Dictionary<string, string[]>
+        {
+            { "SidekickMenuItemView.costRootObject", new[] { "upgradeCostText", "costImage" } },
+            { "SidekickMenuItemView.activeContent", new[] { "lvlUpBtn", "heroBtn", "costRootObject", "dpsAddedText", "centeredText", "dpsText", "lvlText", "skillLevelUp", "heroGraphic", "burnoutX", "burnoutTimerText" } },
+            { "HeroInfoView.shopOutfitSetObject", new[] { "shopOutfitSetButton", "shopOutfitSetValueText" } },
+            { "PrestigeMenuView.purchasePopup", new[] { "perksForSaleContainer" } },
+            { "PrestigeMomentView.resultsRoot", new[] { "pointsGainedText", "totalPointsText", "goldBonusText", "continueButton" } },
+            { "CurrencyRewardComponents.root", new[] { "iconImage", "amountText" } },
+            { "ConsumableRewardComponents.root", new[] { "iconImage", "nameText", "descriptionText" } },
+            { "DailyDungeonStartPopup.startGameObjectRoot", new[] { "comeBackText" } },
+            { "DailyDungeonStartPopup.claimGameObjectRoot", new[] { "daysToGoText" } },
+            { "DailyRewardView.amountGameObjectRoot", new[] { "amountText" } },
+            { "DailyRewardView.currentGameObjectRoot", new[] { "currentDayText" } },
+            { "DailyRewardView.activeGameObjectRoot", new[] { "dayText", "rewardIcon", "amountGameObjectRoot", "currentGameObjectRoot" } },
+            { "CustomizationItemView.costLabelParent", new[] { "actionButtonCost", "costImage" } },
+            { "CustomizationItemView.actionButton", new[] { "actionButtonText", "costLabelParent" } },
+            { "CustomizationItemView.equipedParent", new[] { "itemInfoTextEquiped" } },
+            { "HeroMenuItemView.upgradeCostGameObjectRoot", new[] { "upgradeCostText" } },
+            { "HeroMenuView.amountToggleBtn", new[] { "denominationText" } },
+            { "HeroMenuView.variationNotifyIcon", new[] { "variationNotifyText" } },
+            { "SkillView.skillCooldownIcon", new[] { "timerText" } },
+            { "CustomizationTabView.notifyIcon", new[] { "notifyCountText" } },
+            { "AchievementScreenItemView.m_CollectRewardButton", new[] { "buttonText" } },
         };
 
         /// <summary>
@@ -211,7 +240,7 @@ namespace Start
 
         private void BuildMainScene()
         {
-            var filler = new SceneFiller(CountOf, s_Companions, SceneValues());
+            var filler = new SceneFiller(CountOf, s_Companions, SceneValues(), s_Groups);
             Camera camera = filler.Share(NewRoot("Main Camera").AddComponent<Camera>());
             camera.tag = "MainCamera";
 
@@ -255,6 +284,8 @@ namespace Start
                 partObject.transform.SetParent(stage.transform, false);
                 partObject.AddComponent<SpriteRenderer>();
                 partObject.AddComponent<TintFlash>();
+                // Hidden until its perk is owned: PerkModel shows it then.
+                partObject.SetActive(false);
             }
             views.Add(filler.Place<RiftView>(app.fullSceneGameplayObjects, "RiftView"));
             views.Add(filler.Place<CrowdView>(app.fullSceneGameplayObjects, "CrowdView"));
@@ -291,15 +322,27 @@ namespace Start
             // Not serialized: the boss's animator is handed to the view from outside it.
             boss.bossAnimator = filler.Add<Animator>(app.bossSceneGameplayObjects, "BossAnimator");
             views.Add(boss);
-            filler.Add<BossSceneTrigger>(app.bossSceneGameplayObjects, "BossSceneTrigger");
 
             m_GameplayView = (GameplayView)views[0];
             filler.Fill(m_GameplayView, m_GameplayView.transform);
             // Onboarding points at the gameplay screen's own fight boss button.
             views.OfType<OnboardingView>().First().fightBossButton = m_GameplayView.fightBossButton;
             views.ForEach(view => filler.Fill(view, view.transform));
+            // The encore moment covers the whole screen, outside the encore menu that the encore closes.
+            views.OfType<PrestigeMenuView>().First().momentView.transform.SetParent(app.uiRoot.transform, false);
             // The boss scene's layers wait hidden until a boss fight starts its sequence.
             new[] { boss.stageAnimator, boss.bossAnimator, boss.heroAnimator, boss.flareAnimator }.ToList().ForEach(layer => layer.gameObject.SetActive(false));
+            // The stage layer's clips call the trigger beside its animator: the intro brings the layers
+            // in and hides the full scene, the outtro shows it again and ends the boss scene.
+            boss.stageAnimator.gameObject.AddComponent<BossSceneTrigger>().m_MainView = boss;
+            boss.stageAnimator.stateEvents["IntroAnimation"] = new List<(float, string, object)>
+            {
+                (0.2f, "TriggerAnimation", BossSceneView.EBossSceenSequence.BossIntro),
+                (0.4f, "TriggerAnimation", BossSceneView.EBossSceenSequence.HeroIntro),
+                (0.6f, "TriggerAnimation", BossSceneView.EBossSceenSequence.BurstFlare),
+                (0.8f, "SwapFullScene", null),
+            };
+            boss.stageAnimator.stateEvents["Outtro"] = new List<(float, string, object)> { (0.5f, "SwapFullScene", null), (1f, "HideBossScene", null) };
             WireOptionsMenu(filler, (OptionsMenuView)views.First(v => v is OptionsMenuView));
             // The original scene's openers of the achievement screen and, on it, the stat screen.
             var achievements = (AchievementScreenView)views.First(v => v is AchievementScreenView);
@@ -318,6 +361,18 @@ namespace Start
             Animator ticket = app.uiRoot.GetComponentsInChildren<ConfirmPrestigePopupView>(true)[0].GetComponent<Animator>();
             ticket.triggerStates["StartTicketRip"] = "TicketRipped";
             ticket.stateTags["TicketRipped"] = "Complete";
+            // The daily dungeon's states: its button shows while a run can start or resume, the timer
+            // while the dungeon is open.
+            Animator daily = app.uiRoot.GetComponentsInChildren<DailyDungeonView>(true)[0].GetComponent<Animator>();
+            foreach (DailyDungeonView.EState state in Enum.GetValues(typeof(DailyDungeonView.EState)))
+            {
+                daily.parameterStates["State=" + (int)state] = state.ToString();
+                daily.stateObjects[state.ToString()] = new Dictionary<string, bool>
+                {
+                    { "startDungeonButton", state == DailyDungeonView.EState.Avalible || state == DailyDungeonView.EState.Active },
+                    { "timerText", state != DailyDungeonView.EState.Disabled },
+                };
+            }
             // The data assets the scene's views point at.
             FacebookPopupView facebook = ((HeroInfoView)views.First(v => v is HeroInfoView)).facebookPopup;
             facebook.facebookBandana = m_DataContainer.bandanaVariationData.Find(IsFacebookOutfit);

@@ -13,7 +13,8 @@ namespace Start
     /// list of them, or a [Serializable] class holding them) gets a child object named after the
     /// field, with that component, filled in turn. A field whose type the scene already holds once
     /// (a top-level view, the camera) points at that one. A field named "...prefab..." gets an object
-    /// kept out of the scene (UnityHost.NewPrefab) for Instantiate to clone.
+    /// kept out of the scene (UnityHost.NewPrefab) for Instantiate to clone. A field's object that the
+    /// code shows or hides as a group holds the objects of the fields named for it.
     /// </summary>
     public class SceneFiller
     {
@@ -23,18 +24,21 @@ namespace Start
         private readonly Func<string, int> m_CountOf;
         private readonly Dictionary<string, Type[]> m_Companions;
         private readonly Dictionary<string, object> m_Values;
+        private readonly Dictionary<string, string[]> m_Groups;
 
         /// <summary>
         /// countOf answers the element count of an empty list field, by "Type.field", or -1: then a
         /// list of art gets one placeholder and any other list stays empty. companions names the
         /// components an object carries beside a component of a type (by type name) or beside a
-        /// field's (by "Type.field"). values holds the scene's own settings, by "Type.field".
+        /// field's (by "Type.field"). values holds the scene's own settings, by "Type.field". groups names
+        /// the fields of the same owner whose objects a group's object holds, by "Type.field" of the group.
         /// </summary>
-        public SceneFiller(Func<string, int> countOf, Dictionary<string, Type[]> companions, Dictionary<string, object> values)
+        public SceneFiller(Func<string, int> countOf, Dictionary<string, Type[]> companions, Dictionary<string, object> values, Dictionary<string, string[]> groups = null)
         {
             m_CountOf = countOf;
             m_Companions = companions;
             m_Values = values;
+            m_Groups = groups ?? new Dictionary<string, string[]>();
         }
 
         /// <summary>
@@ -78,7 +82,22 @@ namespace Start
                         FillField(owner, f, t.Name + "." + f.Name, host, depth);
                     }
                 }
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (m_Groups.TryGetValue(t.Name + "." + f.Name, out string[] members))
+                    {
+                        foreach (string member in members)
+                        {
+                            TransformOf(t.GetField(member, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(owner)).SetParent(TransformOf(f.GetValue(owner)), false);
+                        }
+                    }
+                }
             }
+        }
+
+        private static Transform TransformOf(object obj)
+        {
+            return obj is GameObject go ? go.transform : ((Component)obj).transform;
         }
 
         private void FillField(object owner, FieldInfo f, string key, Transform host, int depth)

@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine: Animator and AudioSource record what they were told; AudioSettings' clock.
+// Stand-in for the Unity engine: Animator and AudioSource record what they were told (an Animator's states do what
+// the host names of them); AudioSettings' clock.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -18,7 +19,8 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>No animation runs: the parameters, triggers and last state played are kept for readers.</summary>
+    /// <summary>No animation runs: the parameters, triggers and last state played are kept for readers. A state the host
+    /// names shows or hides objects below the animator and sends its clip's events as it plays.</summary>
     public class Animator : Behaviour
     {
         readonly Dictionary<string, object> m_Parameters = new Dictionary<string, object>();
@@ -30,6 +32,18 @@ namespace UnityEngine
 
         /// <summary>Trigger -> the state it leads to (the controller asset's transitions; the host may fill it).</summary>
         public Dictionary<string, string> triggerStates { get; } = new Dictionary<string, string>();
+
+        /// <summary>"Parameter=value" -> the state an integer parameter's value leads to (the controller's transitions; the host may fill it).</summary>
+        public Dictionary<string, string> parameterStates { get; } = new Dictionary<string, string>();
+
+        /// <summary>State name -> the objects below the animator, by path, that its clip shows (true) or hides (false) (the host may fill it).</summary>
+        public Dictionary<string, Dictionary<string, bool>> stateObjects { get; } = new Dictionary<string, Dictionary<string, bool>>();
+
+        /// <summary>State name -> its clip's events: the seconds into the clip, the message sent to the animator's object and
+        /// its argument (the clip's animation events; the host may fill it).</summary>
+        public Dictionary<string, List<(float time, string message, object argument)>> stateEvents { get; } = new Dictionary<string, List<(float, string, object)>>();
+
+        float m_StateTime;
 
         public string lastState
         {
@@ -61,6 +75,7 @@ namespace UnityEngine
         {
             m_States.Clear();
             m_Triggers.Clear();
+            m_StateTime = 0;
         }
 
         public void SetTrigger(string name)
@@ -73,7 +88,14 @@ namespace UnityEngine
         }
         public void ResetTrigger(string name) { m_Triggers.Remove(name); }
         public void SetBool(string name, bool value) { m_Parameters[name] = value; }
-        public void SetInteger(string name, int value) { m_Parameters[name] = value; }
+        public void SetInteger(string name, int value)
+        {
+            m_Parameters[name] = value;
+            if (parameterStates.TryGetValue(name + "=" + value, out string state) && state != lastState)
+            {
+                Play(state);
+            }
+        }
 
         public void Play(string stateName)
         {
@@ -83,6 +105,37 @@ namespace UnityEngine
         public void Play(string stateName, int layer, float normalizedTime)
         {
             m_States[layer < 0 ? 0 : layer] = stateName;
+            if (layer > 0)
+            {
+                return;
+            }
+            m_StateTime = 0;
+            if (stateObjects.TryGetValue(stateName, out Dictionary<string, bool> objects))
+            {
+                foreach (KeyValuePair<string, bool> shown in objects)
+                {
+                    transform.Find(shown.Key).gameObject.SetActive(shown.Value);
+                }
+            }
+        }
+
+        /// <summary>A frame of the current state's clip: the events it passes are sent, until one changes the state.</summary>
+        internal void Tick(float deltaTime)
+        {
+            string state = lastState;
+            float from = m_StateTime;
+            m_StateTime += deltaTime;
+            if (state == null || !stateEvents.TryGetValue(state, out var events))
+            {
+                return;
+            }
+            foreach (var e in events)
+            {
+                if (e.time >= from && e.time < m_StateTime && lastState == state && isActiveAndEnabled)
+                {
+                    gameObject.SendMessage(e.message, e.argument);
+                }
+            }
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)

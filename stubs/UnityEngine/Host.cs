@@ -19,7 +19,8 @@
 //   UnityHost.RebuildGraphics()                          - rebuild the meshes of graphics marked dirty
 //   read-outs: logs, exceptions, javaCalls, openedUrls, guiLabels, debugLines, quitRequested; silent (no stderr)
 //   Host-settable engine values: Application.internetReachability/systemLanguage/bundleIdentifier,
-//   Screen.width/height, SystemInfo.deviceType, Shader.renderQueue.
+//   Screen.width/height, SystemInfo.deviceType, Shader.renderQueue; an Animator's controller and clips
+//   (triggerStates, stateTags, parameterStates, stateObjects, stateEvents).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -220,6 +221,16 @@ namespace UnityEngine
                 if (!c.m_Done && c.m_StartFrame != Time.frameCount && (c.m_WaitFor == null || c.m_WaitFor.m_Done) && c.m_ResumeAt <= Time.s_Time + 1e-6)
                 {
                     Step(c);
+                }
+            }
+            foreach (GameObject go in s_Objects.ToArray())
+            {
+                foreach (Component c in go.m_Components.ToArray())
+                {
+                    if (c is Animator animator && Alive(animator) && !go.isAsset)
+                    {
+                        animator.Tick(dt);
+                    }
                 }
             }
             Pass("LateUpdate");

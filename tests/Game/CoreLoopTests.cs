@@ -75,9 +75,9 @@ namespace Tests.Game
             Assert.Equal(Math.Ceiling(data.formulaData.CalculateEnemyHealth(1) * data.formulaData.m_BossHealthMultiplier), data.enemyModel.enemyMaxHealth);
             Assert.Equal("IntroAnimation", boss.stageAnimator.lastState);
             Assert.Contains("bossTimerText: 30", ScreenOf(m_Scene));
-            // The boss scene's clips call these as animation events.
-            Find<BossSceneTrigger>().TriggerAnimation(BossSceneView.EBossSceenSequence.BossIntro);
-            Find<BossSceneTrigger>().SwapFullScene();
+            // The intro clip's events bring the boss, hero and flare layers in and hide the full scene.
+            m_Scene.Command("wait 1", Console.Out);
+            Assert.True(boss.bossAnimator.gameObject.activeSelf && boss.heroAnimator.gameObject.activeSelf && boss.flareAnimator.gameObject.activeSelf);
             Assert.False(boss.fullSceneGameObjects.activeSelf);
 
             for (int i = 0; i < 100 && data.gameplayModel.isBossFight; i++)
@@ -87,9 +87,9 @@ namespace Tests.Game
 
             Assert.Equal(2, data.progressionModel.stageProgression);
             Assert.Equal("Outtro", boss.stageAnimator.lastState);
-            Find<BossSceneTrigger>().SwapFullScene();
-            Find<BossSceneTrigger>().HideBossScene();
+            m_Scene.Command("wait 1.1", Console.Out);
             Assert.False(boss.stageAnimator.gameObject.activeSelf);
+            Assert.False(boss.bossAnimator.gameObject.activeSelf);
             Assert.True(boss.fullSceneGameObjects.activeSelf);
             Assert.Equal(EGameplayState.Progression, data.gameplayModel.currentState);
             Assert.True(UnityHost.exceptions.Count == 0, string.Join("\n", UnityHost.exceptions));
@@ -116,6 +116,12 @@ namespace Tests.Game
             m_Scene.Command("click continueButton", Console.Out);
             Assert.True(m_Scene.Command("click fightBossButton", Console.Out));
             Assert.Equal(EGameplayState.MiniBoss, data.gameplayModel.currentState);
+
+            // A boss left ends its scene the same way: back to the grind with the full scene shown.
+            Run(m_Scene, "wait 1", "click leaveBossButton", "wait 1.1");
+            Assert.Equal(EGameplayState.Grind, data.gameplayModel.currentState);
+            Assert.False(Find<BossSceneView>().stageAnimator.gameObject.activeSelf);
+            Assert.True(Find<BossSceneView>().fullSceneGameObjects.activeSelf);
             Assert.Empty(UnityHost.exceptions);
         }
 
@@ -150,7 +156,7 @@ namespace Tests.Game
 
             data.currencyModel.AddSoftCurrency(data.sidekickModelList[0].nextLevelCost);
             m_Scene.Command("click m_MenuButtons[1]/menuButton", Console.Out);
-            Assert.True(m_Scene.Command("click sidekickItemPrefab(Clone)/lvlUpBtn", Console.Out));
+            Assert.True(m_Scene.Command("click activeContent/lvlUpBtn", Console.Out));
             m_Scene.Command("wait 2", Console.Out);
 
             Assert.NotNull(SourceOf("Band0"));

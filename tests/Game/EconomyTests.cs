@@ -30,10 +30,17 @@ namespace Tests.Game
             Assert.Equal(1, data.progressionModel.stageProgression);
             Assert.Equal(reward, data.progressionModel.prestigePoints);
             Assert.Contains("GameplayView/stageText: Gig 1", ScreenOf(scene));
+            Assert.Contains("momentView/resultsRoot/pointsGainedText: +" + reward, ScreenOf(scene));
 
-            Run(scene, "click m_MenuButtons[2]/menuButton", "click purchasePerksButton", "click perkForSalePrefab(Clone)/purchaseButton", "click confirmFanSacrifice/confirmButton");
+            Run(scene, "click momentView/resultsRoot/continueButton", "click m_MenuButtons[2]/menuButton", "click purchasePerksButton",
+                "click perkForSalePrefab(Clone)/purchaseButton", "click confirmFanSacrifice/confirmButton");
             PerkModel perk = data.perkModelList.Single(x => x.level > 0);
             Assert.Equal(reward - perk.purchaseCost, data.progressionModel.prestigePoints);
+            // Its stage part shows, and the perks for sale went with the purchase screen.
+            StageView stage = Find<StageView>();
+            Assert.True(stage.transform.Find(perk.perkData.stagePartNumber.ToString("00") + "StagePart").gameObject.activeSelf);
+            Assert.Single(stage.GetComponentsInChildren<SpriteRenderer>());
+            Assert.False(scene.Click("perkForSalePrefab(Clone)/purchaseButton"));
             int points = data.progressionModel.prestigePoints;
             int upgradeCost = perk.upgradeCost;
             Run(scene, "click levelUpBtn", "click fanSacrifice");

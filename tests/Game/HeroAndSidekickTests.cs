@@ -33,10 +33,10 @@ namespace Tests.Game
             Assert.Contains("HeroMenuView/heroItemView/itemLevelText: Lv. 2", ScreenOf(m_Scene));
 
             Run(m_Scene, "click amountToggleBtn");
-            Assert.Contains("HeroMenuView/denominationText: x10", ScreenOf(m_Scene));
+            Assert.Contains("HeroMenuView/amountToggleBtn/denominationText: x10", ScreenOf(m_Scene));
 
             Run(m_Scene, "click amountToggleBtn", "click amountToggleBtn", "click heroItemView/upgradeButton");
-            Assert.Contains("HeroMenuView/denominationText: Max", ScreenOf(m_Scene));
+            Assert.Contains("HeroMenuView/amountToggleBtn/denominationText: Max", ScreenOf(m_Scene));
             Assert.True(data.heroModel.level >= data.skillModelList[0].unlockLevel);
 
             data.currencyModel.AddSoftCurrency(data.skillModelList[0].nextLevelCost);
@@ -51,10 +51,23 @@ namespace Tests.Game
             data.currencyModel.AddSoftCurrency(100);
             Run(m_Scene, "click m_MenuButtons[1]/menuButton", "click lvlUpBtn");
             Assert.Equal(1, data.sidekickModelList[0].level);
-
             double health = data.enemyModel.enemyHealth;
             RunUntil(m_Scene, "wait 0.1", () => data.enemyModel.enemyHealth < health);
             Assert.True(data.enemyModel.enemyHealth < health);
+
+            // Only the revealed bandmates (the first two now) can be hired, whatever the gold.
+            data.currencyModel.AddSoftCurrency(1e6);
+            Run(m_Scene, "wait 0.1");
+            Assert.False(m_Scene.Click("lvlUpBtn#3"));
+            Assert.Equal(0, data.sidekickModelList[2].level);
+
+            // Ten levels past the first skill's level are paid for and play the unlock effect.
+            Run(m_Scene, "click denominationBtn", "wait 0.1");
+            double gold = data.currencyModel.softCurrency - data.sidekickModelList[0].nextLevelCost;
+            Run(m_Scene, "click lvlUpBtn");
+            Assert.Equal(11, data.sidekickModelList[0].level);
+            Assert.Equal(gold, data.currencyModel.softCurrency);
+
 
             Run(m_Scene, "click heroBtn");
             Assert.Contains("SidekickInfoView/sidekickNameText", ScreenOf(m_Scene));
@@ -111,6 +124,18 @@ namespace Tests.Game
             Assert.True(outfit.unlocked);
             Assert.Equal(0, data.currencyModel.hardCurrency);
             Assert.Equal(critDamage + outfit.variationData.buffAmount, data.heroModel.criticalDamage, 6);
+            Assert.Empty(UnityHost.exceptions);
+        }
+
+        [Fact]
+        public void TheFollowRewardUnlocksTheFollowerOutfitsOnce()
+        {
+            double chance = data.heroModel.criticalChance;
+            Run(m_Scene, "click m_MenuButtons[0]/menuButton", "click customizeHeroButton", "click shopOutfitSetButton", "click m_DefaultObject");
+            Assert.Equal(chance + 0.01, data.heroModel.criticalChance, 6);
+
+            Assert.False(m_Scene.Click("shopOutfitSetButton"));
+            Assert.Equal(chance + 0.01, data.heroModel.criticalChance, 6);
             Assert.Empty(UnityHost.exceptions);
         }
 

@@ -17,6 +17,7 @@ namespace Tests.Game
         public void AWonDailyDungeonGrantsTheDailyRewardAndCountsTheDay()
         {
             GameScene scene = StartGame();
+            Assert.False(scene.Click("startDungeonButton"));
             Run(scene, "tap 600", "click startDungeonButton", "click confirmButton", "tap 400");
             DailyDungeonModel dungeon = scene.dataContainer.dailyDungeonModel;
             Assert.Contains("claimButton", ScreenOf(scene));
@@ -27,6 +28,9 @@ namespace Tests.Game
 
             Assert.Equal(1, dungeon.consecutiveDays);
             Assert.True(scene.dataContainer.currencyModel.softCurrency > gold);
+            // Claimed for today: the button is gone until tomorrow.
+            Assert.False(scene.Click("startDungeonButton"));
+            Assert.Equal(1, dungeon.consecutiveDays);
             Assert.Empty(UnityHost.exceptions);
         }
 
@@ -36,7 +40,9 @@ namespace Tests.Game
             GameScene first = StartGame(true);
             Run(first, new[] { "click debugMenuButton" }.Concat(Enumerable.Repeat("click increaseStageButton", 12))
                 .Concat(new[] { "click backButton", "click m_MenuButtons[2]/menuButton", "click prestigeBtn", "click ConfirmedPressed", "wait 5",
-                    "click tournamentButton", "click confirmButton" }).ToArray());
+                    "click tournamentButton", "click confirmButton", "wait 2" }).ToArray());
+            // Joining plays the encore moment: a second encore.
+            Assert.Equal(2, first.dataContainer.statTrackingModel[Data.StatTrackingData.EStatType.Encores]);
             RunUntil(first, "tap", () => first.dataContainer.progressionModel.stageProgression == 2);
             first.Command("click tournamentButton", Console.Out);
             TournamentModel tournament = first.dataContainer.tournamentModel;
