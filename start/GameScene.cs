@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using Assets.Scripts;
 using Data;
+using HfxLocalization.UI;
 using Gameplay;
 using Gameplay.Views;
 using PrivoDex.Font;
@@ -29,7 +30,7 @@ namespace Start
         public const float k_FrameTime = 1f / 30f;
         private const int k_SettleFrames = 3;
         private const string k_FontName = "Fonts/StringParticleFont";
-        public const string k_Commands = "commands: tap [n], click <name>, wait <seconds>, pause, resume, key <key>, show, quit";
+        public const string k_Commands = "commands: tap [n], click <name>, wait <seconds>, pause, resume, notify <payload>, key <key>, show, quit";
         /// <summary>
         /// The inventory slots on screen: the collectable manager flies consumables to three slot tags.
         /// </summary>
@@ -329,7 +330,14 @@ namespace Start
             views.OfType<OnboardingView>().First().fightBossButton = m_GameplayView.fightBossButton;
             views.ForEach(view => filler.Fill(view, view.transform));
             // The encore moment covers the whole screen, outside the encore menu that the encore closes.
-            views.OfType<PrestigeMenuView>().First().momentView.transform.SetParent(app.uiRoot.transform, false);
+            PrestigeMenuView prestige = views.OfType<PrestigeMenuView>().First();
+            prestige.momentView.transform.SetParent(app.uiRoot.transform, false);
+            // The idle ability cell sits in the hero menu's grid; onboarding points at it and at the encore menu's popups.
+            var idleAbility = filler.Add<IdleAbilityView>(views.OfType<HeroMenuView>().First().transform, "IdleAbilityView");
+            OnboardingView onboarding = views.OfType<OnboardingView>().First();
+            onboarding.bonusMultiplierButton = idleAbility.startTimerButton.gameObject;
+            onboarding.confirmPrestigePopupView = prestige.confirmPopup;
+            onboarding.confirmFanSacrificePopupView = prestige.confirmFanSacrifice;
             // The boss scene's layers wait hidden until a boss fight starts its sequence.
             new[] { boss.stageAnimator, boss.bossAnimator, boss.heroAnimator, boss.flareAnimator }.ToList().ForEach(layer => layer.gameObject.SetActive(false));
             // The stage layer's clips call the trigger beside its animator: the intro brings the layers
@@ -445,8 +453,9 @@ namespace Start
                 { "AchievementScreenItemView.rewardString", "$[4002]" },
                 { "AchievementScreenItemView.claimString", "$[4003]" },
                 { "ConfirmPrestigePopupView.prestigeMessage", "$[4004]" },
-                { "NotificationView.idleGoldNotificationMessage", "$[4010]" },
-                { "NotificationView.idleAbilityNotificationMessage", "$[4011]" },
+                // The idle reminders' texts are used as they are: the scene holds them in the player's language.
+                { "NotificationView.idleGoldNotificationMessage", TextLocalizationHelper.ExpandLocPlaceholders("$[4010]") },
+                { "NotificationView.idleAbilityNotificationMessage", TextLocalizationHelper.ExpandLocPlaceholders("$[4011]") },
                 { "NotificationView.hoursUntilIdleGoldNotifications", new[] { 2, 8 } },
                 { "NotificationView.newTournamentNotificationMessage", "$[4012]" },
                 { "NotificationView.endTournamentNotificationMessage", "$[4013]" },
@@ -682,6 +691,15 @@ namespace Start
                     UnityHost.ApplicationPause(false);
                     UnityHost.RunFrames(k_SettleFrames, k_FrameTime);
                     break;
+                case "notify":
+                    // The player opens the game from the notification: the payload arrives while the
+                    // game is in the background, then it comes back.
+                    if (!m_Paused)
+                    {
+                        Run("pause", "", output);
+                    }
+                    MSDK.StandIn_DeliverNotification(arg);
+                    return Run("resume", "", output);
                 case "key":
                     UnityHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
                     UnityHost.RunFrames(k_SettleFrames, k_FrameTime);

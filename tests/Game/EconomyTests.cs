@@ -140,6 +140,24 @@ namespace Tests.Game
         }
 
         [Fact]
+        public void TheIdleAbilityButtonOffersTheAdWhoseRewardStartsTheBoost()
+        {
+            GameScene scene = StartGame();
+            DataContainer data = scene.dataContainer;
+            Run(scene, "wait 6");
+            data.adModel.adLoaded = false;
+            Run(scene, "click m_MenuButtons[0]/menuButton", "click startTimerButton");
+            Assert.True(Find<AdUnavailablePopupDialogView>("unavaliblePopupDialog").isOpen);
+
+            data.adModel.adLoaded = true;
+            Run(scene, "click unavaliblePopupDialog/okButton", "click startTimerButton", "wait 1", "click yesButton", "wait 1", "click claimButton", "wait 1");
+
+            Assert.True(data.idleAbilityModel.bonusTimeRemaining > data.idleAbilityModel.bonusDuration - TimeSpan.FromMinutes(1));
+            Assert.Contains("IdleAbilityView/timerText: 3:59:", ScreenOf(scene));
+            Assert.Empty(UnityHost.exceptions);
+        }
+
+        [Fact]
         public void IdleEarningsUnderOneCoinShowNoPopupAfterAPause()
         {
             GameScene scene = StartGame();

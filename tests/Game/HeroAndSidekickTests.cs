@@ -68,7 +68,6 @@ namespace Tests.Game
             Assert.Equal(11, data.sidekickModelList[0].level);
             Assert.Equal(gold, data.currencyModel.softCurrency);
 
-
             Run(m_Scene, "click heroBtn");
             Assert.Contains("SidekickInfoView/sidekickNameText", ScreenOf(m_Scene));
             Run(m_Scene, "click closeViewBtn");
@@ -79,10 +78,16 @@ namespace Tests.Game
         [Fact]
         public void QuickBuyLevelsTheHeroAndTheNextSidekick()
         {
-            data.currencyModel.AddSoftCurrency(100);
-            Run(m_Scene, "click m_MenuButtons[0]/menuButton", "click heroItemView/upgradeButton", "click closeBtn", "click QuickBuyMainHeroView/levelUpButton");
+            // Exactly enough gold: the quick buy's tutorial step ends with the click it waits for.
+            Run(m_Scene, "tap", "wait 3");
+            data.currencyModel.AddSoftCurrency(data.formulaData.CalculateHeroCost(1) + data.formulaData.CalculateHeroCost(2) - data.currencyModel.softCurrency);
+            Run(m_Scene, "click m_MenuButtons[0]/menuButton", "click heroItemView/upgradeButton", "click closeBtn", "wait 0.5");
+            Assert.Equal("QuickBuyMainHeroSequence", data.onbaordingModel.currentSequence?.GetType().Name);
+            Run(m_Scene, "click QuickBuyMainHeroView/levelUpButton");
             Assert.Equal(3, data.heroModel.level);
+            Assert.Equal(0d, data.currencyModel.softCurrency);
 
+            data.currencyModel.AddSoftCurrency(100);
             Run(m_Scene, "click m_MenuButtons[1]/menuButton", "click lvlUpBtn", "click closeButton", "click QuickBuySidekickView/levelUpButton");
             Assert.Equal(2, data.sidekickModelList[0].level);
             Assert.Empty(UnityHost.exceptions);

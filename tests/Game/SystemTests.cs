@@ -59,11 +59,15 @@ namespace Tests.Game
             Run(scene, "click onTriggerDelegate", "wait 1", "click yesButton", "wait 1", "click claimButton", "wait 3");
             Assert.Equal(1, MSDK.Notification_IsRegisteredForPush());
             Run(scene, "click debugMenuButton", "click increaseSCButton", "click increaseSCButton", "click increaseSCButton", "click increaseSCButton",
-                "click backButton", "click m_MenuButtons[1]/menuButton", "click lvlUpBtn", "pause");
-            Assert.Contains(MSDK.StandIn_LocalNotifications(), n => n.scheduled && n.keyValues["type"] == "Gold");
+                "click backButton", "click m_MenuButtons[1]/menuButton", "click lvlUpBtn");
+            scene.dataContainer.statTrackingModel[Data.StatTrackingData.EStatType.Encores] = 1;
+            scene.dataContainer.statTrackingModel[Data.StatTrackingData.EStatType.HighestGigReached] = scene.dataContainer.tournamentData.minGigToStart;
+            Run(scene, "pause");
+            Assert.Contains(MSDK.StandIn_LocalNotifications(), n => n.scheduled && n.keyValues["type"] == "Gold" && !n.body.Contains("$[") && !n.body.Contains("{X}"));
+            Assert.Contains(MSDK.StandIn_LocalNotifications(), n => n.scheduled && n.keyValues["type"] == "New Tournament");
 
             Run(scene, "resume");
-            Assert.DoesNotContain(MSDK.StandIn_LocalNotifications(), n => n.scheduled);
+            Assert.Empty(MSDK.StandIn_LocalNotifications());
 
             Assert.True(MSDK.StandIn_DeliverNotification("[{\"custom\":{\"type\":\"Gold\"}}]"));
             Assert.True(scene.dataContainer.notificationModel.callbackDetected);
@@ -103,7 +107,7 @@ namespace Tests.Game
                 ("FirstEncoreSequence", () => d.progressionModel.stageProgression = d.formulaData.m_PrestigeOnboardingLevel, k_Continue,
                     () => { d.rewindMenuModel.RewindModels(); d.currencyModel.AddSoftCurrency(1e12); },
                     () => d.perkModelList.Find(perk => perk.perkData == d.perkTiers[0].m_Perks[0]).LevelUp(false)),
-                ("BonusMultiplierSequence", () => d.adModel.adLoaded = true, null, d.idleAbilityModel.SendButtonClickedEvent, null),
+                ("BonusMultiplierSequence", () => d.adModel.adLoaded = true, null, () => Run(scene, "click m_MenuButtons[0]/menuButton", "click startTimerButton", "wait 1", "click noButton"), null),
                 ("FailBossSequence", d.progressionModel.BossTimerExpired, k_Continue, null, null),
                 ("SidekickBurnoutSequence", () => d.sidekickModelList[0].StartBurnout(60f), k_Continue, null, null),
                 ("ConsumablesSequence", () => d.inventoryModel.AddConsumable(d.consumableData[0], false), k_Continue, null, null),
@@ -141,15 +145,17 @@ namespace Tests.Game
         }
 
         [Fact]
-        public void AnUpdatePayloadOpensTheNewVersionPopupOnResume()
+        public void NotifiedPayloadsOpenTheUpdatePopupTheShopAndTheIdleAbilityOffer()
         {
             GameScene scene = StartGame();
-            Run(scene, "pause");
-            MSDK.StandIn_DeliverNotification("[{\"custom\":{\"type\":\"update\"}}]");
-            Assert.Contains("updateButton", Run(scene, "resume"));
-
+            Assert.Contains("updateButton", Run(scene, "notify [{\"custom\":{\"type\":\"update\"}}]"));
             Assert.DoesNotContain("updateButton", Run(scene, "click updateButton"));
             Assert.Contains(UnityHost.openedUrls, url => url.Contains("play.google.com"));
+
+            Assert.Contains("restorePurchaseButton", Run(scene, "notify [{\"custom\":{\"type\":\"shop\"}}]"));
+
+            scene.dataContainer.adModel.adLoaded = true;
+            Assert.Contains("queryView/contextText", Run(scene, "notify [{\"custom\":{\"type\":\"Idle Ability\"}}]"));
         }
 
         [Fact]

@@ -137,6 +137,7 @@ namespace Assets.Scripts
 				NotificationView notificationView = notficationViews[0];
 				var heroMenuViews = uiRoot.GetComponentsInChildren<HeroMenuView>(true);
 				HeroMenuView heroMenuView = heroMenuViews[0];
+				var idleAbilityViews = uiRoot.GetComponentsInChildren<IdleAbilityView>(true);
 				var sidekickMenuViews = uiRoot.GetComponentsInChildren<SidekickMenuView>(true);
 				SidekickMenuView sidekickMenuView = sidekickMenuViews[0];
 				var prestigeMenuViews = uiRoot.GetComponentsInChildren<PrestigeMenuView>(true);
@@ -257,6 +258,7 @@ namespace Assets.Scripts
 
                 m_QuickBuyMainHeroController = new QuickBuyMainHeroController(dataContainer, quickBuyMainHeroView);
                 m_QuickBuySidekickController = new QuickBuySidekickController(dataContainer, quickBuySidekickView);
+                IdleAbilityController idleAbilityController = new IdleAbilityController(dataContainer, idleAbilityViews[0]);
 
 				HeroController heroController = new HeroController(dataContainer, heroView);
 				CollectableManagerController collectableController = new CollectableManagerController(dataContainer, collectableManagerViews);

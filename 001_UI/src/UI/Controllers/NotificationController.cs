@@ -230,7 +230,7 @@ namespace UI.Controllers
                 CancelAndDeleteNewTournamentNotification();
                 string message = TextLocalizationHelper.ExpandLocPlaceholders(m_MainView.newTournamentNotificationMessage);
                 newTournamentIsActive = true;
-                MSDK.msdk_LocalNotification notification = MSDK.Notification_CreateLocalNotification();
+                MSDK.msdk_LocalNotification notification = m_NewTournamentNotification = MSDK.Notification_CreateLocalNotification();
                 MSDK.Notification_SetBody(notification, message);
                 MSDK.Notification_AddKeyValue(notification, "type", "New Tournament");
                 MSDK.Notification_SetFireTime(notification, (uint)(timeToAdd.TotalSeconds));
@@ -255,7 +255,7 @@ namespace UI.Controllers
 
                 string message = TextLocalizationHelper.ExpandLocPlaceholders(m_MainView.endTournamentNotificationMessage);
 
-                MSDK.msdk_LocalNotification notification = MSDK.Notification_CreateLocalNotification();
+                MSDK.msdk_LocalNotification notification = m_TournamentOverNotification = MSDK.Notification_CreateLocalNotification();
                 tournamentOverIsActive = true;
                 MSDK.Notification_SetBody(notification, message);
                 MSDK.Notification_AddKeyValue(notification, "type", "Tournament Over");
@@ -280,7 +280,7 @@ namespace UI.Controllers
                     CancelAndDeleteDailyDungeonNotification();
                     string message = TextLocalizationHelper.ExpandLocPlaceholders(m_MainView.newDailyDungeonNotificationMessage);
 
-                    MSDK.msdk_LocalNotification notification = MSDK.Notification_CreateLocalNotification();
+                    MSDK.msdk_LocalNotification notification = m_NewDailyDungeonNotification = MSDK.Notification_CreateLocalNotification();
                     newDailyDungeonIsActive = true;
 
                     MSDK.Notification_SetBody(notification, message);
@@ -427,20 +427,8 @@ namespace UI.Controllers
             m_AdModel.OnAdLoaded();
             // The ad flow needs network access and a loaded ad. Without both, nothing is shown and
             // the callback stays pending.
-            if (Application.internetReachability != NetworkReachability.NotReachable && m_AdModel.adLoaded)
+            if (m_IdleAbilityModel.OfferBoost())
             {
-                m_AdModel.OnStateGenerateAd(
-                m_IdleAbilityModel.idleAbilityData.queryDialogText,
-                m_IdleAbilityModel.idleAbilityData.queryDialogRewardText,
-                m_IdleAbilityModel.idleAbilityData.queryDialogRewardIcon,
-                m_IdleAbilityModel.idleAbilityData.claimDialogText,
-                m_IdleAbilityModel.idleAbilityData.claimDialogRewardText,
-                m_IdleAbilityModel.idleAbilityData.claimDialogRewardIcon,
-                m_IdleAbilityModel.StartBoost,
-                false,
-                false,
-                false,
-                string.Empty);
                 m_NotificationModel.callbackMessage = string.Empty;
                 m_NotificationModel.callbackDetected = false;
             }

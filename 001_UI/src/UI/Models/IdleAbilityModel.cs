@@ -2,6 +2,7 @@ using System;
 using BelroLix.Domain;
 using Data;
 using Scripts;
+using UnityEngine;
 
 namespace UI.Models
 {
@@ -59,15 +60,42 @@ namespace UI.Models
 		}
 
 		/// <summary>
-		/// The boost button was pressed; its controller then offers the ad with StartBoost as the
-		/// reward.
+		/// The boost button was pressed; its controller then offers the ad (OfferBoost). The
+		/// listeners are those of the click.
 		/// </summary>
 		public void SendButtonClickedEvent()
 		{
-			if (onButtonClickedEvent != null)
+			OnButtonClicked handler = onButtonClickedEvent;
+			if (handler != null)
 			{
-				m_UpdateEvents.AddEvent(() => { onButtonClickedEvent(); });
+				m_UpdateEvents.AddEvent(() => { handler(); });
 			}
+		}
+
+		/// <summary>
+		/// Offers the ad whose reward is StartBoost; false when none can be shown (no network or no
+		/// ad loaded).
+		/// </summary>
+		public bool OfferBoost()
+		{
+			AdModel adModel = m_DataContainer.adModel;
+			if (Application.internetReachability == NetworkReachability.NotReachable || !adModel.adLoaded)
+			{
+				return false;
+			}
+			adModel.OnStateGenerateAd(
+				idleAbilityData.queryDialogText,
+				idleAbilityData.queryDialogRewardText,
+				idleAbilityData.queryDialogRewardIcon,
+				idleAbilityData.claimDialogText,
+				idleAbilityData.claimDialogRewardText,
+				idleAbilityData.claimDialogRewardIcon,
+				StartBoost,
+				false,
+				false,
+				false,
+				string.Empty);
+			return true;
 		}
 
 		/// <summary>

@@ -18,15 +18,16 @@ namespace UI.Models
 
         /// <summary>
         /// Listeners are notified through the view update queue, not called straight away. Nothing
-        /// is queued when no one has subscribed.
+        /// is queued when no one has subscribed; the listeners are those of the click.
         /// </summary>
         public void SendButtonClickedEvent()
         {
-            if(onQuickBuyButtonClicked != null)
+            OnQuickBuyButtonClicked handler = onQuickBuyButtonClicked;
+            if(handler != null)
             {
                 m_UpdateEvents.AddEvent(() =>
                 {
-                    onQuickBuyButtonClicked();
+                    handler();
                 });
             }
         }

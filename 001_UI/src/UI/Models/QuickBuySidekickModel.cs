@@ -64,11 +64,12 @@ namespace UI.Models
         /// </summary>
         public void SendButtonClickedEvent()
         {
-            if (onQuickBuyButtonClicked != null)
+            OnQuickBuyButtonClicked handler = onQuickBuyButtonClicked;
+            if (handler != null)
             {
                 m_UpdateEvents.AddEvent(() =>
                 {
-                    onQuickBuyButtonClicked();
+                    handler();
                 });
             }
         }
