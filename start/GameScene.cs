@@ -30,7 +30,7 @@ namespace Start
         public const float k_FrameTime = 1f / 30f;
         private const int k_SettleFrames = 3;
         private const string k_FontName = "Fonts/StringParticleFont";
-        public const string k_Commands = "commands: tap [n], click <name>, wait <seconds>, pause, resume, notify <payload>, key <key>, show, quit";
+        public const string k_Commands = "commands: tap [n], click <name>, slide <name> <value>, wait <seconds>, pause, resume, notify <payload>, key <key>, show, quit";
         /// <summary>
         /// The inventory slots on screen: the collectable manager flies consumables to three slot tags.
         /// </summary>
@@ -38,6 +38,11 @@ namespace Start
         private const int k_CreditLines = 6;
         private const string k_PermissionGranter = "AndroidPermissionGranter";
         private const string k_PermissionPlugin = "com.valdemex.hfx.unityplugins.AndroidPermissionGranter";
+        /// <summary>
+        /// The scene's own links: the privacy policy and the contact address.
+        /// </summary>
+        private const string k_PrivacyUrl = "https://www.example.com/privacy";
+        private const string k_ContactUrl = "mailto:support@example.com";
 
         /// <summary>
         /// Objects a scene's saved views carry beside their own component (by component type) or beside
@@ -194,7 +199,7 @@ namespace Start
         /// </summary>
         private void BuildLoadingScene()
         {
-            var filler = new SceneFiller(key => -1, s_Companions, new Dictionary<string, object>());
+            var filler = new SceneFiller(key => -1, s_Companions, new Dictionary<string, object> { { "PrivacyPolicyPopupView.privacyPolicyLink", k_PrivacyUrl } });
             filler.Share(NewRoot("LoadingScreen").AddComponent<LoadingScreen>());
             NewRoot("OnlineServiceFacade").AddComponent<OnlineServiceFacade>();
             var privacy = NewRoot("PrivacyPolicyPopupView").AddComponent<PrivacyPolicyPopupView>();
@@ -267,8 +272,10 @@ namespace Start
                 filler.Fill(debug, debug.transform);
                 // Its sliders span every amount they show.
                 debug.GetComponentsInChildren<Slider>(true).ToList().ForEach(slider => slider.maxValue = float.MaxValue);
-                // The development scene's button that shows the debug menu.
-                AddOpener(app.uiRoot.transform, "debugMenuButton", () => debug.gameObject.SetActive(true));
+                // Hidden until the development scene's button shows it through its controller.
+                debug.gameObject.SetActive(false);
+                AddOpener(app.uiRoot.transform, "debugMenuButton", () => ((DebugMenuController)typeof(AppLayer)
+                    .GetField("m_DebugMenuController", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(app)).ShowView());
             }
             app.genericPopupView = filler.Share(filler.Place<PopupBaseView>(app.uiRoot.transform, "GenericPopupView"));
             filler.Share(MakeStringParticles(app.uiRoot.transform, camera));
@@ -355,7 +362,12 @@ namespace Start
             // The original scene's openers of the achievement screen and, on it, the stat screen.
             var achievements = (AchievementScreenView)views.First(v => v is AchievementScreenView);
             AddOpener(m_GameplayView.transform, "achievementsButton", achievements.OpenPopup);
-            AddOpener(achievements.transform, "statsButton", () => views.OfType<StatsScreenView>().First().gameObject.SetActive(true));
+            StatsScreenView stats = views.OfType<StatsScreenView>().First();
+            AddOpener(achievements.transform, "statsButton", stats.OpenPopup);
+            AddOpener(stats.transform, "closeButton", stats.ClosePopup);
+            ShopMenuView shop = views.OfType<ShopMenuView>().First();
+            shop.fullInventoryPopup.title.SetTemplateText("$[4022]");
+            shop.fullInventoryPopup.bodyText.SetTemplateText("$[4060]");
             m_GameplayView.bossTimerText.transform.SetParent(m_GameplayView.bossTimerRoot.transform, false);
             m_GameplayView.bossTimerBar.transform.SetParent(m_GameplayView.bossTimerRoot.transform, false);
             m_GameplayView.softCurrencyText.tag = app.collectableManagerViews.scCollectionPointTag;
@@ -478,6 +490,11 @@ namespace Start
                 { "OnboardingView.startTappingText", "$[4035]" },
                 { "OptionsMenuView.notificationOnMessage", "$[4050]" },
                 { "OptionsMenuView.notificationOffMessage", "$[4051]" },
+                { "OptionsMenuView.privacyURL", k_PrivacyUrl },
+                { "OptionsMenuView.contactUsURL", k_ContactUrl },
+                { "ConfirmFanSacrificeView.purchaseMessage", "$[4061]" },
+                { "ConfirmFanSacrificeView.upgradeMessage", "$[4062]" },
+                { "SelectFanOrHCSacrificeView.upgradeMessage", "$[4063]" },
                 { "CreditsView.creditsFile", "Credits" },
                 { "CreditsView.scrollSpeed", 40f },
                 { "CreditsView.threshHoldHeight", 200f },
@@ -679,6 +696,12 @@ namespace Start
                         output.WriteLine("nothing active to click named " + arg);
                     }
                     break;
+                case "slide":
+                    if (!Slide(arg.Substring(0, arg.LastIndexOf(' ')), float.Parse(arg.Substring(arg.LastIndexOf(' ') + 1), System.Globalization.CultureInfo.InvariantCulture)))
+                    {
+                        output.WriteLine("nothing active to slide named " + arg);
+                    }
+                    break;
                 case "wait":
                     Wait(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture));
                     break;
@@ -763,6 +786,23 @@ namespace Start
         }
 
         /// <summary>
+        /// Drags the active slider named name (or whose path ends with it) to the value: its listeners run.
+        /// </summary>
+        public bool Slide(string name, float value)
+        {
+            Slider slider = Find<Slider>(name).FirstOrDefault(s => s.IsInteractable());
+            Guarded(() =>
+            {
+                if (slider != null)
+                {
+                    slider.value = value;
+                }
+            });
+            UnityHost.RunFrames(k_SettleFrames, k_FrameTime);
+            return slider != null;
+        }
+
+        /// <summary>
         /// Input reaches the game; as the engine does with input handlers, an exception is logged.
         /// </summary>
         private static void Guarded(Action input)
@@ -802,7 +842,7 @@ namespace Start
 
         /// <summary>
         /// The stand-in's screen: every active text with something in it, by its object path, then
-        /// the names to click the active buttons by.
+        /// the names to click the active buttons by, and the active sliders with their values.
         /// </summary>
         public List<string> Show()
         {
@@ -811,6 +851,11 @@ namespace Start
                 .Select(t => PathOf(t.transform) + ": " + t.text).ToList();
             IEnumerable<Button> buttons = UnityHost.Roots().SelectMany(root => root.GetComponentsInChildren<Button>()).Where(b => b.IsInteractable());
             screen.Add("buttons: " + string.Join(", ", buttons.Select(b => Find<Button>(b.name).Count() == 1 ? b.name : b.transform.parent.name + "/" + b.name)));
+            List<Slider> sliders = UnityHost.Roots().SelectMany(root => root.GetComponentsInChildren<Slider>()).Where(s => s.IsInteractable()).ToList();
+            if (sliders.Count > 0)
+            {
+                screen.Add("sliders: " + string.Join(", ", sliders.Select(s => s.name + " " + s.value.ToString(System.Globalization.CultureInfo.InvariantCulture))));
+            }
             return screen;
         }
 

@@ -49,7 +49,8 @@ namespace Tests.Game
 
             bool crit = data.statTrackingModel[Data.StatTrackingData.EStatType.TotalCriticalStrums] > 0;
             double damage = crit ? data.heroModel.tapDamage * data.heroModel.criticalDamage : data.heroModel.tapDamage;
-            Assert.Equal(health - damage, data.enemyModel.enemyHealth);
+            // A critical tap can kill the first enemy: the next one comes at full health.
+            Assert.Equal(health > damage ? health - damage : data.enemyModel.enemyMaxHealth, data.enemyModel.enemyHealth);
             Assert.True(Find<StringParticleAnimator>().GetNumParticles() > 0);
             for (int i = 0; i < 300 && (data.progressionModel.stageProgression == 1 || data.gameplayModel.isBossFight); i++)
             {

@@ -32,8 +32,9 @@ namespace Tests.Game
             Assert.Contains("GameplayView/stageText: Gig 1", ScreenOf(scene));
             Assert.Contains("momentView/resultsRoot/pointsGainedText: +" + reward, ScreenOf(scene));
 
-            Run(scene, "click momentView/resultsRoot/continueButton", "click m_MenuButtons[2]/menuButton", "click purchasePerksButton",
-                "click perkForSalePrefab(Clone)/purchaseButton", "click confirmFanSacrifice/confirmButton");
+            Assert.Contains("confirmFanSacrifice/bodyText: Spend ", Run(scene, "click momentView/resultsRoot/continueButton", "click m_MenuButtons[2]/menuButton",
+                "click purchasePerksButton", "click perkForSalePrefab(Clone)/purchaseButton"));
+            Run(scene, "click confirmFanSacrifice/confirmButton");
             PerkModel perk = data.perkModelList.Single(x => x.level > 0);
             Assert.Equal(reward - perk.purchaseCost, data.progressionModel.prestigePoints);
             // Its stage part shows, and the perks for sale went with the purchase screen.
@@ -43,7 +44,8 @@ namespace Tests.Game
             Assert.False(scene.Click("perkForSalePrefab(Clone)/purchaseButton"));
             int points = data.progressionModel.prestigePoints;
             int upgradeCost = perk.upgradeCost;
-            Run(scene, "click levelUpBtn", "click fanSacrifice");
+            Assert.Contains("selectFanOrHCSacrificeView/bodyText: Upgrade ", Run(scene, "click levelUpBtn"));
+            Run(scene, "click fanSacrifice");
             Assert.Equal(2, perk.level);
             Assert.Equal(points - upgradeCost, data.progressionModel.prestigePoints);
 
@@ -84,7 +86,7 @@ namespace Tests.Game
             }
             Assert.False(Find<FullInventoryPurchaseWarningPopupView>().isOpen);
 
-            Run(scene, "click m_SecondaryItemViewPrefab(Clone)/purchaseButton#6");
+            Assert.Contains("fullInventoryPopup/bodyText: Your inventory is full", Run(scene, "click m_SecondaryItemViewPrefab(Clone)/purchaseButton#6"));
             Assert.True(Find<FullInventoryPurchaseWarningPopupView>().isOpen);
 
             int level = data.heroModel.level;

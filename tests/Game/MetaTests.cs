@@ -99,6 +99,8 @@ namespace Tests.Game
             scene.Command("click statsButton", Console.Out);
 
             Assert.Contains("itemPrefab(Clone)/m_Field: 120", ScreenOf(scene));
+            Assert.DoesNotContain("StatsScreenView", Run(scene, "key escape"));
+            Assert.Contains("AchievementScreenView", ScreenOf(scene));
             Assert.Equal(120, scene.dataContainer.statTrackingModel[Data.StatTrackingData.EStatType.TapCount]);
             scene.dataContainer.statTrackingModel[Data.StatTrackingData.EStatType.Encores] = 1;
             scene.Command("wait 1", Console.Out);

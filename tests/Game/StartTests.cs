@@ -19,6 +19,8 @@ namespace Tests.Game
             GameScene scene = NewGame();
             Assert.NotNull(LoadingScreen.current);
             Assert.Equal("buttons: privacyPolicyButton, continueButton", ScreenOf(scene));
+            scene.Command("click privacyPolicyButton", Console.Out);
+            Assert.NotEmpty(UnityHost.openedUrls.Single());
 
             Assert.True(scene.Command("click continueButton", Console.Out));
 

@@ -29,6 +29,12 @@ namespace Tests.Game
             screen = Run(scene, "click okButton", "click creditsButton", "wait 6");
             Assert.Contains("CreditsView/creditLines", screen);
             Assert.Contains("notificationButton", Run(scene, "click creditsCloseButton"));
+
+            // The volumes follow their sliders into the saved options; the links open their addresses.
+            Run(scene, "slide guitarVolumeSlider 0.25", "slide bandmateVolumeSlider 0.5", "slide sidekickVolumeSlider 0.75", "click privacyButton", "click contactUsButton");
+            UI.Models.OptionsModel options = scene.dataContainer.optionsModel;
+            Assert.Equal((0.25f, 0.5f, 0.75f), (options.guitarVolume, options.bandVolume, options.sidekickVolume));
+            Assert.Equal(2, UnityHost.openedUrls.Count(url => url.Length > 0));
             Assert.Empty(UnityHost.exceptions);
         }
 
@@ -215,6 +221,14 @@ namespace Tests.Game
             Assert.Contains("stageText: Gig 2", Run(scene, "click decreaseSCButton", "click decreaseHCButton"));
             Assert.Equal(1, scene.dataContainer.currencyModel.softCurrency);
             Assert.Equal(0, scene.dataContainer.currencyModel.hardCurrency);
+
+            // A resumed save keeps its battle progress, and the menu opens on the current amounts.
+            Run(scene, "click backButton", "tap 3", "quit");
+            int battle = scene.dataContainer.progressionModel.battleProgression;
+            scene = StartGame(true);
+            Assert.Equal(battle, scene.dataContainer.progressionModel.battleProgression);
+            Assert.Contains("DebugMenuView/stageText: 2", Run(scene, "click debugMenuButton"));
+            Assert.Equal(battle, scene.dataContainer.progressionModel.battleProgression);
         }
     }
 }

@@ -83,6 +83,11 @@ namespace UnityEngine.UI
                 }
             }
         }
+
+        public void SetValueWithoutNotify(float input)
+        {
+            m_Value = Mathf.Clamp(input, minValue, maxValue);
+        }
     }
 
     public class ScrollRect : UIBehaviour

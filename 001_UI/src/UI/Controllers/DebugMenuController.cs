@@ -70,8 +70,8 @@ namespace UI.Controllers
 
 		public void ShowView()
 		{
-			UpdateView();
 			m_MainView.gameObject.SetActive(true);
+			UpdateView();
 		}
 
 		public void HideView()
@@ -90,7 +90,7 @@ namespace UI.Controllers
 
 		private void UpdateView()
 		{
-			// Refreshes are skipped while the menu is hidden; ShowView refreshes before activating
+			// Refreshes are skipped while the menu is hidden; ShowView refreshes once it is active
 			// so the first frame shows current values.
 			if(!m_MainView.gameObject.activeSelf)
 			{

@@ -74,13 +74,13 @@ namespace UI.Views
 			startRecordingGhostButton.gameObject.SetActive(!viewData.isRecording);
 			uploadGhostButton.gameObject.SetActive(viewData.isRecording);
 
-			//sliders
-			softCurrencySlider.value = (float)viewData.scAmount;
-			hardCurrencySlider.value = viewData.hcAmount;
-			eventPointsSlider.value = viewData.eventPoints;
-			stageSlider.value = viewData.stage;
-			fansSlider.value = viewData.fans;
-			dailyDungeonsDoneSlider.value = viewData.dailyDungeonsDone;
+			//sliders: they show the amounts without sending them back as a drag would
+			softCurrencySlider.SetValueWithoutNotify((float)viewData.scAmount);
+			hardCurrencySlider.SetValueWithoutNotify(viewData.hcAmount);
+			eventPointsSlider.SetValueWithoutNotify(viewData.eventPoints);
+			stageSlider.SetValueWithoutNotify(viewData.stage);
+			fansSlider.SetValueWithoutNotify(viewData.fans);
+			dailyDungeonsDoneSlider.SetValueWithoutNotify(viewData.dailyDungeonsDone);
 		}
 	}
 }

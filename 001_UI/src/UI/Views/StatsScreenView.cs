@@ -4,9 +4,10 @@ using UnityEngine;
 namespace UI.Views
 {
     /// <summary>
-    /// The statistics screen: one label/value row per tracked stat, in the order they are added.
+    /// The statistics screen: one label/value row per tracked stat, in the order they are added. It
+    /// opens over the achievement screen and closes as the other popups do.
     /// </summary>
-    public class StatsScreenView : MonoBehaviour
+    public class StatsScreenView : PopupBaseView
     {
         public Transform itemContainer;
         public StatScreenItemView itemPrefab;
