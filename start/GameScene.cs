@@ -140,6 +140,7 @@ namespace Start
         private GameplayView m_GameplayView;
         private bool m_Paused;
         private int m_ReportedExceptions;
+        private int m_ReportedUrls;
 
         /// <summary>
         /// A fresh engine whose persistentDataPath is saveFolder and whose Resources are resourcesFolder;
@@ -211,7 +212,7 @@ namespace Start
         /// The first scene on Android: AndroidPermissionGranter asks the platform for the game's
         /// permission, shows its popups while it is refused and loads "LoadScreen" once granted. The
         /// platform's part is the host's: the plugin's answers (UnitySendMessage a frame later) and
-        /// its permission dialog (allow, deny, deny and don't ask again).
+        /// its permission dialog (allow, deny, deny and don't ask again, refused outright by a policy).
         /// </summary>
         private void BuildPermissionScene()
         {
@@ -224,6 +225,7 @@ namespace Start
             AddOpener(dialog.transform, "allowButton", () => AnswerPermission(dialog, true, "PermissionRequestCallbackInternal"));
             AddOpener(dialog.transform, "denyButton", () => AnswerPermission(dialog, false, "PermissionRequestCallbackInternal"));
             AddOpener(dialog.transform, "neverAskAgainButton", () => AnswerPermission(dialog, false, "PermissionRequestDontAskAgainCallback"));
+            AddOpener(dialog.transform, "deniedByPolicyButton", () => AnswerPermission(dialog, false, "PermissionRequestDeniedCallback"));
             UnityHost.SetJavaAnswer(k_PermissionPlugin, "checkPermissions", args => AnswerPermission(null, m_PermissionGranted, "CheckPermissionsCallback"));
             UnityHost.SetJavaAnswer(k_PermissionPlugin, "grantPermission", args => { dialog.SetActive(true); return null; });
             ActivateRoots();
@@ -492,6 +494,9 @@ namespace Start
                 { "OptionsMenuView.notificationOffMessage", "$[4051]" },
                 { "OptionsMenuView.privacyURL", k_PrivacyUrl },
                 { "OptionsMenuView.contactUsURL", k_ContactUrl },
+                { "HeroInfoView.facebookHCValue", 50 },
+                { "FacebookPopupView.facebookLink", "https://www.example.com/follow" },
+                { "FacebookPopupView.weiboLink", "https://www.example.com/follow-weibo" },
                 { "ConfirmFanSacrificeView.purchaseMessage", "$[4061]" },
                 { "ConfirmFanSacrificeView.upgradeMessage", "$[4062]" },
                 { "SelectFanOrHCSacrificeView.upgradeMessage", "$[4063]" },
@@ -668,6 +673,11 @@ namespace Start
             {
                 UnityHost.ApplicationQuit();
             }
+            foreach (string url in UnityHost.openedUrls.Skip(m_ReportedUrls))
+            {
+                output.WriteLine("opened: " + url);
+            }
+            m_ReportedUrls = UnityHost.openedUrls.Count;
             // One line per fault, however many frames repeated it.
             foreach (var fault in UnityHost.exceptions.Skip(m_ReportedExceptions).GroupBy(e => e.GetType().Name + ": " + e.Message + " "
                 + ((e.StackTrace ?? "").Split('\n').Select(l => l.Trim()).FirstOrDefault(l => !l.StartsWith("at System.")) ?? "")))
