@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using Start;
 using UI.Models;
@@ -167,6 +168,38 @@ namespace Tests.Game
 
             Assert.False(taps.thresholdMet);
             Assert.Equal(1000, taps.threshold);
+        }
+
+        [Fact]
+        public void APlayerSharingItsNicknameStillMeetsTheGhostsAroundItsOwnScore()
+        {
+            Directory.CreateDirectory(Path.Combine(m_Save, "MSDK"));
+            File.WriteAllText(Path.Combine(m_Save, "MSDK", "local.json"), ("{'federatedId':'me','leaderboards':{'tournament_ghosts':[" +
+                "{'federatedId':'other','name':'Ann','rawValue':9,'extra':'Ann:1:5'},{'federatedId':'me','name':'Ann','rawValue':5,'extra':'Ann:1:7'}," +
+                "{'federatedId':'low','name':'Bob','rawValue':1,'extra':'Bob:1:9'}]}}").Replace('\'', '"'));
+            GameScene scene = StartGame();
+            LeaderboardModel leaderboard = scene.dataContainer.leaderboardModel;
+            leaderboard.LoadLeaderboard(2);
+            scene.Command("wait 1", Console.Out);
+
+            var ghosts = new TournamentOpponent[3];
+            Assert.Equal(2, leaderboard.GetGhostDataOpponents(3, ref ghosts));
+            Assert.Equal(new[] { 7, 9 }, ghosts.Take(2).Select(ghost => ghost.times[0]).OrderBy(time => time));
+        }
+
+        [Fact]
+        public void ArtificialOpponentsWithMoreBurstsThanLevelsGetATimeForEachLevel()
+        {
+            GameScene scene = StartGame();
+            DataContainer data = scene.dataContainer;
+            data.artificialOpponentData.lowestMaximumLevel = 3;
+            data.artificialOpponentData.minNumberOfBurstsPerDay = 4;
+            data.artificialOpponentData.maxNumberOfBurstsPerDay = 5;
+            var opponents = new TournamentOpponent[1];
+
+            data.leaderboardModel.GenerateArtificialOpponents(0, ref opponents);
+
+            Assert.All(opponents[0].times, time => Assert.True(time > 0));
         }
     }
 }

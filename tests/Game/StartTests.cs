@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using BelroLix.Houston.Services;
 using Start;
 using UI.Views;
 using UnityEngine;
@@ -51,6 +52,13 @@ namespace Tests.Game
             Assert.Equal(gold, second.dataContainer.currencyModel.softCurrency);
             Assert.Equal(battle, second.dataContainer.progressionModel.battleProgression);
             Assert.Contains("GameplayView/softCurrencyText: " + NumberStringGenerator.GetString(gold), ScreenOf(second));
+        }
+
+        [Fact]
+        public void CloudSavesAreReadUpToWhereTheyEnd()
+        {
+            Assert.Empty(MSDKSaveDataService.ParseSaveObjects(""));
+            Assert.Equal(new[] { "{\"a\":1}" }, MSDKSaveDataService.ParseSaveObjects("[{\"a\":1}, {\"b\":2"));
         }
     }
 }

@@ -229,9 +229,9 @@ namespace UI.Models
 				for(Int32 j = 0; j < numberOfBursts; ++j)
 				{
 					Int32 levelsThisBurst = (Int32)(baseLevelsInBurst*(Mathf.Pow(m_ArtificialOpponentData.growthConstant, j)));
-					// Every burst after the first gets at least one level, so the division by
-					// levelsInBurst below only needs burst 0 to be non-zero.
-					if(levelsThisBurst < 1 && j > 0)
+					// Every burst gets at least one level, so the division by levelsInBurst below
+					// never divides by zero.
+					if(levelsThisBurst < 1)
 					{
 						levelsThisBurst = 1;
 					}

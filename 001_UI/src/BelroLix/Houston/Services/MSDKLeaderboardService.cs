@@ -74,9 +74,8 @@ namespace BelroLix.Houston.Services
                 userscore.country = country;
                 char addScoreRequestId = MSDK.Leaderboard_CallRegisterScore(userscore);
 
-                // Polls while the status is MSDK_INVALID, so any other status, including an error,
-                // ends the wait.
-                while (MSDK.Leaderboard_StatusRegisterScore(addScoreRequestId) == MSDK.msdk_Status.MSDK_INVALID)
+                // Polls until the status is MSDK_VALID, as the publish call below does.
+                while (MSDK.Leaderboard_StatusRegisterScore(addScoreRequestId) != MSDK.msdk_Status.MSDK_VALID)
                     yield return null;
 
                 MSDK.msdk_Result result = MSDK.Leaderboard_ResultRegisterScore(addScoreRequestId);
@@ -190,14 +189,13 @@ namespace BelroLix.Houston.Services
 
                 if (removeDuplicateNicknames)
                 {
-                    // Keeps the first record for each name in result order; two players with the
-                    // same nickname collapse into one.
-                    scoresList = scoresList.GroupBy(score => score.name).Select(record => record.First()).ToList();
+                    // Keeps the first record for each name in result order, or the player's own;
+                    // two players with the same nickname collapse into one.
+                    scoresList = scoresList.GroupBy(score => score.name).Select(record => record.OrderBy(i => string.Compare(i.userInfo.federatedId, MSDK.UserProfile_GetFederateId(), StringComparison.OrdinalIgnoreCase) == 0 ? 0 : 1).First()).ToList();
                 }
 
-                // The federated id match ignores case. If the player is absent (for example
-                // removed by the nickname filter), Find returns the default value and the
-                // comparisons below use it.
+                // The federated id match ignores case. If the player is absent, Find returns the
+                // default value and the comparisons below use it.
                 MSDK.msdk_UserScore currentPlayerScore = scoresList.Find(i => string.Compare(i.userInfo.federatedId, MSDK.UserProfile_GetFederateId(), StringComparison.OrdinalIgnoreCase) == 0);
                 // The player's own record lands in Identical, as do others with the same score.
                 List<MSDK.msdk_UserScore> identicalPlayerScore = scoresList.FindAll(i => i.rawValue == currentPlayerScore.rawValue);

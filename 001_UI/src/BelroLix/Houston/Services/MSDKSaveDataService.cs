@@ -144,8 +144,8 @@ namespace BelroLix.Houston.Services
             StringReader read = new StringReader(saves);
 
             TrimWhitespace(read);
-            // Read returns -1 on empty input, and Convert.ToChar throws OverflowException for it.
-            char ch = Convert.ToChar(read.Read());
+            // Read returns -1 on empty input, which is no '[' and gives an empty list.
+            char ch = (char)read.Read();
 
             List<string> savesObj = new List<string>();
 
@@ -154,7 +154,7 @@ namespace BelroLix.Houston.Services
                 while (true)
                 {
                     TrimWhitespace(read);
-                    if (Convert.ToChar(read.Peek()) == '{')
+                    if ((char)read.Peek() == '{')
                     {
                         string split = ParseObj(read);
                         if (split != null)
@@ -168,7 +168,7 @@ namespace BelroLix.Houston.Services
                     }
 
                     TrimWhitespace(read);
-                    if (Convert.ToChar(read.Peek()) == ']')
+                    if ((char)read.Peek() == ']')
                     {
                         break;
                     }
@@ -176,7 +176,7 @@ namespace BelroLix.Houston.Services
                     {
                         // Any other character loops again, and the next Peek sees no '{' and
                         // returns.
-                        if (Convert.ToChar(read.Peek()) == ',')
+                        if ((char)read.Peek() == ',')
                         {
                             read.Read();
                             continue;
@@ -233,10 +233,10 @@ namespace BelroLix.Houston.Services
 
         static void TrimWhitespace(StringReader src)
         {
-            while ((char.IsWhiteSpace(Convert.ToChar(src.Peek()))))
+            while ((char.IsWhiteSpace((char)src.Peek())))
             {
                 src.Read();
-                // Stops at end of input so Peek's -1 never reaches Convert.ToChar here.
+                // Stops at end of input.
                 if (src.Peek() == -1)
                 {
                     break;
