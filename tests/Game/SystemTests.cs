@@ -35,6 +35,9 @@ namespace Tests.Game
             UI.Models.OptionsModel options = scene.dataContainer.optionsModel;
             Assert.Equal((0.25f, 0.5f, 0.75f), (options.guitarVolume, options.bandVolume, options.sidekickVolume));
             Assert.Equal(2, UnityHost.openedUrls.Count(url => url.Length > 0));
+
+            // Signed out here, the player stays signed out when the game comes back.
+            Assert.Contains("gameServicesConnectButton", Run(scene, "click gameServicesDisonnectButton", "pause", "resume"));
             Assert.Empty(UnityHost.exceptions);
         }
 
@@ -179,6 +182,9 @@ namespace Tests.Game
         {
             GameScene scene = NewGame(false, true);
             Assert.Contains("retryButton", Run(scene, "click okButton", "click denyButton"));
+            // A second refusal's retry asks once more, not once per refusal.
+            Run(scene, "click retryButton", "click denyButton", "click retryButton", "click denyButton");
+            Assert.Equal(3, UnityHost.javaCalls.Count(call => call.Contains("grantPermission")));
 
             Assert.False(scene.Command("click exitButton", Console.Out));
             Assert.DoesNotContain(UnityHost.Roots(), root => root.name == "LoadingScreen");

@@ -78,12 +78,11 @@ namespace Assets.Scripts
 
 			if (jsonString.Length > 5) 
 			{
-				// Removing the square brackets lets a payload wrapped in a one-element JSON array
-				// deserialize as a single dictionary.
-				callBackMessage = jsonString.Replace ("[", string.Empty);
-				callBackMessage = callBackMessage.Replace ("]", string.Empty);
+				// A payload wrapped in a one-element JSON array is read from that element.
+				object json = MoPubMiniJSON.Json.Deserialize (jsonString);
+				List<object> jsonList = json as List<object>;
 
-				var jsonCallBack = MoPubMiniJSON.Json.Deserialize (callBackMessage) as Dictionary<string, object>; 
+				var jsonCallBack = (jsonList != null ? jsonList [0] : json) as Dictionary<string, object>; 
 				// Requires a "custom" object holding a "type" entry. A missing key throws, and the
 				// notification model is then not updated.
 				var customData = jsonCallBack ["custom"] as Dictionary<string, object>;
@@ -223,7 +222,7 @@ namespace Assets.Scripts
 				m_RewindMenuController = new RewindMenuController(dataContainer, prestigeMenuView);
 				m_ConsumableMenuController = new ConsumableMenuController(dataContainer, shopMenuView, onlineServices, genericPopupView);
 
-			    // If populating the store throws, the exception is ignored and the remaining
+			    // If populating the store throws, the exception is logged and the remaining
 			    // controllers are still created.
 			    try
 			    {
@@ -231,6 +230,7 @@ namespace Assets.Scripts
 			    }
 			    catch (Exception exception)
 			    {
+			        Debug.LogException(exception);
 			    }
 
 			    SidekickInfoController m_SidekickInfoController = new SidekickInfoController(dataContainer, sidekickInfoView);

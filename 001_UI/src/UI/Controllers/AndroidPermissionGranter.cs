@@ -134,14 +134,15 @@ namespace UI.Controllers
             }
             else
             {
-                // As in CheckPermissionsCallback, each denial adds another pair of listeners to
-                // the same buttons.
+                // Each denial replaces the buttons' listeners, so one retry asks once.
+                m_PermissionNotGrantedView.retryButton.onClick.RemoveAllListeners();
                 m_PermissionNotGrantedView.retryButton.onClick.AddListener(() =>
                 {
                     m_PermissionNotGrantedView.ClosePopup();
                     RequestRequiredPermission();
                 });
 
+                m_PermissionNotGrantedView.exitButton.onClick.RemoveAllListeners();
                 m_PermissionNotGrantedView.exitButton.onClick.AddListener(() =>
                 {
                     m_PermissionNotGrantedView.ClosePopup();

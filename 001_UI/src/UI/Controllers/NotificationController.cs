@@ -210,11 +210,11 @@ namespace UI.Controllers
                 m_StatTrackingModel[StatTrackingData.EStatType.Encores] >= 1)
             {
                 DateTime date = System.DateTime.Today;
-                int delayDays = 8;
+                int delayDays = 7;
 
                 // Finds the nearest upcoming tournament weekday, excluding today. For example, on
                 // Wednesday (3) with Friday (5) listed, (5 - 3 + 7) % 7 = 2 days. If today is the
-                // only day listed, delayDays stays at 8.
+                // only day listed, delayDays stays at 7, the same weekday next week.
                 for (int i = 0; i < m_TournamentData.tournamentDays.Count; ++i)
                 {
                     int weekday = ((int)m_TournamentData.tournamentDays[i] - (int)date.DayOfWeek + 7) % 7;
@@ -243,12 +243,12 @@ namespace UI.Controllers
         void ScheduleTournamentEndedNotification()
         {
 
-            if (m_TournamentModel.tournamentActive)
+            if (m_TournamentModel.tournamentActive && m_TournamentModel.tournamentStartTime.AddDays(1).AddMinutes(5) > System.DateTime.UtcNow)
             {
                 CancelAndDeleteFinishedTournamentNotification();
                 DateTime date = m_TournamentModel.tournamentStartTime;
                 // The end reminder fires one day and five minutes after the tournament start time,
-                // measured against UtcNow.
+                // measured against UtcNow; once that time has passed, none is scheduled.
                 DateTime newDate = date.AddDays(1).AddMinutes(5);
 
                 TimeSpan timeToAdd = newDate - System.DateTime.UtcNow;
@@ -415,8 +415,10 @@ namespace UI.Controllers
             {
                 MSDK.Notification_CancelLocal(m_NewDailyDungeonNotification);
                 MSDK.Notification_ReleaseLocal(m_NewDailyDungeonNotification);
-                // Clearing the dungeon reminder also clears any pending callback message.
-                m_NotificationModel.callbackMessage = string.Empty;
+                // Clearing the dungeon reminder also clears the callback message, unless a callback
+                // is still pending (the idle ability one waits for an ad).
+                if (!m_NotificationModel.callbackDetected)
+                    m_NotificationModel.callbackMessage = string.Empty;
                 newDailyDungeonIsActive = false;
             }
 

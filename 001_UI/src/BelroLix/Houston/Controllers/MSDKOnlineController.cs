@@ -63,8 +63,8 @@ namespace BelroLix.Houston.Controllers
         /// <summary>
         /// Startup runs as a chain: MSDK init, then user profile init, then game data, then store
         /// init. The callback is passed along to the store service, so it fires only at the end of
-        /// that chain. If user profile init fails, the chain stops and the callback is never
-        /// called.
+        /// that chain. If user profile init fails, the game data step is skipped and the chain goes
+        /// on with the device save and the store.
         /// </summary>
         public void Init(OnAsynCallCompleteDel callback)
         {
@@ -115,6 +115,7 @@ namespace BelroLix.Houston.Controllers
             else
             {
                 Debug.LogError("User Profile Init Failed.");
+                OnGameDataRetrieved(callback);
             }
 
             if (initSucceeded)
@@ -162,8 +163,8 @@ namespace BelroLix.Houston.Controllers
             if (MSDK.SocialConnection_IsConnected(network) == MSDK.MSDK_TRUE)
             {
                 MSDK.msdk_UserInfo userInfo = MSDK.SocialConnection_GetInfo(network);
-                // Marks that a connection succeeded once, so OnResume knows to reconnect. Nothing
-                // here clears the flag, not even DisconnectSocialNetwork.
+                // Marks that a connection succeeded once, so OnResume knows to reconnect.
+                // DisconnectSocialNetwork clears the flag.
                 m_SocialConnectInited = true;
             }
         }
@@ -484,6 +485,7 @@ namespace BelroLix.Houston.Controllers
             if (MSDK.SocialConnection_IsConnected(network) == MSDK.MSDK_TRUE)
             {
                 MSDK.SocialConnection_Logout(network);
+                m_SocialConnectInited = false;
                 if (callback != null)
                 {
                     callback(AsynCallStatus.ACS_SUCCESS);
