@@ -44,6 +44,7 @@ public partial class MSDK{
 	{
 		IntPtr leaderBoardIdWrapped = Marshal.StringToHGlobalAnsi(p_leaderBoardId);
 		Leaderboard_CallSurroundingScoresList(p_networkId, p_scope, leaderBoardIdWrapped, p_scoresNumber, p_timescope);
+		Marshal.FreeHGlobal(leaderBoardIdWrapped);
 	}
 
 	public static msdk_Result Leaderboard_ShowNativeInterface(msdk_NetworkId p_networkId, string p_leaderboardId)
@@ -53,31 +54,42 @@ public partial class MSDK{
 
 	public static msdk_UserScore Leaderboard_CreateScore(msdk_NetworkId p_service, string p_leaderBoardId, string p_value)
 	{
-		IntPtr handle = Leaderboard_CreateScore(p_service, Marshal.StringToHGlobalAnsi(p_leaderBoardId), Marshal.StringToHGlobalAnsi(p_value));
+		IntPtr leaderBoardWrapped = Marshal.StringToHGlobalAnsi(p_leaderBoardId);
+		IntPtr valueWrapped = Marshal.StringToHGlobalAnsi(p_value);
+		IntPtr handle = Leaderboard_CreateScore(p_service, leaderBoardWrapped, valueWrapped);
+		Marshal.FreeHGlobal(leaderBoardWrapped);
+		Marshal.FreeHGlobal(valueWrapped);
 		return (msdk_UserScore)Marshal.PtrToStructure(handle, typeof(msdk_UserScore));
 	}
 
-	public static void Leaderboard_AddName(msdk_UserScore p_score, string p_name)
+	public static void Leaderboard_AddName(ref msdk_UserScore p_score, string p_name)
 	{
-		// msdk_UserScore is passed in by value if it is a struct, so the caller's own copy would
-		// then stay unchanged by this assignment.
+		// msdk_UserScore is a struct, so it comes by reference for the caller's own copy to change.
 		p_score.name = p_name;
 	}
 
-	public static void Leaderboard_AddGroup(msdk_UserScore p_score, string p_group)
+	public static void Leaderboard_AddGroup(ref msdk_UserScore p_score, string p_group)
 	{
-		// The score is copied into a new native block, so the group goes onto that copy and not
-		// onto the caller's managed value.
+		// The score is copied into a new native block, the group goes onto that copy, and the
+		// copy is read back into the caller's value.
 		IntPtr scoreWrapped = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(msdk_UserScore)));
 		Marshal.StructureToPtr(p_score, scoreWrapped, false);
-		Leaderboard_AddGroup(scoreWrapped, Marshal.StringToHGlobalAnsi(p_group));
+		IntPtr groupWrapped = Marshal.StringToHGlobalAnsi(p_group);
+		Leaderboard_AddGroup(scoreWrapped, groupWrapped);
+		p_score = (msdk_UserScore)Marshal.PtrToStructure(scoreWrapped, typeof(msdk_UserScore));
+		Marshal.FreeHGlobal(groupWrapped);
+		Marshal.DestroyStructure(scoreWrapped, typeof(msdk_UserScore));
+		Marshal.FreeHGlobal(scoreWrapped);
 	}
 
 	public static char Leaderboard_CallRegisterScore(msdk_UserScore p_score)
 	{
 		IntPtr structWrapped = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(msdk_UserScore)));
 		Marshal.StructureToPtr(p_score, structWrapped, false);
-		return Leaderboard_CallRegisterScore(structWrapped);
+		char requestId = Leaderboard_CallRegisterScore(structWrapped);
+		Marshal.DestroyStructure(structWrapped, typeof(msdk_UserScore));
+		Marshal.FreeHGlobal(structWrapped);
+		return requestId;
 	}
 
 	public static void Leaderboard_CallScoresv2(msdk_NetworkId p_service, string p_leaderBoardId, int p_location, int p_length, msdk_LeaderboardOptions p_options)
@@ -95,19 +107,18 @@ public partial class MSDK{
 		Array_msdk_Object arr = new Array_msdk_Object();
 		arr.count = (uint)players.Length;
 		// Builds an array of pointers, one slot per player, each pointing at its own native copy
-		// of an msdk_UserInfo. Slots are sized as long, 8 bytes, so three players take 24 bytes.
-		arr.elem = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(long)) * (int)arr.count);
+		// of an msdk_UserInfo. Slots are pointer-sized, IntPtr.Size bytes each.
+		arr.elem = Marshal.AllocHGlobal(IntPtr.Size * (int)arr.count);
 		IntPtr ptr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(Array_msdk_Object)));
 		long iterator = arr.elem.ToInt64();
-		// Each slot receives a pointer written with WriteIntPtr while the cursor steps by
-		// sizeof(long), so the slots line up only where IntPtr.Size is 8.
+		// Each slot receives a pointer written with WriteIntPtr while the cursor steps by IntPtr.Size.
 		for (int i = 0; i < (long)arr.count; i++)
 		{
 			IntPtr tmp = new IntPtr(iterator);
 			IntPtr handle = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(msdk_UserInfo)));
 			Marshal.StructureToPtr(players[i], handle, false);
 			Marshal.WriteIntPtr(tmp, handle);
-			iterator += Marshal.SizeOf(typeof(long));
+			iterator += IntPtr.Size;
 		}
 		// The block behind ptr comes fresh from AllocHGlobal and holds no earlier structure;
 		// fDeleteOld is true here, unlike every other StructureToPtr call in this file.
@@ -256,7 +267,13 @@ public partial class MSDK{
 	
 	public static void Analytics_AddEventParameter(string p_eventId, string p_key, string p_value)
 	{
-		Analytics_AddEventParameter(Marshal.StringToHGlobalAnsi(p_eventId), Marshal.StringToHGlobalAnsi(p_key), Marshal.StringToHGlobalAnsi(p_value));
+		IntPtr eventIdWrapped = Marshal.StringToHGlobalAnsi(p_eventId);
+		IntPtr keyWrapped = Marshal.StringToHGlobalAnsi(p_key);
+		IntPtr valueWrapped = Marshal.StringToHGlobalAnsi(p_value);
+		Analytics_AddEventParameter(eventIdWrapped, keyWrapped, valueWrapped);
+		Marshal.FreeHGlobal(eventIdWrapped);
+		Marshal.FreeHGlobal(keyWrapped);
+		Marshal.FreeHGlobal(valueWrapped);
 	}
 	
 	public static void Analytics_AddEventParameterInt(string p_eventId, string p_key, int p_value)
@@ -277,7 +294,9 @@ public partial class MSDK{
 	public static void Analytics_SendEvent(string p_eventId, bool p_isTimed)
 	{
 		// The native flag is a single char, 1 for a timed event and 0 otherwise.
-		Analytics_SendEvent(Marshal.StringToHGlobalAnsi(p_eventId), p_isTimed ? (Char)1 : (Char)0);
+		IntPtr eventIdWrapped = Marshal.StringToHGlobalAnsi(p_eventId);
+		Analytics_SendEvent(eventIdWrapped, p_isTimed ? (Char)1 : (Char)0);
+		Marshal.FreeHGlobal(eventIdWrapped);
 	}
 	
 	public static void Analytics_SendEventOnService(string p_eventId, bool p_isTimed, msdk_Service p_service)
@@ -296,14 +315,16 @@ public partial class MSDK{
 		Ubiservices_ConfigureSDK(Marshal.StringToHGlobalAnsi(p_applicationBuildId), Marshal.StringToHGlobalAnsi(p_gameStartEventGameVersion), Marshal.StringToHGlobalAnsi(p_gameStartEventCustomData));
 	}
 	
+	private static authDelegate s_AuthDelegate;
+
 	public static void Ubiservices_RegisterAuthCallback(Ubiservices_AuthCallback p_callback)
 	{
 		authCallback = p_callback;
 		// The delegate passed to native code must stay alive for as long as native code may call
 		// it, because the garbage collector can reclaim a delegate that nothing managed
-		// references.
-		authDelegate authDel = new authDelegate(AuthCallback);
-		IntPtr functionPtr = Marshal.GetFunctionPointerForDelegate (authDel);
+		// references; the static field keeps it.
+		s_AuthDelegate = new authDelegate(AuthCallback);
+		IntPtr functionPtr = Marshal.GetFunctionPointerForDelegate (s_AuthDelegate);
 		Ubiservices_DefinePointers(functionPtr.ToInt64());
 	}
 
@@ -329,6 +350,11 @@ public partial class MSDK{
 		mergeDataCallback = p_callback;
 	}
 
+	private static displayAccountDelegate s_DisplayAccDelegate;
+	private static mergeAccountsDelegate s_MergeDelegate;
+	private static unregisterAccountDelegate s_UnregDelegate;
+	private static mergeDataDelegate s_MergeDataDelegate;
+
 	public static void UserProfile_RegisterWindowCallbacks(
 		UserProfile_DisplayAccountSelection p_displayCallback,
 		UserProfile_DisplayMergeAccounts p_mergeCallback,
@@ -337,15 +363,15 @@ public partial class MSDK{
 		displayCallback = p_displayCallback;
 		mergeCallback = p_mergeCallback;
 		unregisterCallback = p_unregisterCallback;
-		//Create delegates to pass to native module
-		displayAccountDelegate displayAccDelegate = new displayAccountDelegate(DisplayCallback);
-		IntPtr displayFunctionPtr = Marshal.GetFunctionPointerForDelegate (displayAccDelegate);
-		mergeAccountsDelegate mergeDel = new mergeAccountsDelegate(MergeCallback);
-		IntPtr mergeFunctionPtr = Marshal.GetFunctionPointerForDelegate (mergeDel);
-		unregisterAccountDelegate unregDel = new unregisterAccountDelegate(UnregisterCallback);
-		IntPtr unregFunctionPtr = Marshal.GetFunctionPointerForDelegate (unregDel);
-		mergeDataDelegate mergeDataDel = new mergeDataDelegate(MergeDataCallback);
-		IntPtr mergeDataFunctionPtr = Marshal.GetFunctionPointerForDelegate (mergeDataDel);
+		//Create delegates to pass to native module; the static fields keep them alive for its calls
+		s_DisplayAccDelegate = new displayAccountDelegate(DisplayCallback);
+		IntPtr displayFunctionPtr = Marshal.GetFunctionPointerForDelegate (s_DisplayAccDelegate);
+		s_MergeDelegate = new mergeAccountsDelegate(MergeCallback);
+		IntPtr mergeFunctionPtr = Marshal.GetFunctionPointerForDelegate (s_MergeDelegate);
+		s_UnregDelegate = new unregisterAccountDelegate(UnregisterCallback);
+		IntPtr unregFunctionPtr = Marshal.GetFunctionPointerForDelegate (s_UnregDelegate);
+		s_MergeDataDelegate = new mergeDataDelegate(MergeDataCallback);
+		IntPtr mergeDataFunctionPtr = Marshal.GetFunctionPointerForDelegate (s_MergeDataDelegate);
 		UserProfile_DefinePointers(displayFunctionPtr.ToInt64(), mergeFunctionPtr.ToInt64(), unregFunctionPtr.ToInt64(), mergeDataFunctionPtr.ToInt64());
 	}
 
@@ -450,29 +476,30 @@ public partial class MSDK{
 		IntPtr structWrapped = Mailbox_CreateMail(Marshal.StringToHGlobalAnsi(p_message), Marshal.StringToHGlobalAnsi(p_title));
 		Debug.Log("create mail before return");
 		msdk_Mail mail = (msdk_Mail)Marshal.PtrToStructure(structWrapped, typeof(msdk_Mail));
-		// Later mailbox calls find the native mail by its title, so two mails created with the
-		// same title share one entry and the later one replaces the earlier.
-		mailsInCreation[mail.title] = structWrapped;
+		// Later mailbox calls find the native mail by its id, set on the managed copy only: the
+		// count of mails created so far, so two mails with the same title keep their own entries.
+		mail.mailId = mailsInCreation.Count.ToString();
+		mailsInCreation[mail.mailId] = structWrapped;
 		return mail;
 	}
 
 	public static void Mailbox_AddRecipient(msdk_Mail p_mail, msdk_UserInfo p_info)
 	{
-		// A mail that did not come from Mailbox_CreateMail, or whose title was changed afterwards,
+		// A mail that did not come from Mailbox_CreateMail, or whose id was changed afterwards,
 		// is not found and the recipient is dropped with no error.
-		if (mailsInCreation.ContainsKey(p_mail.title))
+		if (mailsInCreation.ContainsKey(p_mail.mailId))
 		{
 			IntPtr structWrapped = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(msdk_UserInfo)));
 			Marshal.StructureToPtr(p_info, structWrapped, false);
-			Mailbox_AddRecipient(mailsInCreation[p_mail.title], structWrapped);
+			Mailbox_AddRecipient(mailsInCreation[p_mail.mailId], structWrapped);
 		}
 	}
 
 	public static void Mailbox_SendMail(msdk_Mail p_mail)
 	{
-		if (mailsInCreation.ContainsKey(p_mail.title))
+		if (mailsInCreation.ContainsKey(p_mail.mailId))
 		{
-			Mailbox_SendMail(mailsInCreation[p_mail.title]);
+			Mailbox_SendMail(mailsInCreation[p_mail.mailId]);
 		}
 	}
 
@@ -513,7 +540,10 @@ public partial class MSDK{
 	{
 		IntPtr structWrapped = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(msdk_Mail)));
 		Marshal.StructureToPtr(p_mail, structWrapped, false);
-		return Mailbox_StatusRead(structWrapped);
+		msdk_Status status = Mailbox_StatusRead(structWrapped);
+		Marshal.DestroyStructure(structWrapped, typeof(msdk_Mail));
+		Marshal.FreeHGlobal(structWrapped);
+		return status;
 	}
 
 	public static string Mailbox_ResultRead(msdk_Mail p_mail)

@@ -84,7 +84,7 @@ namespace BelroLix.Houston.Services
 								"&productid=" + m_Database.productConfig.id +
 								"&brimedex_access_token=" + m_Database.profileData.vallaraAccessToken +
 								"&lb_code=" + lbcode +
-								"&name=" + Convert.ToBase64String(Encoding.UTF8.GetBytes(nickname)) +
+								"&name=" + WWW.EscapeURL(Convert.ToBase64String(Encoding.UTF8.GetBytes(nickname))) +
 								(string.IsNullOrEmpty(group) ? "" : "&group=" + group) +
 								(string.IsNullOrEmpty(country) ? "" : "&country=" + country) +
 								"&score=" + score;

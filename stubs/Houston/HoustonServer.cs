@@ -193,7 +193,7 @@ namespace HoustonStandIn
 				JObject attributes = JObject.Parse(Required(query, "score"));
 				score.value = (int)attributes["Value"];
 				score.extra = (string)attributes["Extra"];
-				score.name = Encoding.UTF8.GetString(Convert.FromBase64String(Required(query, "name").Replace(' ', '+')));
+				score.name = Encoding.UTF8.GetString(Convert.FromBase64String(Required(query, "name")));
 			}
 			catch (Exception e) when (e is JsonException || e is FormatException || e is ArgumentException)
 			{

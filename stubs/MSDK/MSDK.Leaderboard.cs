@@ -144,7 +144,7 @@ public partial class MSDK
 
 	/// <summary>
 	/// The scores of the given players: an Array_msdk_Object of pointers to msdk_UserInfo, one
-	/// 8-byte slot each.
+	/// pointer-sized slot each.
 	/// </summary>
 	private static void Leaderboard_CallPlayersScores(msdk_NetworkId networkId, IntPtr leaderboardId, IntPtr players, msdk_LeaderboardOptions options)
 	{
@@ -152,7 +152,7 @@ public partial class MSDK
 		HashSet<string> ids = new HashSet<string>();
 		for (int i = 0; i < array.count; i++)
 		{
-			ids.Add(Marshal.PtrToStructure<msdk_UserInfo>(Marshal.ReadIntPtr(array.elem + i * sizeof(long))).federatedId);
+			ids.Add(Marshal.PtrToStructure<msdk_UserInfo>(Marshal.ReadIntPtr(array.elem + i * IntPtr.Size)).federatedId);
 		}
 		string id = Marshal.PtrToStringAnsi(leaderboardId);
 		SetScores(networkId, id, Ranked(id, options.group, options.country).Where(entry => ids.Contains(entry.federatedId)));

@@ -219,11 +219,15 @@ public partial class MSDK
 		public string federatedId;
 	}
 
+	/// <summary>
+	/// A mail; mailId is the wrapper's key for a mail in creation, set on the managed copy only.
+	/// </summary>
 	[StructLayout(LayoutKind.Sequential)]
 	public struct msdk_Mail
 	{
 		public string title;
 		public string message;
+		public string mailId;
 	}
 
 	[StructLayout(LayoutKind.Sequential)]

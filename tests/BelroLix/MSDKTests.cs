@@ -53,7 +53,9 @@ namespace Tests.BelroLix
             MSDK.SocialConnection_CallConnect(MSDK.msdk_NetworkId.MSDK_NETWORKID_PLAYER);
             MSDK.UserProfile_UpdateData("hero_model", "{\"level\":\"7\"}", MSDK.msdk_UserProfileDomain.GAME_REGION_DATA);
             MSDK.UserProfile_SaveGameData();
-            char request = MSDK.Leaderboard_CallRegisterScore(MSDK.Leaderboard_CreateScore(MSDK.msdk_NetworkId.MSDK_NONE, "ghosts", "{\"Value\":120,\"Extra\":\"guitar=2\"}"));
+            MSDK.msdk_UserScore created = MSDK.Leaderboard_CreateScore(MSDK.msdk_NetworkId.MSDK_NONE, "ghosts", "{\"Value\":120,\"Extra\":\"guitar=2\"}");
+            MSDK.Leaderboard_AddGroup(ref created, "band");
+            char request = MSDK.Leaderboard_CallRegisterScore(created);
             Assert.Equal(MSDK.msdk_Result.MSDK_SUCCESS, MSDK.Leaderboard_ResultRegisterScore(request));
 
             OpenDevice(m_Device + "-other");
@@ -62,7 +64,9 @@ namespace Tests.BelroLix
 
             MSDK.msdk_UserInfo me = new MSDK.msdk_UserInfo();
             me.federatedId = MSDK.UserProfile_GetFederateId();
-            MSDK.Leaderboard_CallPlayersScoresv2(MSDK.msdk_NetworkId.MSDK_NONE, "ghosts", new[] { me }, new MSDK.msdk_LeaderboardOptions());
+            MSDK.msdk_LeaderboardOptions band = new MSDK.msdk_LeaderboardOptions();
+            band.group = "band";
+            MSDK.Leaderboard_CallPlayersScoresv2(MSDK.msdk_NetworkId.MSDK_NONE, "ghosts", new[] { me }, band);
             Assert.Equal(MSDK.msdk_Status.MSDK_VALID, MSDK.Leaderboard_StatusScoresv2(MSDK.msdk_NetworkId.MSDK_NONE));
             MSDK.msdk_UserScore score = MSDK.Leaderboard_ResultScoresv2(MSDK.msdk_NetworkId.MSDK_NONE).Single();
             MSDK.Leaderboard_ReleaseScoresv2(MSDK.msdk_NetworkId.MSDK_NONE);
@@ -72,6 +76,18 @@ namespace Tests.BelroLix
             Assert.Equal("guitar=2", score.extra);
             Assert.Equal(me.federatedId, score.userInfo.federatedId);
             Assert.Equal(MSDK.msdk_Status.MSDK_INVALID, MSDK.Leaderboard_StatusScoresv2(MSDK.msdk_NetworkId.MSDK_NONE));
+        }
+
+        [Fact]
+        public void TwoMailsWithOneTitleKeepTheirOwnRecipients()
+        {
+            MSDK.SocialConnection_CallConnect(MSDK.msdk_NetworkId.MSDK_NETWORKID_PLAYER);
+            MSDK.msdk_Mail forMe = MSDK.Mailbox_CreateMail("see you at the gig", "Tonight");
+            MSDK.Mailbox_CreateMail("sold out", "Tonight");
+            MSDK.Mailbox_AddRecipient(forMe, MSDK.SocialConnection_GetInfo(MSDK.msdk_NetworkId.MSDK_NETWORKID_PLAYER));
+            MSDK.Mailbox_SendMail(forMe);
+
+            Assert.Equal(new[] { "see you at the gig" }, MSDK.Mailbox_Result().Where(mail => mail.title == "Tonight").Select(mail => mail.message));
         }
 
         [Fact]

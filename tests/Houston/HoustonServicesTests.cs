@@ -143,6 +143,7 @@ namespace Tests.Houston
         public void Leaderboard_RegistersReadsBackAndRanksSurroundingScores()
         {
             OnlineDataContainer ana = Player("ana");
+            ana.profileData.username = "Ana ~>"; // its Base64 has a '+'
             Post(Player("bo"), 90);
             Post(Player("cy"), 120);
             Post(Player("di"), 150);
@@ -156,8 +157,8 @@ namespace Tests.Houston
             SurroundScoreData around = null;
             Wait(done => leaderboard.GetSurroundScores((status, result) => { around = result; done(); }, k_leaderboard, 1));
 
-            Assert.Equal(new[] { "ANA 120 guitar=2 ana" }, mine.Select(r => r.Name + " " + r.Score + " " + r.Extra + " " + r.FederatedId));
-            Assert.Equal(new[] { "CY", "ANA" }, around.Identical.Select(r => r.Name));
+            Assert.Equal(new[] { "Ana ~> 120 guitar=2 ana" }, mine.Select(r => r.Name + " " + r.Score + " " + r.Extra + " " + r.FederatedId));
+            Assert.Equal(new[] { "CY", "Ana ~>" }, around.Identical.Select(r => r.Name));
             Assert.Equal(new[] { "DI" }, around.ToBeat.Select(r => r.Name));
             Assert.Equal(new[] { "BO" }, around.Beaten.Select(r => r.Name));
         }
