@@ -96,6 +96,21 @@ namespace Tests.Game
         }
 
         [Fact]
+        public void ARehearsalGivesEachHiredBandmateItsLevelsOnce()
+        {
+            GameScene scene = StartGame();
+            DataContainer data = scene.dataContainer;
+            data.sidekickModelList[0].level = 1;
+            ConsumableData rehearsal = data.consumableData.First(x => x.m_Effect == EConsumableEffect.AddLevelSidekicks);
+            int slot = data.inventoryModel.AddConsumable(rehearsal);
+
+            Run(scene, "wait 0.1", "click m_ConsumableViewList" + slot, "wait 0.1");
+
+            Assert.Equal(1 + (int)rehearsal.m_EffectAmount, data.sidekickModelList[0].level);
+            Assert.Equal(0, data.sidekickModelList[1].level);
+        }
+
+        [Fact]
         public void DropsKeepTheAskedRarityUnlessTheUltraRareChanceUpgradesThem()
         {
             GameScene scene = StartGame();

@@ -76,6 +76,22 @@ namespace Tests.Game
         }
 
         [Fact]
+        public void ABurnoutAndARevivalTellTheSidekickItsAttackSpeed()
+        {
+            SidekickModel sidekick = data.sidekickModelList[0];
+            sidekick.level = 1;
+            var speeds = new System.Collections.Generic.List<double>();
+            sidekick.onAttackSpeedChangedCB += speed => speeds.Add(speed);
+
+            sidekick.StartBurnout(60f);
+            Run(m_Scene, "wait 0.1");
+            sidekick.Revive();
+            Run(m_Scene, "wait 0.1");
+
+            Assert.Equal(new[] { double.MaxValue, sidekick.attackSpeed }, speeds);
+        }
+
+        [Fact]
         public void QuickBuyLevelsTheHeroAndTheNextSidekick()
         {
             // Exactly enough gold: the quick buy's tutorial step ends with the click it waits for.

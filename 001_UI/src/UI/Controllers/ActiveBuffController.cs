@@ -79,10 +79,10 @@ namespace UI.Controllers
 
         void UpdateSkillTimer(int index, float timer)
         {
-            // Example: timer 125.3 gives minutes 2 and seconds Ceil(5.3) = 6, shown as "02:06". A
-            // remainder above 59 rounds up to 60, so 59.5 shows as "00:60".
-            int minutes = Mathf.FloorToInt(timer / 60F);
-            int seconds = Mathf.CeilToInt(timer - minutes * 60);
+            // Example: timer 125.3 rounds up to 126 seconds, shown as "02:06"; 59.5 rounds up to 60
+            // and shows as "01:00".
+            int minutes = Mathf.CeilToInt(timer) / 60;
+            int seconds = Mathf.CeilToInt(timer) % 60;
             // The model ticks every frame but its start reaches here through the view update queue
             // at the end of the frame, so the first tick finds no timer yet.
             int timerId;
@@ -94,8 +94,8 @@ namespace UI.Controllers
 
         void UpdateConsumableTimer(int index, float timer)
         {
-            int minutes = Mathf.FloorToInt(timer / 60F);
-            int seconds = Mathf.CeilToInt(timer - minutes * 60);
+            int minutes = Mathf.CeilToInt(timer) / 60;
+            int seconds = Mathf.CeilToInt(timer) % 60;
             // A timed consumable without a countdown of its own (a gold pile) ticks with no timer.
             int timerId;
             if (m_ActiveConsumableTimers.TryGetValue(index, out timerId))

@@ -258,8 +258,8 @@ namespace UI.Controllers
 		{
 			// Backdating both dates by a day makes today's dungeon look neither started nor
 			// completed.
-			m_DailyDungeonModel.lastDailyCompletedDate = DateTime.Now.AddDays(-1);
-			m_DailyDungeonModel.lastDailyStartedDate = DateTime.Now.AddDays(-1);
+			m_DailyDungeonModel.lastDailyCompletedDate = DateTime.UtcNow.AddDays(-1);
+			m_DailyDungeonModel.lastDailyStartedDate = DateTime.UtcNow.AddDays(-1);
 			UpdateView();
 		}
 		

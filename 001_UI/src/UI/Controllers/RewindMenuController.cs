@@ -152,11 +152,11 @@ namespace UI.Controllers
             m_RewindMenuModel.GetPurchasedPerks();
             m_MainView.SetPurchasedPerks(perkList, levelList, costList, hcCostList);
 
-            // Listeners are added every refresh without removing earlier ones, so after n
-            // refreshes one click calls OnPerkLevelupClicked n times with the same index.
+            // The rows are reused, so each refresh replaces a row's listener rather than adding one.
             for (var i = 0; i < m_MainView.purchasedPerks.Count; i++)
             {
                 int weirdIndex = i;
+                m_MainView.purchasedPerks[i].levelUpBtn.onClick.RemoveAllListeners();
                 m_MainView.purchasedPerks[i].levelUpBtn.onClick.AddListener(() => OnPerkLevelupClicked(weirdIndex));
                 // A row is enabled if either currency can pay, since the popup then lets the
                 // player choose.
@@ -358,11 +358,11 @@ namespace UI.Controllers
 
             m_MainView.SetPerksForSale(perksForSale, costPerksForSale);
 
-            // Same stacking as purchased perks: reopening the purchase screen adds another
-            // listener per row, so one tap can fire OnPerkPurchased several times.
+            // As with purchased perks, reopening the purchase screen replaces each row's listener.
             for (var i = 0; i < m_MainView.perksForSale.Count; i++)
             {
                 int weirdIndex = i;
+                m_MainView.perksForSale[i].purchaseButton.onClick.RemoveAllListeners();
                 m_MainView.perksForSale[i].purchaseButton.onClick.AddListener(() => OnPerkPurchased(weirdIndex));
                 m_MainView.SetSellingEnabled(i, m_PerkModelList.Find(x => x.perkData == m_RewindMenuModel.GetPerksForSale()[i]).canAfford);
             }

@@ -114,12 +114,11 @@ namespace UI.Controllers
         private void OnButtonClicked( int skillIndex )
         {
             var skillModel = m_SkillModelList[skillIndex];
-            // The boss usage counter goes up on every click, including clicks that do not activate
-            // the skill.
-            m_DataContainer.telemetryModel.skillsUsedOnBoss[skillIndex]++;
 
             if ( skillModel.canActivate )
             {
+                // The usage counter counts only clicks that activate the skill.
+                m_DataContainer.telemetryModel.skillsUsedOnBoss[skillIndex]++;
                 // The skill is activated at its current level.
                 skillModel.Activate( skillModel.level, true );
             }
@@ -154,9 +153,9 @@ namespace UI.Controllers
             // a bonus of 0.5 the value is multiplied by 1.5.
             value *= m_SkillModelList[4].level * m_DataContainer.skillDataList[4].bonusPerLevel;
 
-            // The tenfold multiplier applies when the roll is above tenTimesGoldChance, so a
-            // chance of 0.1 gives x10 on about 90% of taps.
-            if ( UnityEngine.Random.Range( 0.0f, 1.0f ) > m_DataContainer.currencyModel.tenTimesGoldChance )
+            // The tenfold multiplier applies when the roll is below tenTimesGoldChance, so a
+            // chance of 0.1 gives x10 on about 10% of taps.
+            if ( UnityEngine.Random.Range( 0.0f, 1.0f ) < m_DataContainer.currencyModel.tenTimesGoldChance )
             {
                 value *= 10.0;
             }

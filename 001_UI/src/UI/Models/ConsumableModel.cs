@@ -205,7 +205,7 @@ namespace UI.Models
 								{
 									for (int i = 0; i < m_ConsumableData.m_EffectAmount; i++)
 									{
-										sm.AddBonusLevels((int)m_ConsumableData.m_EffectAmount);
+										sm.AddBonusLevels(1);
 									}
 								}
 							}

@@ -120,10 +120,10 @@ namespace UI.Models
 							m_UpdateEvents.AddEvent( () => {onInventoryShowAddedItem(slot);} );
 						}
 					}
-					else
-					{
-						m_UpdateEvents.AddEvent(() => {onClearInventorySlot(slot);} );
-					}
+				}
+				else if ( onClearInventorySlot != null )
+				{
+					m_UpdateEvents.AddEvent(() => {onClearInventorySlot(slot);} );
 				}
 			}
 			

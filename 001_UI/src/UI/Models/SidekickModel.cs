@@ -189,9 +189,7 @@ namespace UI.Models
 			{
 				m_UpdateEvents.AddEvent(() =>
 					{
-						// This passes the id rather than the attack speed, unlike the
-						// attackSpeedModifier setter.
-						onAttackSpeedChangedCB.Invoke(m_ID);
+						onAttackSpeedChangedCB.Invoke(attackSpeed);
 					});
 			}
 
@@ -223,7 +221,7 @@ namespace UI.Models
 			{
 				m_UpdateEvents.AddEvent(() =>
 				{
-					onAttackSpeedChangedCB.Invoke(m_ID);
+					onAttackSpeedChangedCB.Invoke(attackSpeed);
 				});
 			}
 
@@ -489,8 +487,7 @@ namespace UI.Models
 		public void AddBonusLevels(int numBonusLevels)
 		{
 			level += numBonusLevels;
-			// This adds nextLevelIncrement, not numBonusLevels, to levels purchased.
-			m_StatTrackingModel[Data.StatTrackingData.EStatType.BandmateLevels] += nextLevelIncrement;
+			m_StatTrackingModel[Data.StatTrackingData.EStatType.BandmateLevels] += numBonusLevels;
 			m_StatTrackingModel[Data.StatTrackingData.EStatType.HighestBandmateLevel] = Mathf.Max((int)m_StatTrackingModel[Data.StatTrackingData.EStatType.HighestBandmateLevel], level);
 
 			// See if we should unlock a skill

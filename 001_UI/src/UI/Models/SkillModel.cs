@@ -212,8 +212,8 @@ namespace UI.Models
 
 		public double nextLevelCost
 		{
-			// Level 0 costs the plain base cost; after that the cost is for level + 1.
-			get { return level != 0 ? CalculateSkillCost (level + 1) : baseCost; }
+			// Level 0 costs the plain base cost; after that the cost grows once per level.
+			get { return level != 0 ? CalculateSkillCost (level) : baseCost; }
 		}
 
 		public double currentBonus
