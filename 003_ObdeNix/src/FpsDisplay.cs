@@ -54,7 +54,8 @@ namespace ObdeNix
             // the total without summing the buffer again.
             m_AveragedTime += frameTime - m_AveragingTimeBuffer[m_AveragedTimeIndex];
             // Test before overwriting: only when the outgoing sample equals the current low or
-            // high can the range shrink, so a full rescan is done only then.
+            // high can the range shrink, so a full rescan is done only then; otherwise the new
+            // sample can only widen it.
             bool mightNeedRecalcTime = (m_LowTime == m_AveragingTimeBuffer[m_AveragedTimeIndex] ||
                                         m_HighTime == m_AveragingTimeBuffer[m_AveragedTimeIndex]);
             m_AveragingTimeBuffer[m_AveragedTimeIndex] = frameTime;
@@ -71,6 +72,11 @@ namespace ObdeNix
                     m_LowTime = Mathf.Min(m_AveragingTimeBuffer[i], m_LowTime);
                     m_HighTime = Mathf.Max(m_AveragingTimeBuffer[i], m_HighTime);
                 }
+            }
+            else
+            {
+                m_LowTime = Mathf.Min(frameTime, m_LowTime);
+                m_HighTime = Mathf.Max(frameTime, m_HighTime);
             }
 
             // A frame over 100 ms is recorded as a peak; the text is also rebuilt each time the
@@ -128,10 +134,10 @@ namespace ObdeNix
 
         void OnGUI()
         {
-            // The average is shown only while the low is zero or below; the 64-slot divisor means
-            // it reads low until the buffer is full.
+            // The average is shown only once the low is above zero, that is once all 64 slots are
+            // filled; before that the 64-slot divisor would make it read low.
             string text = m_LastFPS.ToString("#.00") + "fps " +
-                          (m_LowFPS > 0.0f ? "" : (m_AveragedFPS / m_AveragingBuffer.Length).ToString("#.00") + "avg ") +
+                          (m_LowFPS > 0.0f ? (m_AveragedFPS / m_AveragingBuffer.Length).ToString("#.00") + "avg " : "") +
                           "(" + m_LowFPS.ToString("#.00") + "-" + m_HighFPS.ToString("#.00") + "),"
                           + (int)((m_AveragedTime / m_AveragingTimeBuffer.Length) * 1000.0f) + "ms avg (" +
                           (int)(m_LowTime * 1000.0f) + "ms - " + (int)(m_HighTime * 1000.0f) + "ms)";

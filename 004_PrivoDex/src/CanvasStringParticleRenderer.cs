@@ -26,7 +26,7 @@ public class CanvasStringParticleRenderer : MonoBehaviour, IStringParticleRender
 
     Mesh                                m_Mesh;
 
-    Dictionary< int, StringParticleVertexData > m_UIVertexCache = new Dictionary<int,StringParticleVertexData>();
+    Dictionary< string, StringParticleVertexData > m_UIVertexCache = new Dictionary<string,StringParticleVertexData>();
 
     /// <summary>
     /// Sizes the vertex buffer for the worst case of four vertices per character; with 100
@@ -71,7 +71,7 @@ public class CanvasStringParticleRenderer : MonoBehaviour, IStringParticleRender
         m_NumVertices = 0;
         // Every reference count is reset before recounting, so entries that no particle uses this
         // frame end up at zero and are evicted below.
-        foreach ( int key in m_UIVertexCache.Keys )
+        foreach ( string key in m_UIVertexCache.Keys )
         {
             m_UIVertexCache[key].m_NumRefs = 0;
         }
@@ -81,21 +81,21 @@ public class CanvasStringParticleRenderer : MonoBehaviour, IStringParticleRender
             StringParticle p = m_Particles[ii];
             StringParticleVertexData vertexData = null;
 
-            // The cache is keyed by the string's hash, so two different strings with the same hash
-            // share one quad set.
-            if ( m_UIVertexCache.TryGetValue( p.m_Text.GetHashCode(), out vertexData ) )
+            // The cache is keyed by the string, so particles share a quad set only when their text
+            // is the same.
+            if ( m_UIVertexCache.TryGetValue( p.m_Text, out vertexData ) )
             {
                 m_NumVertices += vertexData.m_PackedVertices.Length * 4;
                 vertexData.m_NumRefs++;
             }
             else
             {
-                // One packed quad per character, so an empty string produces no quads, and the
-                // centring step below would fail on index 0.
+                // One packed quad per character, so an empty string produces no quads and is not
+                // centred.
                 PackedUIVData[] uivData = new PackedUIVData[ p.m_Text.Length ];
                 Helper.BuildPackedUIVData( fontInfo, new Substring( p.m_Text ), m_FontStyle, 0, 0, rect, ref uivData );
 
-                if ( m_CenterText )
+                if ( m_CenterText && uivData.Length > 0 )
                 {
                     // Starts the bounds at the first quad so no sentinel values are needed; the
                     // loop then widens them over all quads.
@@ -128,13 +128,13 @@ public class CanvasStringParticleRenderer : MonoBehaviour, IStringParticleRender
                 m_NumVertices += uivData.Length * 4;
                 // A new entry starts with one reference, which counts the particle that created
                 // it.
-                m_UIVertexCache[p.m_Text.GetHashCode()] = new StringParticleVertexData( uivData );
+                m_UIVertexCache[p.m_Text] = new StringParticleVertexData( uivData );
             }
         }
 
         // Keys are copied into a list first because the dictionary cannot be modified while it is
         // being enumerated.
-        List< int > keysToRemove = new List<int>( m_UIVertexCache.Keys ).FindAll( ( x ) => { return m_UIVertexCache[x].m_NumRefs == 0; } );
+        List< string > keysToRemove = new List<string>( m_UIVertexCache.Keys ).FindAll( ( x ) => { return m_UIVertexCache[x].m_NumRefs == 0; } );
         for ( int ii = 0; ii < keysToRemove.Count; ++ii )
         {
             m_UIVertexCache.Remove( keysToRemove[ii] );
@@ -175,7 +175,7 @@ public class CanvasStringParticleRenderer : MonoBehaviour, IStringParticleRender
             Vector2 position = p.m_Position;
 
             StringParticleVertexData uiv = null;
-            if ( m_UIVertexCache.TryGetValue( p.m_Text.GetHashCode(), out uiv ) )
+            if ( m_UIVertexCache.TryGetValue( p.m_Text, out uiv ) )
             {
                 // Each quad's corners are written clockwise from top-left as top-left, top-right,
                 // bottom-right, bottom-left; skew shifts only the top edge. AddUIVertexQuad

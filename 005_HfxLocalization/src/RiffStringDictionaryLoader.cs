@@ -157,9 +157,9 @@ namespace HfxLocalization
 			{
 				throw new BadDataException(string.Format("Expected {0} bytes in DICT chunk but read {1} in entries.", chunkBodyLength, readAmount));
 			}
-			// Reads up to a 4-byte boundary from the chunk start, e.g. 13 bytes read skips 3 to
-			// reach 16.
-			while((readAmount & 3) != 0)
+			// Reads the padding up to the declared body length, e.g. 13 bytes read in a 16-byte
+			// body skips 3; the RIFF pad byte after an odd body is skipped by the caller.
+			while(readAmount < chunkBodyLength)
 			{
 				++readAmount;
 				decoder.ReadByte();

@@ -103,6 +103,18 @@ namespace Tests.HfxLocalization
         }
 
         [Fact]
+        public void RiffDictChunkWithAnOddBodyIsFollowedByItsPadByteOnly()
+        {
+            byte[] bytes = MakeRiff(0, new[] { Item(910030, "ab") }, new[] { Item(910031, "next") });
+            // The first chunk's entries take 15 bytes; declared so, its 16th byte is the RIFF pad byte.
+            bytes[16] = 15;
+            LoadRiff(bytes);
+
+            Assert.Equal("ab", LocalizationSelector.stringTable.GetItem(910030));
+            Assert.Equal("next", LocalizationSelector.stringTable.GetItem(910031));
+        }
+
+        [Fact]
         public void CookieJarDropsUnidentifiedTextAndJoinsContinuedLines()
         {
             var items = new List<KeyValuePair<int, string>>();
@@ -135,6 +147,15 @@ namespace Tests.HfxLocalization
             Assert.Equal("B then A, 100%", TextLocalizationHelper.ExpandArgumentPlaceholders("%[1] then %[0], 100%%", args));
             Assert.Equal("none", TextLocalizationHelper.ExpandArgumentPlaceholders("%[2:none]", args));
             Assert.Equal("<Missing_Arg2>", TextLocalizationHelper.ExpandArgumentPlaceholders("%[2]", args));
+        }
+
+        [Fact]
+        public void RangedExpandersWithMaxLengthRunToTheEnd()
+        {
+            AddToTable(new[] { Item(910111, "Gold") });
+
+            Assert.Equal("Gold!", TextLocalizationHelper.ExpandLocPlaceholders("x $[910111]!", 2, int.MaxValue));
+            Assert.Equal("A!", TextLocalizationHelper.ExpandArgumentPlaceholders("x %[0]!", 2, int.MaxValue, new[] { "A" }));
         }
 
         [Fact]

@@ -97,6 +97,21 @@ namespace Tests.ObdeNix
         }
 
         [Fact]
+        public void FpsDisplayRangeTakesInASlowFrameOnceTheHistoryIsFull()
+        {
+            new GameObject("Fps").AddComponent<FpsDisplay>();
+
+            // 256 frame times: 0 (the first frame), 254 of 125 ms, then 250 ms; then 62.5 ms
+            // replaces the 0, and 500 ms replaces a 125 ms sample, which is neither low nor high.
+            UnityHost.RunFrames(255, 0.125f);
+            UnityHost.RunFrames(1, 0.25f);
+            UnityHost.RunFrames(1, 0.0625f);
+            UnityHost.RunFrames(1, 0.5f);
+
+            Assert.Contains("(62ms - 500ms)", UnityHost.guiLabels[0]);
+        }
+
+        [Fact]
         public void BuildInfoDisplayLabelsTheScreen()
         {
             new GameObject("Info").AddComponent<BuildInfoDisplay>().buildInfo = "1.4.2 (310)";

@@ -88,9 +88,11 @@ namespace Tests.ObdeNix
         }
 
         [Fact]
-        public void EmptyGroupAndMissingBankSpawnNothing()
+        public void EmptyGroupEntryWithoutPrefabAndMissingBankSpawnNothing()
         {
             Spawner spawner = NewSpawner("", 7);
+            Assert.False(spawner.Spawn());
+            m_Bank.m_SpawnTable.Add(new SpawnBank.SpawnBankData { Key = "none", GroupID = 7 });
             Assert.False(spawner.Spawn());
             spawner.m_SpawnBank = null;
             Assert.False(spawner.SpawnRandom());

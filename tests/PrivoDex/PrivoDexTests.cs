@@ -147,6 +147,20 @@ namespace Tests.PrivoDex
         }
 
         [Fact]
+        public void CentredTextDrawsBesideAnEmptyString()
+        {
+            StringParticleAnimator animator = MakeParticles(typeof(CanvasStringParticleRenderer), MakeSpec(k_font));
+            SetField(animator.GetComponent<CanvasStringParticleRenderer>(), "m_CenterText", true);
+
+            animator.FireParticle("", Vector2.zero);
+            animator.FireParticle("11", Vector2.zero);
+            UnityHost.RunFrames(1, 0.1f);
+
+            Assert.Empty(UnityHost.exceptions);
+            Assert.Equal(2 * 4, animator.GetComponent<CanvasRenderer>().GetMesh().vertexCount);
+        }
+
+        [Fact]
         public void ATruncatedFontFileLoadsAsNoFont()
         {
             string folder = Path.Combine(Path.GetTempPath(), "privodex-" + Guid.NewGuid().ToString("N"));

@@ -67,7 +67,8 @@ namespace ObdeNix.Spawning
                 return null;
             }
 
-            // A negative group chooses among all entries, even those with a null prefab.
+            // A negative group chooses among all entries, even those with a null prefab, which
+            // spawn nothing.
             if (grp < 0)
             {
                 // NOTE: UnityEngine.Random.Range(int,int) returns value >= min and value < max
@@ -122,7 +123,7 @@ namespace ObdeNix.Spawning
             }
 
             // Get the object
-            var prefabData = m_SpawnTable.SingleOrDefault(s => s.Key == key);
+            var prefabData = m_SpawnTable.FirstOrDefault(s => s.Key == key);
             if (prefabData == null)
             {
                 return null;
@@ -144,6 +145,10 @@ namespace ObdeNix.Spawning
         /// </summary>
         private GameObject DoSpawn(GameObject prefabObj, GameObject parentObj, bool inheritPrefabTransform)
         {
+            if (prefabObj == null)
+            {
+                return null;
+            }
             // Created at world origin with no parent, then reparented; the local values below are
             // set only after parenting so they apply relative to the parent.
             GameObject newObj = (GameObject)Instantiate(prefabObj);

@@ -108,7 +108,7 @@ namespace HfxLocalization.UI
 			{
 				arguments = m_EmptyArgList;
 			}
-			int limit = Math.Min(template.Length, startIndex + maxLength);
+			int limit = (int)Math.Min(template.Length, (long)startIndex + maxLength);
 			int copyStart = startIndex;
 			int nextEscapeIndex = template.IndexOf(k_ArgEscapeChar, startIndex, limit - copyStart);
 			LoopLimiter limiter = new LoopLimiter(100);
@@ -177,7 +177,7 @@ namespace HfxLocalization.UI
 		/// </summary>
 		private static string BuildLocalizedTextAux(string template, int startIndex, int maxLength, StringBuilder sb, bool returnExistingStringIfPossible)
 		{
-			int limit = Math.Min(template.Length, startIndex + maxLength);
+			int limit = (int)Math.Min(template.Length, (long)startIndex + maxLength);
 			int copyStart = startIndex;
 			int nextEscapeIndex = template.IndexOf(k_EscapeChar, startIndex, limit - copyStart);
 			LoopLimiter limiter = new LoopLimiter(100);

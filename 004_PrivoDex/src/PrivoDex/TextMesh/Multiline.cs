@@ -171,7 +171,7 @@ namespace PrivoDex.TextMesh
 				bottomBounds += fontStyle.m_CharacterSize;
 			}
 				
-			return new Rect(left, bottomBounds, rightBounds - left, bottomBounds - topLineBaseline);
+			return new Rect(left, topLineBaseline, rightBounds - left, bottomBounds - topLineBaseline);
 		}
 		
 		/// <summary>
