@@ -17,7 +17,7 @@ public class AnimationTest : MonoBehaviour {
 			enemyAnimator.SetTrigger ("OnHitReact");
 
 		}
-		if (Input.GetMouseButton (1))
+		if (Input.GetMouseButtonDown (1))
 		{
 			
 			enemyAnimator.SetTrigger ("OnDeath");

@@ -89,9 +89,9 @@ public class AudioView : MonoBehaviour
     {
         sidekickId = sidekick;
 
-        // Advances to the first tag whose time is still ahead, so tags[i - 1] is the last tag
-        // already reached.
-        while (m_GuitarSource.time > m_SongData[currentSong].tags[i].seconds)
+        // Advances to the first tag whose time is still ahead, or to the end of the list, so
+        // tags[i - 1] is the last tag already reached; before the first tag, the first is used.
+        while (i < m_SongData[currentSong].tags.Length && m_GuitarSource.time > m_SongData[currentSong].tags[i].seconds)
         {
             i++;
         }       
@@ -102,13 +102,13 @@ public class AudioView : MonoBehaviour
             // Range is the tag's pitchChange minus the min to plus the max offset; the absolute
             // value keeps the semitone count non-negative, so notes never go below the clip's base
             // pitch.
-            pitchChange = Mathf.Abs(UnityEngine.Random.Range(m_SongData[currentSong].tags[i - 1].pitchChange - pitchMinVocal, m_SongData[currentSong].tags[i - 1].pitchChange + pitchMaxVocal));
+            pitchChange = Mathf.Abs(UnityEngine.Random.Range(m_SongData[currentSong].tags[Mathf.Max(i - 1, 0)].pitchChange - pitchMinVocal, m_SongData[currentSong].tags[Mathf.Max(i - 1, 0)].pitchChange + pitchMaxVocal));
             pitch = Mathf.Pow(noteDifference, pitchChange);
         }
 
         else 
         {
-            pitchChange = Mathf.Abs(UnityEngine.Random.Range(m_SongData[currentSong].tags[i - 1].pitchChange - pitchMinInstrument, m_SongData[currentSong].tags[i - 1].pitchChange + pitchMaxInstrument));
+            pitchChange = Mathf.Abs(UnityEngine.Random.Range(m_SongData[currentSong].tags[Mathf.Max(i - 1, 0)].pitchChange - pitchMinInstrument, m_SongData[currentSong].tags[Mathf.Max(i - 1, 0)].pitchChange + pitchMaxInstrument));
             pitch = Mathf.Pow(noteDifference, pitchChange);
         }
 

@@ -24,6 +24,9 @@ public class CharacterFlashView : MonoBehaviour
     [System.NonSerialized]
     private List<SVGRenderer> m_RendererList = new List<SVGRenderer>();
 
+    [System.NonSerialized]
+    private List<Material> m_OriginalMaterials = new List<Material>();
+
     /// <summary>
     /// Restarting the timer from 0 makes Update replay the curve. A flash already in progress
     /// starts over.
@@ -69,18 +72,24 @@ public class CharacterFlashView : MonoBehaviour
         for (int i = 0; i < m_RendererList.Count; ++i)
         {
             // Only renderers present at enable time get the flash material. Children added later
-            // keep their own material.
+            // keep their own material; the replaced ones are given back on disable.
+            m_OriginalMaterials.Add(m_RendererList[i].opaqueMaterial);
             m_RendererList[i].opaqueMaterial = m_FlashMaterial;
         }
     }
 
     void OnDisable()
     {
+        for (int i = 0; i < m_RendererList.Count; ++i)
+        {
+            m_RendererList[i].opaqueMaterial = m_OriginalMaterials[i];
+        }
         m_RendererList.Clear(); 
+        m_OriginalMaterials.Clear();
         if (m_FlashMaterial != null)
         {
-            // The material was created at runtime, so it is destroyed here to avoid a leak. The
-            // renderers still reference it until the next enable.
+            // The material was created at runtime, so it is destroyed here to avoid a leak, after
+            // the renderers got their own materials back.
             Destroy(m_FlashMaterial);
             m_FlashMaterial = null; 
         }

@@ -26,8 +26,8 @@ public class CircleGraphic : MaskableGraphic
         var rect = this.rectTransform.rect;
 
         // compute the distance to the outer beefs which depends on the pivot of the rect
-        var distX = Mathf.Max(rect.xMax - pivot.x, pivot.x - rect.xMin);
-        var distY = Mathf.Max(rect.yMax - pivot.y, pivot.y - rect.yMin);
+        var distX = rect.width * Mathf.Max(1f - pivot.x, pivot.x);
+        var distY = rect.height * Mathf.Max(1f - pivot.y, pivot.y);
 
         // bounding radius of the disk
         var radius = Mathf.Sqrt(distX * distX + distY * distY) * radiusRatio;

@@ -33,9 +33,9 @@ public class CountUpView : MonoBehaviour
     private void LateUpdate()
     {
         var interp = Mathf.Clamp01(progress);
-        // Each part is rounded on its own, halves to even, e.g. 0 to 10 at 0.25 gives 0 + 2 = 2; the
-        // ends give exactly start and end.
-        int value = Mathf.RoundToInt(startAmount * (1-interp)) + Mathf.RoundToInt(endAmount * interp);
+        // The sum is rounded once (halves to even), so it stays between start and end, e.g. 1 to 1
+        // at 0.5 gives 1; the ends give exactly start and end.
+        int value = Mathf.RoundToInt(startAmount * (1-interp) + endAmount * interp);
         m_TextComponent.SetTemplateText(value.ToString());
     }
     #endregion // Monobehaviour methods.

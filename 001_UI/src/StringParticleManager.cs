@@ -37,13 +37,12 @@ public class StringParticleManager : MonoBehaviour
     {
         int effectIndex = isCrit ? 1 : 0;
 
-        // The horizontal spread is divided by the UI camera aspect. At 16:9 an x spread of 20
-        // becomes about 11.25, which keeps the scatter visually even.
-        float spreadXHalf = damageParticleRandomSpread.x / uiCamera.aspect;
+        // The pixel spread is turned into viewport units (the screen runs from 0 to 1) by the UI
+        // camera's pixel size, e.g. 20 pixels on a 1080 pixel wide screen becomes about 0.0185.
+        float spreadXHalf = damageParticleRandomSpread.x / uiCamera.pixelWidth;
+        float spreadYHalf = damageParticleRandomSpread.y / uiCamera.pixelHeight;
 
-        // Spread is added to a viewport position where the screen runs from 0 to 1, so large
-        // spread values push the spawn point far off screen.
-        Vector2 spawnPoint = damageParticleSpawnLocation + new Vector2(UnityEngine.Random.Range(-spreadXHalf, spreadXHalf), UnityEngine.Random.Range(-damageParticleRandomSpread.y, damageParticleRandomSpread.y));
+        Vector2 spawnPoint = damageParticleSpawnLocation + new Vector2(UnityEngine.Random.Range(-spreadXHalf, spreadXHalf), UnityEngine.Random.Range(-spreadYHalf, spreadYHalf));
 
         Vector2 worldPoint = uiCamera.ViewportToWorldPoint(spawnPoint);
         string fireDamageString = NumberStringGenerator.GetString(damage);

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Gameplay.Views;
 using Start;
 using UI.Models;
 using UI.Views;
@@ -163,6 +164,74 @@ namespace Tests.Game
             Assert.NotNull(SourceOf("Band0"));
             Assert.Equal(data.cameraData.GetCameraSize(data.sidekickDataList[0].cameraPosition), Find<Camera>().orthographicSize);
             Assert.Empty(UnityHost.exceptions);
+        }
+
+        [Fact]
+        public void ASidekickNoteTakesTheFirstTagBeforeItAndTheLastTagPastIt()
+        {
+            AudioView audio = Find<AudioView>();
+            AudioSource song = SourceOf("Song");
+            AudioSource note = SourceOf(audio.sidekickClips[0].name);
+            audio.m_SongData[audio.currentSong].tags = new[] { new Data.SongData.Tag { seconds = 1, pitchChange = 2 }, new Data.SongData.Tag { seconds = 2, pitchChange = 5 } };
+            m_Scene.Command("wait 3", Console.Out);
+
+            song.time = 0.5f;
+            audio.SidekickStrum(0);
+            Assert.Equal(Mathf.Pow(1.05946f, 2), note.pitch, 4);
+            song.time = 2.5f;
+            audio.SidekickStrum(0);
+            Assert.Equal(Mathf.Pow(1.05946f, 5), note.pitch, 4);
+        }
+
+        [Fact]
+        public void CoinsFlyToTheirOwnCounterAndLeaveWithTheirManager()
+        {
+            CollectableManagerView coins = Find<CollectableManagerView>();
+            GameplayView gameplay = Find<GameplayView>();
+            gameplay.hardCurrencyText.transform.position = new Vector3(1, 2, 0);
+            gameplay.softCurrencyText.transform.position = new Vector3(-1, 2, 0);
+            coins.SpawnCurrency(ECurrencyType.Soft, 1, 1);
+            coins.SpawnCurrency(ECurrencyType.Hard, 1, 1);
+            CurrencyCollectable[] flying = coins.spawnPoint.GetComponentsInChildren<CurrencyCollectable>();
+            m_Scene.Command("wait 0.5", Console.Out);
+            Assert.Equal(-1f, flying.Single(c => c.ctype == ECurrencyType.Soft).transform.position.x, 3);
+            Assert.Equal(1f, flying.Single(c => c.ctype == ECurrencyType.Hard).transform.position.x, 3);
+
+            int pooled = coins.spawnPoint.childCount;
+            coins.enabled = false;
+            coins.enabled = true;
+            m_Scene.Command("wait 0.1", Console.Out);
+            Assert.Equal(pooled, coins.spawnPoint.childCount);
+        }
+
+        [Fact]
+        public void DamageNumbersSpawnCloseAroundTheirSpot()
+        {
+            StringParticleManager particles = Find<StringParticleManager>();
+            for (int i = 0; i < 10; i++)
+            {
+                particles.FireDamageParticle(5, false);
+            }
+            UnityHost.RunFrames(1);
+
+            // The same text ten times: each quad's first corner differs only by its particle's spread.
+            Vector3[] corners = particles.GetComponent<CanvasRenderer>().GetMesh().vertices.Where((v, i) => i % 4 == 0).ToArray();
+            Assert.Equal(10, corners.Length);
+            Assert.True(corners.Max(c => c.x) - corners.Min(c => c.x) < 1 && corners.Max(c => c.y) - corners.Min(c => c.y) < 1);
+        }
+
+        [Fact]
+        public void WithoutANetworkTheRatingStepLeavesTheTutorialToLaterSteps()
+        {
+            // The hero upgrade step gives way while the gold is gone, then comes back with it.
+            Run(m_Scene, "tap 3", "wait 3");
+            Application.internetReachability = NetworkReachability.NotReachable;
+            data.progressionModel.stageProgression = 76;
+            data.currencyModel.SubtractSoftCurrency(data.currencyModel.softCurrency);
+            Run(m_Scene, "wait 0.5");
+            data.currencyModel.AddSoftCurrency(100);
+            Run(m_Scene, "wait 0.5");
+            Assert.Equal("UpgradeMainHeroSequence", data.onbaordingModel.currentSequence?.GetType().Name);
         }
 
         [Fact]

@@ -54,6 +54,10 @@ namespace Tests.Game
             double health = data.enemyModel.enemyHealth;
             RunUntil(m_Scene, "wait 0.1", () => data.enemyModel.enemyHealth < health);
             Assert.True(data.enemyModel.enemyHealth < health);
+            // Its row fills towards the bandmate's next skill.
+            UI.Views.SidekickMenuItemView row = UnityHost.Roots().SelectMany(x => x.GetComponentsInChildren<UI.Views.SidekickMenuItemView>()).First();
+            Assert.True(row.skillLevelUp.fillAmount > 0);
+            Assert.Equal(data.sidekickModelList[0].GetNextSkillProgress(), row.skillLevelUp.fillAmount);
 
             // Only the revealed bandmates (the first two now) can be hired, whatever the gold.
             data.currencyModel.AddSoftCurrency(1e6);

@@ -60,34 +60,33 @@ namespace Gameplay.Views
             // Clean up pools.
             while (m_SoftCurrencyPool.Count > 0)
             {
-                // Destroy on the component removes only the CurrencyCollectable script, not its
-                // GameObject.
-                Destroy(m_SoftCurrencyPool.Dequeue());
+                // Each coin's GameObject is destroyed, not only its CurrencyCollectable script.
+                Destroy(m_SoftCurrencyPool.Dequeue().gameObject);
             }
             m_SoftCurrencyPool = null;
 
             while (m_HardCurrencyPool.Count > 0)
             {
-                Destroy(m_HardCurrencyPool.Dequeue());
+                Destroy(m_HardCurrencyPool.Dequeue().gameObject);
             }
             m_HardCurrencyPool = null;
 
             while (m_EventPointPool.Count > 0)
             {
-                Destroy(m_EventPointPool.Dequeue());
+                Destroy(m_EventPointPool.Dequeue().gameObject);
             }
 
             // Clean up active collectables.
             for (int i = 0; i < m_ActiveCurrency.Count; ++i)
             {
-                Destroy(m_ActiveCurrency[i]);
+                Destroy(m_ActiveCurrency[i].gameObject);
             }
             m_ActiveCurrency = null;
 
             // Clean up collected collectables.
             for (int i = 0; i < m_CollectedCurrency.Count; ++i)
             {
-                Destroy(m_CollectedCurrency[i]);
+                Destroy(m_CollectedCurrency[i].gameObject);
             }
             m_CollectedCurrency = null;
         }
@@ -143,7 +142,7 @@ namespace Gameplay.Views
                 var c = m_CollectedCurrency[i];
 
                 // Pick destination.
-                var dest = (c.ctype == ECurrencyType.Soft || c.ctype == ECurrencyType.EventPoint) ? hCPoint : sCPoint; 
+                var dest = (c.ctype == ECurrencyType.Soft || c.ctype == ECurrencyType.EventPoint) ? sCPoint : hCPoint; 
                 c.UpdateDestination(travelFraction, dest);
                 if (c.isDoneTravel)
                 {

@@ -21,7 +21,7 @@ namespace UI.Controllers
             for ( int i = 0; i != m_SkillModelList.Count; i++ )
             {
                 // Duration updates from every skill go to SetTimer, which only calls
-                // CannonIsFiring and ignores the timer value.
+                // CannonIsFiring for a skill with a cannon view and ignores the timer value.
                 m_SkillModelList[i].updateDurationTimer += SetTimer;
                 if ( m_SkillModelList[i].skillData.skillEffect == Data.SkillData.ESkillEffect.CriticalTaps ||
                     m_SkillModelList[i].skillData.skillEffect == Data.SkillData.ESkillEffect.InstantDamage ||
@@ -65,7 +65,10 @@ namespace UI.Controllers
 
         private void SetTimer( int skillIndex, float timer )
         {
-            m_CannonViews[skillIndex].CannonIsFiring( );
+            if ( skillIndex < m_CannonViews.Count )
+            {
+                m_CannonViews[skillIndex].CannonIsFiring( );
+            }
         }
 
         private void SetTimerInstant( int skillIndex )

@@ -52,8 +52,7 @@ namespace UI.Controllers
 
         public void HideView()
         {
-            // Sets the view active rather than inactive, so hiding leaves it visible.
-            m_RiftView.gameObject.SetActive(true);
+            m_RiftView.gameObject.SetActive(false);
         }
 
         public void CloseRift()

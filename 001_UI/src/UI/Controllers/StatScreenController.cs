@@ -20,6 +20,7 @@ namespace UI.Controllers
             m_DataContainer = container;
             m_MainView = view;
 
+            int row = 0;
             for ( int i = 0; i < m_StatTrackingData.Count; i++ )
             {
                 // Stats whose label contains "Taps Sidekick" get no row, so row indices do not
@@ -27,10 +28,12 @@ namespace UI.Controllers
                 if ( true == m_StatTrackingData[i].labelString.Contains( "Taps Sidekick" ) )
                     continue;
 
-                m_MainView.AddItem( m_StatTrackingData[i].labelString, NumberStringGenerator.GetString( m_StatTrackingModel[m_StatTrackingData[i].statType] ) );
-                // Captured as the row index passed to ChangeValue. Because skipped entries leave
-                // gaps, this index can run ahead of the view's actual row positions.
-                int index = i;
+                double value = m_StatTrackingModel[m_StatTrackingData[i].statType];
+                // Playtime starts in the same hours-minutes-seconds form its updates use.
+                m_MainView.AddItem( m_StatTrackingData[i].labelString, m_StatTrackingData[i].statType == StatTrackingData.EStatType.TotalPlaytime ? System.TimeSpan.FromSeconds( System.Math.Floor( value ) ).ToString( ) : NumberStringGenerator.GetString( value ) );
+                // Captured as the row index passed to ChangeValue: the position of the row just
+                // added, which skipped entries do not advance.
+                int index = row++;
 
                 if ( m_StatTrackingData[i].statType == StatTrackingData.EStatType.TotalPlaytime )
                 {

@@ -62,7 +62,7 @@ namespace UI.Views
 
             for (int i = 0; i < m_ProgressStars.Count; i++)
             {
-                m_ProgressStars[i].gameObject.SetActive(i <= data.numLevels);
+                m_ProgressStars[i].gameObject.SetActive(i < data.numLevels);
                 m_ProgressStars[i].color = i >= data.level ? m_LockedStarColor : m_UnlockedStarColor;
             }
 

@@ -45,9 +45,11 @@ namespace UI.Views
 
     	                var graphic = r.vectorGraphics;
     	                // The vector asset is copied so that shifting its gradients does not
-    	                // change the source asset or other instances.
+    	                // change the source asset or other instances. Like the clone it is kept out
+    	                // of saves, but not flagged DontUnloadUnusedAsset (part of DontSave), so the
+    	                // engine's unused-asset unload frees it once its clone is destroyed.
     	                var newAsset = GameObject.Instantiate(graphic);
-    	                newAsset.hideFlags = HideFlags.DontSave;
+    	                newAsset.hideFlags = HideFlags.DontSaveInEditor | HideFlags.DontSaveInBuild;
 
     	                foreach (var gradient in newAsset.sharedGradients)
     	                {

@@ -54,14 +54,14 @@ namespace UI.Views
             // Lines are split on newline only, so a carriage return stays on each line.
             m_CreditsArray      = file.text.Split('\n');
             m_CurrentViewLine   = 0;
-            m_CurrentDataLine   = 0;
+            m_CurrentDataLine   = -1;
 
             m_CreditStartHeights = new float[creditLines.Length];
 
             for ( int i = 0; i < creditLines.Length; ++i )
             {
-                // NextDataLine increments before reading, so the first line shown is index 1 and
-                // index 0 is reached only after wrapping.
+                // NextDataLine increments before reading, so starting from -1 the first line shown
+                // is index 0.
                 creditLines[i].SetTemplateText(NextDataLine());
                 m_CreditStartHeights[i] = creditLines[i].rectTransform.localPosition.y;
             }

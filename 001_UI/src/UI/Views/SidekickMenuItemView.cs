@@ -136,9 +136,8 @@ namespace UI.Views
             burnoutX.gameObject.SetActive(data.isBurnedOut);
             burnoutTimerText.gameObject.SetActive(data.isBurnedOut && !data.burnoutComplete);
             burnoutTimerText.SetTemplateText(data.timerText);
-            // Lerps between the rotation limits, e.g. -160 to 0 at 0.5 gives -80, then clamped by
-            // Image to 0..1.
-            skillLevelUp.fillAmount = Mathf.Lerp(skillRotationMin, skillRotationMax, data.nextSkillPercentage);
+            // The fill is the progress to the next skill, 0 to 1, as on the quick buy view.
+            skillLevelUp.fillAmount = data.nextSkillPercentage;
 
             lvlUpBtn.interactable = data.canAfford;
 

@@ -103,6 +103,11 @@ namespace UI.Models.OnboardingSequences
         {
             m_MainModel.SendOnboardingEvent(EOnboardingSequenceLabel.HideOnboardingPointer, this);
             m_SidekickModelList.ForEach(x => x.onSidekickLeveledUp -= OnSidekickLeveledUpCB);
+            m_MainModel.connectPopupButton -= OnPopupButtonConnect;
+            if (m_ClickEvent != null)
+            {
+                m_ClickEvent.RemoveListener(ClickHandler);
+            }
         }
 
         private void OnSidekickLeveledUpCB(int level)

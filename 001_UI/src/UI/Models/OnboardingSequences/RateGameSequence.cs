@@ -41,16 +41,14 @@ namespace UI.Models.OnboardingSequences
                 }
             }
             else if (m_ProgressionModel.stageProgression >= k_TargetStage && 
+                // Without a network no popup can show, so the step leaves the slot to later steps
+                // and is tried again on a later check.
+                Application.internetReachability != NetworkReachability.NotReachable &&
                 m_MainModel.SetCurrentSequence(this))
             {
                  // Connected before the popup is requested so both buttons can be captured.
                  m_MainModel.connectPopupButton += OnPopupConnect;
-                // With no network the popup is not shown, yet the step stays current and waits for
-                // a click.
-                if (Application.internetReachability != NetworkReachability.NotReachable)
-                {
-                    m_MainModel.SendOnboardingEvent(EOnboardingSequenceLabel.ShowRateGamePopup, this);
-                }
+                 m_MainModel.SendOnboardingEvent(EOnboardingSequenceLabel.ShowRateGamePopup, this);
              }
         }
 
