@@ -380,9 +380,9 @@ public partial class MSDK{
 	{
 		if (mergeCallback != null)
 		{
-			msdk_ProfileInfo profConf = (msdk_ProfileInfo)Marshal.PtrToStructure(p_currentProfile, typeof(msdk_ProfileInfo));
+			msdk_ProfileInfo profCurrent = (msdk_ProfileInfo)Marshal.PtrToStructure(p_currentProfile, typeof(msdk_ProfileInfo));
 			msdk_ProfileInfo profNew = (msdk_ProfileInfo)Marshal.PtrToStructure(p_newProfile, typeof(msdk_ProfileInfo));
-			mergeCallback(profConf, profNew);
+			mergeCallback(profCurrent, profNew);
 		}
 	}
 
@@ -391,12 +391,12 @@ public partial class MSDK{
 	{
 		if (displayCallback != null)
 		{
-			msdk_ProfileInfo profConf = (msdk_ProfileInfo)Marshal.PtrToStructure(p_currentProfile, typeof(msdk_ProfileInfo));
+			msdk_ProfileInfo profCurrent = (msdk_ProfileInfo)Marshal.PtrToStructure(p_currentProfile, typeof(msdk_ProfileInfo));
 			msdk_ProfileInfo profNew = (msdk_ProfileInfo)Marshal.PtrToStructure(p_newProfile, typeof(msdk_ProfileInfo));
 			//On garde en mémoire les pointeurs en dur sur les profils
-			profiles[profConf.federatedId] = p_currentProfile;
+			profiles[profCurrent.federatedId] = p_currentProfile;
 			profiles[profNew.federatedId] = p_newProfile;
-			displayCallback(profConf, profNew);
+			displayCallback(profCurrent, profNew);
 		}
 	}
 
@@ -405,8 +405,8 @@ public partial class MSDK{
 	{
 		if(unregisterCallback != null)
 		{
-			msdk_ProfileInfo profConf = (msdk_ProfileInfo)Marshal.PtrToStructure(p_currentProfile, typeof(msdk_ProfileInfo));
-			unregisterCallback(profConf);
+			msdk_ProfileInfo profCurrent = (msdk_ProfileInfo)Marshal.PtrToStructure(p_currentProfile, typeof(msdk_ProfileInfo));
+			unregisterCallback(profCurrent);
 		}
 	}
 
@@ -570,34 +570,34 @@ public partial class MSDK{
 #region Sessions
 	public static msdk_GameSession[] GameSession_ResultGetSessions()
 	{
-		Array_msdk_Object arrayMails = new Array_msdk_Object();
-		arrayMails = (Array_msdk_Object)Marshal.PtrToStructure(GameSession_ResultGet(), typeof(Array_msdk_Object));
-		msdk_GameSession[] arrayOfMails = new msdk_GameSession[arrayMails.count];
-		if (arrayMails.count > 0)
+		Array_msdk_Object arraySessions = new Array_msdk_Object();
+		arraySessions = (Array_msdk_Object)Marshal.PtrToStructure(GameSession_ResultGet(), typeof(Array_msdk_Object));
+		msdk_GameSession[] arrayOfSessions = new msdk_GameSession[arraySessions.count];
+		if (arraySessions.count > 0)
 		{
-			long currentPos = arrayMails.elem.ToInt64();
+			long currentPos = arraySessions.elem.ToInt64();
 			
-			for (uint i = 0; i < arrayMails.count; i++)
+			for (uint i = 0; i < arraySessions.count; i++)
 			{
-				msdk_GameSession currentMail = new msdk_GameSession();
+				msdk_GameSession currentSession = new msdk_GameSession();
 				IntPtr iter = new IntPtr(currentPos);
-				currentMail = (msdk_GameSession)Marshal.PtrToStructure(iter, typeof(msdk_GameSession));
-				arrayOfMails[i] = currentMail;
+				currentSession = (msdk_GameSession)Marshal.PtrToStructure(iter, typeof(msdk_GameSession));
+				arrayOfSessions[i] = currentSession;
 				currentPos += Marshal.SizeOf(typeof(msdk_GameSession));
 			}
 		}
-		return arrayOfMails;
+		return arrayOfSessions;
 	}
 
 	public static msdk_GameSession GameSession_PrepareSession(uint p_expirationtime)
 	{
-		IntPtr stucture = GameSession_Prepare(p_expirationtime);
-		msdk_GameSession exposed = (msdk_GameSession)Marshal.PtrToStructure(stucture, typeof(msdk_GameSession));
+		IntPtr structure = GameSession_Prepare(p_expirationtime);
+		msdk_GameSession exposed = (msdk_GameSession)Marshal.PtrToStructure(structure, typeof(msdk_GameSession));
 		// The session id is set on the managed copy only and is the count of sessions prepared so
 		// far, "0", "1" and so on. It serves as the key that maps this copy back to the native
 		// structure in later calls; the native structure itself does not carry it.
 		exposed.sessionId = sessionsInCreation.Count.ToString();
-		sessionsInCreation[exposed.sessionId] = stucture;
+		sessionsInCreation[exposed.sessionId] = structure;
 		return exposed;
 	}
 
@@ -626,15 +626,15 @@ public partial class MSDK{
 
 	public void GameSession_CallUserAccess(msdk_GameSession p_session, msdk_GameSessionAccess p_access, msdk_UserInfo p_user)
 	{
-		IntPtr structWrapped1 = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(msdk_GameSession)));
-		Marshal.StructureToPtr(p_session, structWrapped1, false);
+		IntPtr sessionWrapped = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(msdk_GameSession)));
+		Marshal.StructureToPtr(p_session, sessionWrapped, false);
 		
-		IntPtr structWrapped2 = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(msdk_UserInfo)));
-		Marshal.StructureToPtr(p_user, structWrapped2, false);
+		IntPtr userWrapped = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(msdk_UserInfo)));
+		Marshal.StructureToPtr(p_user, userWrapped, false);
 		// Keyed by userId so the status, result and release calls can pass the same native user
 		// pointer; a second request for the same user replaces the stored pointer.
-		userAccess[p_user.userId] = structWrapped2;
-		GameSession_CallUserAccess(structWrapped1, p_access, structWrapped2);
+		userAccess[p_user.userId] = userWrapped;
+		GameSession_CallUserAccess(sessionWrapped, p_access, userWrapped);
 	}
 
 	public msdk_Status GameSession_StatusUserAccess(msdk_UserInfo p_user)
@@ -670,16 +670,16 @@ public partial class MSDK{
 
 	public static void GameSession_CallInvite(msdk_GameSession p_session, uint p_invitationType, string p_message)
 	{
-		IntPtr structWrapped1 = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(msdk_GameSession)));
-		Marshal.StructureToPtr(p_session, structWrapped1, false);
-		GameSession_CallInvite(structWrapped1, p_invitationType, Marshal.StringToHGlobalAnsi(p_message));
+		IntPtr sessionWrapped = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(msdk_GameSession)));
+		Marshal.StructureToPtr(p_session, sessionWrapped, false);
+		GameSession_CallInvite(sessionWrapped, p_invitationType, Marshal.StringToHGlobalAnsi(p_message));
 	}
 
 	public static void GameSession_CallStop(msdk_GameSession p_session)
 	{
-		IntPtr structWrapped1 = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(msdk_GameSession)));
-		Marshal.StructureToPtr(p_session, structWrapped1, false);
-		GameSession_CallStop(structWrapped1);
+		IntPtr sessionWrapped = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(msdk_GameSession)));
+		Marshal.StructureToPtr(p_session, sessionWrapped, false);
+		GameSession_CallStop(sessionWrapped);
 	}
 #endregion
 }
