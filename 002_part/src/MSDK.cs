@@ -112,7 +112,7 @@ public partial class MSDK{
 		IntPtr ptr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(Array_msdk_Object)));
 		long iterator = arr.elem.ToInt64();
 		// Each slot receives a pointer written with WriteIntPtr while the cursor steps by IntPtr.Size.
-		for (int i = 0; i < (long)arr.count; i++)
+		for (int i = 0; i < arr.count; i++)
 		{
 			IntPtr tmp = new IntPtr(iterator);
 			IntPtr handle = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(msdk_UserInfo)));
@@ -428,8 +428,7 @@ public partial class MSDK{
 	{
 		// Throws KeyNotFoundException unless DisplayCallback has already recorded a profile with
 		// this federatedId.
-		IntPtr profilePtr = profiles[ p_profile.federatedId ];
-		UserProfile_OnAccountSelected(profilePtr);
+		UserProfile_OnAccountSelected(profiles[ p_profile.federatedId ]);
 	}
 
 	public static string UserProfile_VallaraToken()
