@@ -10,7 +10,7 @@ namespace ObdeNix
     {
         public GUIStyle textStyle;
 
-        int m_Fps;
+        int m_FrameCount;
         float m_LastFPS;
         // For averaged
         float m_AveragedFPS;
@@ -32,7 +32,7 @@ namespace ObdeNix
         #endregion // Debug lag/slow
 
 
-        float m_TimeA;
+        float m_WindowStartTime;
 
         void Start()
         {
@@ -40,7 +40,7 @@ namespace ObdeNix
             // frame-time history holds 256 frames.
             m_AveragingBuffer = new float[64];
             m_AveragingTimeBuffer = new float[256];
-            m_LastTime = m_TimeA = Time.timeSinceLevelLoad;
+            m_LastTime = m_WindowStartTime = Time.timeSinceLevelLoad;
             m_PeaksString = "";
             m_Peaks = new float[5];
         }
@@ -102,13 +102,13 @@ namespace ObdeNix
 
             // Frames are counted over windows longer than 0.25 s; for example 15 counted plus this
             // frame across 0.26 s gives 16 / 0.26, about 61.5 fps.
-            if (currentTime - m_TimeA <= 0.25)
+            if (currentTime - m_WindowStartTime <= 0.25)
             {
-                m_Fps++;
+                m_FrameCount++;
             }
             else
             {
-                m_LastFPS = (float)(m_Fps + 1) / (currentTime - m_TimeA);
+                m_LastFPS = (float)(m_FrameCount + 1) / (currentTime - m_WindowStartTime);
                 m_AveragedFPS += m_LastFPS - m_AveragingBuffer[m_AveragedIndex];
                 m_AveragingBuffer[m_AveragedIndex] = m_LastFPS;
                 // Until all 64 slots are filled, the zeros still present pull the low fps down to
@@ -125,8 +125,8 @@ namespace ObdeNix
                     m_HighFPS = Mathf.Max(m_AveragingBuffer[i], m_HighFPS);
                 }
 
-                m_TimeA = Time.timeSinceLevelLoad;
-                m_Fps = 0;
+                m_WindowStartTime = Time.timeSinceLevelLoad;
+                m_FrameCount = 0;
             }
 
             m_LastTime = currentTime;
