@@ -108,7 +108,7 @@ namespace ObdeNix
             }
             else
             {
-                m_LastFPS = (float)(m_FrameCount + 1) / (currentTime - m_WindowStartTime);
+                m_LastFPS = (m_FrameCount + 1) / (currentTime - m_WindowStartTime);
                 m_AveragedFPS += m_LastFPS - m_AveragingBuffer[m_AveragedIndex];
                 m_AveragingBuffer[m_AveragedIndex] = m_LastFPS;
                 // Until all 64 slots are filled, the zeros still present pull the low fps down to

@@ -151,7 +151,7 @@ namespace ObdeNix.Spawning
             }
             // Created at world origin with no parent, then reparented; the local values below are
             // set only after parenting so they apply relative to the parent.
-            GameObject newObj = (GameObject)Instantiate(prefabObj);
+            GameObject newObj = Instantiate(prefabObj);
             if (newObj != null)
             {
                 Transform newXform = newObj.transform;
