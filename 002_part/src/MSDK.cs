@@ -295,13 +295,13 @@ public partial class MSDK{
 	{
 		// The native flag is a single char, 1 for a timed event and 0 otherwise.
 		IntPtr eventIdWrapped = Marshal.StringToHGlobalAnsi(p_eventId);
-		Analytics_SendEvent(eventIdWrapped, p_isTimed ? (Char)1 : (Char)0);
+		Analytics_SendEvent(eventIdWrapped, p_isTimed ? MSDK_TRUE : MSDK_FALSE);
 		Marshal.FreeHGlobal(eventIdWrapped);
 	}
 	
 	public static void Analytics_SendEventOnService(string p_eventId, bool p_isTimed, msdk_Service p_service)
 	{
-		Analytics_SendEventOnService(Marshal.StringToHGlobalAnsi(p_eventId), p_isTimed ? (Char)1 : (Char)0, p_service);
+		Analytics_SendEventOnService(Marshal.StringToHGlobalAnsi(p_eventId), p_isTimed ? MSDK_TRUE : MSDK_FALSE, p_service);
 	}
 	
 	public static void Analytics_EndEvent(string p_eventId)
