@@ -58,21 +58,21 @@ namespace PrivoDex.TextMesh
 			float width = 0.0f;
 			// pred variables
 			int  runEnd;
-			string runProtString;
+			string runString;
 			ushort prevId;
 			
 			runEnd  = lineInfo.substring.realStartIndex + lineInfo.substring.length;
-			runProtString = lineInfo.substring.realString;
+			runString = lineInfo.substring.realString;
 			prevId  = 0;
 			
 			// With no font or style the line measures 0 wide with no graphics, instead of failing.
 			if (fontInfo != null && fontStyle != null)
 			{
-				for(int num = lineInfo.substring.realStartIndex; num < runEnd; ++num)
+				for(int i = lineInfo.substring.realStartIndex; i < runEnd; ++i)
 				{
 					ushort id;
 					
-					id = GetTransformedCharID(fontStyle.m_Transform, runProtString[num]);
+					id = GetTransformedCharID(fontStyle.m_Transform, runString[i]);
 					var charInfo = fontInfo.GetCharInfo(id);
 					
 					if (charInfo != null)
@@ -165,12 +165,12 @@ namespace PrivoDex.TextMesh
 				break;
 			}
 			
-			for(int num = 0; num < ss.length; ++num)
+			for(int i = 0; i < ss.length; ++i)
 			{
 				// this should definitely be cleaned up and streamlined
 				ushort id;
 
-				id = GetTransformedCharID(fontStyle.m_Transform, ss[num]);
+				id = GetTransformedCharID(fontStyle.m_Transform, ss[i]);
 				var charInfo = fontInfo.GetCharInfo(id);
 				
 				if (charInfo == null)
@@ -329,12 +329,12 @@ namespace PrivoDex.TextMesh
 				break;
 			}
 
-			for(int num = 0; num < ss.length; ++num)
+			for(int i = 0; i < ss.length; ++i)
 			{
 				// this should definitely be cleaned up and streamlined
 				ushort id;
 
-				id = GetTransformedCharID(fontStyle.m_Transform, ss[num]);
+				id = GetTransformedCharID(fontStyle.m_Transform, ss[i]);
 				var charInfo = fontInfo.GetCharInfo(id);
 
 				if (charInfo == null)
@@ -405,20 +405,20 @@ namespace PrivoDex.TextMesh
 					}
 
 					// The Data
-					dataArray[num].m_PositionMin.x = vertBLx;
-					dataArray[num].m_PositionMax.x = vertBRx;
-					dataArray[num].m_PositionMin.y = vertTLy;
-					dataArray[num].m_PositionMax.y = vertBLy;
-					dataArray[num].m_SkewAmount = skew;
-					dataArray[num].m_UV0Min.x = charInfo.TextureOffsetX;
-					dataArray[num].m_UV0Min.y = charInfo.TextureOffsetY;
-					dataArray[num].m_UV0Max.x = charInfo.TextureOffsetX + charInfo.TextureTilingX;
-					dataArray[num].m_UV0Max.y = charInfo.TextureOffsetY + charInfo.TextureTilingY;
-					dataArray[num].m_UV1x = effect;
-					dataArray[num].m_UV1y0    = PackGradientCoords(icon_ + skewCoefficient, kcon_);
-					dataArray[num].m_UV1y1    = PackGradientCoords(jcon_ + skewCoefficient, kcon_);
-					dataArray[num].m_UV1y2    = PackGradientCoords(jcon_, lcon_);
-					dataArray[num].m_UV1y3    = PackGradientCoords(icon_, lcon_);
+					dataArray[i].m_PositionMin.x = vertBLx;
+					dataArray[i].m_PositionMax.x = vertBRx;
+					dataArray[i].m_PositionMin.y = vertTLy;
+					dataArray[i].m_PositionMax.y = vertBLy;
+					dataArray[i].m_SkewAmount = skew;
+					dataArray[i].m_UV0Min.x = charInfo.TextureOffsetX;
+					dataArray[i].m_UV0Min.y = charInfo.TextureOffsetY;
+					dataArray[i].m_UV0Max.x = charInfo.TextureOffsetX + charInfo.TextureTilingX;
+					dataArray[i].m_UV0Max.y = charInfo.TextureOffsetY + charInfo.TextureTilingY;
+					dataArray[i].m_UV1x = effect;
+					dataArray[i].m_UV1y0    = PackGradientCoords(icon_ + skewCoefficient, kcon_);
+					dataArray[i].m_UV1y1    = PackGradientCoords(jcon_ + skewCoefficient, kcon_);
+					dataArray[i].m_UV1y2    = PackGradientCoords(jcon_, lcon_);
+					dataArray[i].m_UV1y3    = PackGradientCoords(icon_, lcon_);
 
 				}
 
