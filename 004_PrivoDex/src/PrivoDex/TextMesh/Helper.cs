@@ -207,26 +207,26 @@ namespace PrivoDex.TextMesh
 					float uvBottom = charInfo.TextureOffsetY;
 					float uvTop = charInfo.TextureOffsetY + charInfo.TextureTilingY;
 					
-					float icon_,jcon_,kcon_,lcon_;
+					float gradientLeft,gradientRight,gradientTop,gradientBottom;
 
 					switch (fontStyle.m_HorizontalGradientTiling)
 					{
 					case EHorizontalGradientTiling.character:
 						// 0 being the start of glyph, 1 the end of the glyph
-						icon_ = charInfo.BearingX - charInfo.Border*0.5f;
-						jcon_ = icon_ + charInfo.Width;
+						gradientLeft = charInfo.BearingX - charInfo.Border*0.5f;
+						gradientRight = gradientLeft + charInfo.Width;
 						break;
 					case EHorizontalGradientTiling.container:
 						// 0 being the left side of the rect we are rendering to, and 1 the right
-						icon_ = (vertBL.x - rect.xMin) * rectWidthInv;
-						jcon_ = (vertBR.x - rect.xMin) * rectWidthInv;
+						gradientLeft = (vertBL.x - rect.xMin) * rectWidthInv;
+						gradientRight = (vertBR.x - rect.xMin) * rectWidthInv;
 						break;
 					case EHorizontalGradientTiling.quad:
 					default:
 						// 0 being the left side of the quad, and 1 the right side of the quad
 						// the quad is the glyph + outline
-						icon_ = -charInfo.Border * 0.5f;
-						jcon_ = 1.0f + charInfo.Border * 0.5f;
+						gradientLeft = -charInfo.Border * 0.5f;
+						gradientRight = 1.0f + charInfo.Border * 0.5f;
 						break;
 					}
 					
@@ -235,20 +235,20 @@ namespace PrivoDex.TextMesh
 					{
 					case EVerticalGradientTiling.container:
 						// 0 being the bottom of the rect we are rendering to, and 1 the top
-						lcon_ = (vertTL.y - rect.yMin) * verticalCoefficient;
-						kcon_ = (vertBL.y - rect.yMin) * verticalCoefficient;
+						gradientBottom = (vertTL.y - rect.yMin) * verticalCoefficient;
+						gradientTop = (vertBL.y - rect.yMin) * verticalCoefficient;
 						break;
 					case EVerticalGradientTiling.line:
 					default:
 						// 0 being the bottom of the text line, and 1 being the top
-						lcon_ = 1.0f - (charInfo.OffsetY + charInfo.Height) + charInfo.Border;
-						kcon_ = 1.0f - (charInfo.OffsetY) + charInfo.Border;
+						gradientBottom = 1.0f - (charInfo.OffsetY + charInfo.Height) + charInfo.Border;
+						gradientTop = 1.0f - (charInfo.OffsetY) + charInfo.Border;
 						break;
 					case EVerticalGradientTiling.quad:
 						// 0 being the bottom of the quad, and 1 the top of the quad
 						// the quad is the glyph + outline
-						lcon_ = -charInfo.Border * 0.5f;
-						kcon_ = 1.0f + charInfo.Border * 0.5f;
+						gradientBottom = -charInfo.Border * 0.5f;
+						gradientTop = 1.0f + charInfo.Border * 0.5f;
 						break;
 					}
 
@@ -260,7 +260,7 @@ namespace PrivoDex.TextMesh
 					tempVertex.position = new Vector3(vertTL.x + skew, vertBL.y, 0.0f);
 					tempVertex.uv0      = new Vector2(uvLeft, uvTop);
 					tempVertex.uv1.x    = effect;
-					tempVertex.uv1.y    = PackGradientCoords(icon_ + skewCoefficient, kcon_);
+					tempVertex.uv1.y    = PackGradientCoords(gradientLeft + skewCoefficient, gradientTop);
 							
 					v.Add(tempVertex);
 					
@@ -268,7 +268,7 @@ namespace PrivoDex.TextMesh
 					tempVertex.position = new Vector3(vertTR.x + skew, vertBR.y, 0.0f);
 					tempVertex.uv0      = new Vector2(uvRight, uvTop);
 					tempVertex.uv1.x    = effect;
-					tempVertex.uv1.y    = PackGradientCoords(jcon_ + skewCoefficient, kcon_);
+					tempVertex.uv1.y    = PackGradientCoords(gradientRight + skewCoefficient, gradientTop);
 					
 					v.Add(tempVertex);
 					
@@ -276,7 +276,7 @@ namespace PrivoDex.TextMesh
 					tempVertex.position = new Vector3(vertBR.x, vertTR.y, 0.0f);
 					tempVertex.uv0      = new Vector2(uvRight, uvBottom);
 					tempVertex.uv1.x    = effect;
-					tempVertex.uv1.y    = PackGradientCoords(jcon_, lcon_);
+					tempVertex.uv1.y    = PackGradientCoords(gradientRight, gradientBottom);
 					
 					v.Add(tempVertex);
 					
@@ -284,7 +284,7 @@ namespace PrivoDex.TextMesh
 					tempVertex.position = new Vector3(vertBL.x, vertTL.y, 0.0f);
 					tempVertex.uv0      = new Vector2(uvLeft, uvBottom);
 					tempVertex.uv1.x    = effect;
-					tempVertex.uv1.y    = PackGradientCoords(icon_, lcon_);
+					tempVertex.uv1.y    = PackGradientCoords(gradientLeft, gradientBottom);
 							
 					v.Add(tempVertex);
 
@@ -357,28 +357,28 @@ namespace PrivoDex.TextMesh
 
 					float vertTLy = vertBLy - charInfo.Height * charSize;
 
-					float icon_,kcon_;
-					float jcon_;
-					float lcon_;
+					float gradientLeft,gradientTop;
+					float gradientRight;
+					float gradientBottom;
 
 					switch (fontStyle.m_HorizontalGradientTiling)
 					{
 					case EHorizontalGradientTiling.character:
 						// 0 being the start of glyph, 1 the end of the glyph
-						icon_ = charInfo.BearingX - charInfo.Border*0.5f;
-						jcon_ = icon_ + charInfo.Width;
+						gradientLeft = charInfo.BearingX - charInfo.Border*0.5f;
+						gradientRight = gradientLeft + charInfo.Width;
 						break;
 					case EHorizontalGradientTiling.container:
 						// 0 being the left side of the rect we are rendering to, and 1 the right
-						icon_ = (vertBLx - rect.xMin) * rectWidthInv;
-						jcon_ = (vertBRx - rect.xMin) * rectWidthInv;
+						gradientLeft = (vertBLx - rect.xMin) * rectWidthInv;
+						gradientRight = (vertBRx - rect.xMin) * rectWidthInv;
 						break;
 					case EHorizontalGradientTiling.quad:
 					default:
 						// 0 being the left side of the quad, and 1 the right side of the quad
 						// the quad is the glyph + outline
-						icon_ = -charInfo.Border * 0.5f;
-						jcon_ = 1.0f + charInfo.Border * 0.5f;
+						gradientLeft = -charInfo.Border * 0.5f;
+						gradientRight = 1.0f + charInfo.Border * 0.5f;
 						break;
 					}
 
@@ -387,20 +387,20 @@ namespace PrivoDex.TextMesh
 					{
 					case EVerticalGradientTiling.container:
 						// 0 being the bottom of the rect we are rendering to, and 1 the top
-						lcon_ = (vertTLy - rect.yMin) * verticalCoefficient;
-						kcon_ = (vertBLy - rect.yMin) * verticalCoefficient;
+						gradientBottom = (vertTLy - rect.yMin) * verticalCoefficient;
+						gradientTop = (vertBLy - rect.yMin) * verticalCoefficient;
 						break;
 					case EVerticalGradientTiling.line:
 					default:
 						// 0 being the bottom of the text line, and 1 being the top
-						lcon_ = 1.0f - (charInfo.OffsetY + charInfo.Height) + charInfo.Border;
-						kcon_ = 1.0f - (charInfo.OffsetY) + charInfo.Border;
+						gradientBottom = 1.0f - (charInfo.OffsetY + charInfo.Height) + charInfo.Border;
+						gradientTop = 1.0f - (charInfo.OffsetY) + charInfo.Border;
 						break;
 					case EVerticalGradientTiling.quad:
 						// 0 being the bottom of the quad, and 1 the top of the quad
 						// the quad is the glyph + outline
-						lcon_ = -charInfo.Border * 0.5f;
-						kcon_ = 1.0f + charInfo.Border * 0.5f;
+						gradientBottom = -charInfo.Border * 0.5f;
+						gradientTop = 1.0f + charInfo.Border * 0.5f;
 						break;
 					}
 
@@ -415,10 +415,10 @@ namespace PrivoDex.TextMesh
 					dataArray[i].m_UV0Max.x = charInfo.TextureOffsetX + charInfo.TextureTilingX;
 					dataArray[i].m_UV0Max.y = charInfo.TextureOffsetY + charInfo.TextureTilingY;
 					dataArray[i].m_UV1x = effect;
-					dataArray[i].m_UV1y0    = PackGradientCoords(icon_ + skewCoefficient, kcon_);
-					dataArray[i].m_UV1y1    = PackGradientCoords(jcon_ + skewCoefficient, kcon_);
-					dataArray[i].m_UV1y2    = PackGradientCoords(jcon_, lcon_);
-					dataArray[i].m_UV1y3    = PackGradientCoords(icon_, lcon_);
+					dataArray[i].m_UV1y0    = PackGradientCoords(gradientLeft + skewCoefficient, gradientTop);
+					dataArray[i].m_UV1y1    = PackGradientCoords(gradientRight + skewCoefficient, gradientTop);
+					dataArray[i].m_UV1y2    = PackGradientCoords(gradientRight, gradientBottom);
+					dataArray[i].m_UV1y3    = PackGradientCoords(gradientLeft, gradientBottom);
 
 				}
 
