@@ -17,8 +17,7 @@ namespace PrivoDex.TextMesh
 		
 		private static ushort GetTransformedCharID(ETextTransform transform, char inputChar)
 		{
-			ETextTransform t = transform;
-			switch (t) {
+			switch (transform) {
 			case ETextTransform.lowerCase:
 				return Char.ToLower(inputChar);
 			case ETextTransform.upperCase:
@@ -31,8 +30,7 @@ namespace PrivoDex.TextMesh
 		private static float HandleNonPrintingCharacter(ushort id)
 		{
 			// only tabs add advance for characters the font doesn't contain
-			ushort row = id;
-			switch (row)
+			switch (id)
 			{
 			case Helper.k_TabCharacter:
 				return k_TabSize;
