@@ -34,7 +34,7 @@ namespace PrivoDex.Font
 		//
 		// Properties
 		//
-		private float BaseRatio { set { f = value; } }
+		private float BaseRatio { set { m_baseRatio = value; } }
 		public float Scale { get; private set; }
 
 		//
@@ -106,7 +106,7 @@ namespace PrivoDex.Font
 		//
 		// Member variables
 		//
-		private float f;
+		private float m_baseRatio;
 
         private Dictionary< ushort, ICharInfo > m_charInfoDictionary; // Stores the base character info data by ID
         private Dictionary< UInt32, float > m_kerningDictionary;

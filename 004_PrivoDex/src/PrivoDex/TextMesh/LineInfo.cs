@@ -15,11 +15,11 @@ namespace PrivoDex.TextMesh
 		/// <summary>
 		/// The value set here has no getter. Width is the field read elsewhere.
 		/// </summary>
-		public float advance { set { i = value; } }
+		public float advance { set { m_advance = value; } }
 		public float width { get; set; }
 		public int numGraphic { get; set; }
 
-		private float i;
+		private float m_advance;
 
 		public LineInfo(Substring ss)
 		{
