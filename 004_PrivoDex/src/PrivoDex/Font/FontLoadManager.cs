@@ -139,9 +139,7 @@ namespace PrivoDex.Font
 
         static FontInfo Satisfy(LoadDemand demand)
         {
-            FontInfo fontInfo = null;
-            fontInfo = FontLoader.LoadBinary(demand.assetName, demand.ignoreKerning);
-            return fontInfo;
+            return FontLoader.LoadBinary(demand.assetName, demand.ignoreKerning);
         }
         #endregion
     }
