@@ -127,8 +127,8 @@ namespace PrivoDex.Font
             int numKernings = rawFontInfo.m_kerningList != null ? rawFontInfo.m_kerningList.Count : 0;
             m_kerningDictionary = new Dictionary<uint, float>( numKernings );
 
-            float textureWidth = ( float )commonInfo.m_atlasWidth;
-            float textureHeight = ( float )commonInfo.m_atlasHeight;
+            float textureWidth = commonInfo.m_atlasWidth;
+            float textureHeight = commonInfo.m_atlasHeight;
             float scale = Scale;
 
             m_charInfoDictionary = new Dictionary<ushort, ICharInfo>( rawFontInfo.m_charInfoDictionary.Count );
