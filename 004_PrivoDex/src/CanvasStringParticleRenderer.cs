@@ -35,7 +35,7 @@ public class CanvasStringParticleRenderer : MonoBehaviour, IStringParticleRender
     /// </summary>
     public void Init( int maxParticles, int maxStringLength ) {
         m_Particles = new StringParticle[maxParticles];
-        m_OutputVertices = new UIVertex[ maxParticles * maxStringLength * 4 ];
+        m_OutputVertices = new UIVertex[ maxParticles * maxStringLength * Helper.k_verticesPerCharacter ];
 
         m_Mesh = new Mesh();
         m_Mesh.name = "string Particles";
@@ -85,7 +85,7 @@ public class CanvasStringParticleRenderer : MonoBehaviour, IStringParticleRender
             // is the same.
             if ( m_UIVertexCache.TryGetValue( p.m_Text, out vertexData ) )
             {
-                m_NumVertices += vertexData.m_PackedVertices.Length * 4;
+                m_NumVertices += vertexData.m_PackedVertices.Length * Helper.k_verticesPerCharacter;
                 vertexData.m_NumRefs++;
             }
             else
@@ -125,7 +125,7 @@ public class CanvasStringParticleRenderer : MonoBehaviour, IStringParticleRender
                     }
                 }
 
-                m_NumVertices += uivData.Length * 4;
+                m_NumVertices += uivData.Length * Helper.k_verticesPerCharacter;
                 // A new entry starts with one reference, which counts the particle that created
                 // it.
                 m_UIVertexCache[p.m_Text] = new StringParticleVertexData( uivData );
