@@ -34,7 +34,7 @@ namespace PrivoDex.Font
 		//
 		// Properties
 		//
-		private float BaseRatio { set { f = value; } }
+		private float BaseRatio { set { m_baseRatio = value; } }
 		public float Scale { get; private set; }
 
 		//
@@ -106,7 +106,7 @@ namespace PrivoDex.Font
 		//
 		// Member variables
 		//
-		private float f;
+		private float m_baseRatio;
 
         private Dictionary< ushort, ICharInfo > m_charInfoDictionary; // Stores the base character info data by ID
         private Dictionary< UInt32, float > m_kerningDictionary;
@@ -127,8 +127,8 @@ namespace PrivoDex.Font
             int numKernings = rawFontInfo.m_kerningList != null ? rawFontInfo.m_kerningList.Count : 0;
             m_kerningDictionary = new Dictionary<uint, float>( numKernings );
 
-            float textureWidth = ( float )commonInfo.m_atlasWidth;
-            float textureHeight = ( float )commonInfo.m_atlasHeight;
+            float textureWidth = commonInfo.m_atlasWidth;
+            float textureHeight = commonInfo.m_atlasHeight;
             float scale = Scale;
 
             m_charInfoDictionary = new Dictionary<ushort, ICharInfo>( rawFontInfo.m_charInfoDictionary.Count );

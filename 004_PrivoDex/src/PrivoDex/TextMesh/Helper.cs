@@ -17,8 +17,7 @@ namespace PrivoDex.TextMesh
 		
 		private static ushort GetTransformedCharID(ETextTransform transform, char inputChar)
 		{
-			ETextTransform t = transform;
-			switch (t) {
+			switch (transform) {
 			case ETextTransform.lowerCase:
 				return Char.ToLower(inputChar);
 			case ETextTransform.upperCase:
@@ -31,8 +30,7 @@ namespace PrivoDex.TextMesh
 		private static float HandleNonPrintingCharacter(ushort id)
 		{
 			// only tabs add advance for characters the font doesn't contain
-			ushort row = id;
-			switch (row)
+			switch (id)
 			{
 			case Helper.k_TabCharacter:
 				return k_TabSize;
@@ -58,21 +56,21 @@ namespace PrivoDex.TextMesh
 			float width = 0.0f;
 			// pred variables
 			int  runEnd;
-			string runProtString;
+			string runString;
 			ushort prevId;
 			
 			runEnd  = lineInfo.substring.realStartIndex + lineInfo.substring.length;
-			runProtString = lineInfo.substring.realString;
+			runString = lineInfo.substring.realString;
 			prevId  = 0;
 			
 			// With no font or style the line measures 0 wide with no graphics, instead of failing.
 			if (fontInfo != null && fontStyle != null)
 			{
-				for(int num = lineInfo.substring.realStartIndex; num < runEnd; ++num)
+				for(int i = lineInfo.substring.realStartIndex; i < runEnd; ++i)
 				{
 					ushort id;
 					
-					id = GetTransformedCharID(fontStyle.m_Transform, runProtString[num]);
+					id = GetTransformedCharID(fontStyle.m_Transform, runString[i]);
 					var charInfo = fontInfo.GetCharInfo(id);
 					
 					if (charInfo != null)
@@ -165,12 +163,12 @@ namespace PrivoDex.TextMesh
 				break;
 			}
 			
-			for(int num = 0; num < ss.length; ++num)
+			for(int i = 0; i < ss.length; ++i)
 			{
 				// this should definitely be cleaned up and streamlined
 				ushort id;
 
-				id = GetTransformedCharID(fontStyle.m_Transform, ss[num]);
+				id = GetTransformedCharID(fontStyle.m_Transform, ss[i]);
 				var charInfo = fontInfo.GetCharInfo(id);
 				
 				if (charInfo == null)
@@ -207,26 +205,26 @@ namespace PrivoDex.TextMesh
 					float uvBottom = charInfo.TextureOffsetY;
 					float uvTop = charInfo.TextureOffsetY + charInfo.TextureTilingY;
 					
-					float icon_,jcon_,kcon_,lcon_;
+					float gradientLeft,gradientRight,gradientTop,gradientBottom;
 
 					switch (fontStyle.m_HorizontalGradientTiling)
 					{
 					case EHorizontalGradientTiling.character:
 						// 0 being the start of glyph, 1 the end of the glyph
-						icon_ = charInfo.BearingX - charInfo.Border*0.5f;
-						jcon_ = icon_ + charInfo.Width;
+						gradientLeft = charInfo.BearingX - charInfo.Border*0.5f;
+						gradientRight = gradientLeft + charInfo.Width;
 						break;
 					case EHorizontalGradientTiling.container:
 						// 0 being the left side of the rect we are rendering to, and 1 the right
-						icon_ = (vertBL.x - rect.xMin) * rectWidthInv;
-						jcon_ = (vertBR.x - rect.xMin) * rectWidthInv;
+						gradientLeft = (vertBL.x - rect.xMin) * rectWidthInv;
+						gradientRight = (vertBR.x - rect.xMin) * rectWidthInv;
 						break;
 					case EHorizontalGradientTiling.quad:
 					default:
 						// 0 being the left side of the quad, and 1 the right side of the quad
 						// the quad is the glyph + outline
-						icon_ = -charInfo.Border * 0.5f;
-						jcon_ = 1.0f + charInfo.Border * 0.5f;
+						gradientLeft = -charInfo.Border * 0.5f;
+						gradientRight = 1.0f + charInfo.Border * 0.5f;
 						break;
 					}
 					
@@ -235,20 +233,20 @@ namespace PrivoDex.TextMesh
 					{
 					case EVerticalGradientTiling.container:
 						// 0 being the bottom of the rect we are rendering to, and 1 the top
-						lcon_ = (vertTL.y - rect.yMin) * verticalCoefficient;
-						kcon_ = (vertBL.y - rect.yMin) * verticalCoefficient;
+						gradientBottom = (vertTL.y - rect.yMin) * verticalCoefficient;
+						gradientTop = (vertBL.y - rect.yMin) * verticalCoefficient;
 						break;
 					case EVerticalGradientTiling.line:
 					default:
 						// 0 being the bottom of the text line, and 1 being the top
-						lcon_ = 1.0f - (charInfo.OffsetY + charInfo.Height) + charInfo.Border;
-						kcon_ = 1.0f - (charInfo.OffsetY) + charInfo.Border;
+						gradientBottom = 1.0f - (charInfo.OffsetY + charInfo.Height) + charInfo.Border;
+						gradientTop = 1.0f - (charInfo.OffsetY) + charInfo.Border;
 						break;
 					case EVerticalGradientTiling.quad:
 						// 0 being the bottom of the quad, and 1 the top of the quad
 						// the quad is the glyph + outline
-						lcon_ = -charInfo.Border * 0.5f;
-						kcon_ = 1.0f + charInfo.Border * 0.5f;
+						gradientBottom = -charInfo.Border * 0.5f;
+						gradientTop = 1.0f + charInfo.Border * 0.5f;
 						break;
 					}
 
@@ -260,7 +258,7 @@ namespace PrivoDex.TextMesh
 					tempVertex.position = new Vector3(vertTL.x + skew, vertBL.y, 0.0f);
 					tempVertex.uv0      = new Vector2(uvLeft, uvTop);
 					tempVertex.uv1.x    = effect;
-					tempVertex.uv1.y    = PackGradientCoords(icon_ + skewCoefficient, kcon_);
+					tempVertex.uv1.y    = PackGradientCoords(gradientLeft + skewCoefficient, gradientTop);
 							
 					v.Add(tempVertex);
 					
@@ -268,7 +266,7 @@ namespace PrivoDex.TextMesh
 					tempVertex.position = new Vector3(vertTR.x + skew, vertBR.y, 0.0f);
 					tempVertex.uv0      = new Vector2(uvRight, uvTop);
 					tempVertex.uv1.x    = effect;
-					tempVertex.uv1.y    = PackGradientCoords(jcon_ + skewCoefficient, kcon_);
+					tempVertex.uv1.y    = PackGradientCoords(gradientRight + skewCoefficient, gradientTop);
 					
 					v.Add(tempVertex);
 					
@@ -276,7 +274,7 @@ namespace PrivoDex.TextMesh
 					tempVertex.position = new Vector3(vertBR.x, vertTR.y, 0.0f);
 					tempVertex.uv0      = new Vector2(uvRight, uvBottom);
 					tempVertex.uv1.x    = effect;
-					tempVertex.uv1.y    = PackGradientCoords(jcon_, lcon_);
+					tempVertex.uv1.y    = PackGradientCoords(gradientRight, gradientBottom);
 					
 					v.Add(tempVertex);
 					
@@ -284,7 +282,7 @@ namespace PrivoDex.TextMesh
 					tempVertex.position = new Vector3(vertBL.x, vertTL.y, 0.0f);
 					tempVertex.uv0      = new Vector2(uvLeft, uvBottom);
 					tempVertex.uv1.x    = effect;
-					tempVertex.uv1.y    = PackGradientCoords(icon_, lcon_);
+					tempVertex.uv1.y    = PackGradientCoords(gradientLeft, gradientBottom);
 							
 					v.Add(tempVertex);
 
@@ -329,12 +327,12 @@ namespace PrivoDex.TextMesh
 				break;
 			}
 
-			for(int num = 0; num < ss.length; ++num)
+			for(int i = 0; i < ss.length; ++i)
 			{
 				// this should definitely be cleaned up and streamlined
 				ushort id;
 
-				id = GetTransformedCharID(fontStyle.m_Transform, ss[num]);
+				id = GetTransformedCharID(fontStyle.m_Transform, ss[i]);
 				var charInfo = fontInfo.GetCharInfo(id);
 
 				if (charInfo == null)
@@ -357,28 +355,28 @@ namespace PrivoDex.TextMesh
 
 					float vertTLy = vertBLy - charInfo.Height * charSize;
 
-					float icon_,kcon_;
-					float jcon_;
-					float lcon_;
+					float gradientLeft,gradientTop;
+					float gradientRight;
+					float gradientBottom;
 
 					switch (fontStyle.m_HorizontalGradientTiling)
 					{
 					case EHorizontalGradientTiling.character:
 						// 0 being the start of glyph, 1 the end of the glyph
-						icon_ = charInfo.BearingX - charInfo.Border*0.5f;
-						jcon_ = icon_ + charInfo.Width;
+						gradientLeft = charInfo.BearingX - charInfo.Border*0.5f;
+						gradientRight = gradientLeft + charInfo.Width;
 						break;
 					case EHorizontalGradientTiling.container:
 						// 0 being the left side of the rect we are rendering to, and 1 the right
-						icon_ = (vertBLx - rect.xMin) * rectWidthInv;
-						jcon_ = (vertBRx - rect.xMin) * rectWidthInv;
+						gradientLeft = (vertBLx - rect.xMin) * rectWidthInv;
+						gradientRight = (vertBRx - rect.xMin) * rectWidthInv;
 						break;
 					case EHorizontalGradientTiling.quad:
 					default:
 						// 0 being the left side of the quad, and 1 the right side of the quad
 						// the quad is the glyph + outline
-						icon_ = -charInfo.Border * 0.5f;
-						jcon_ = 1.0f + charInfo.Border * 0.5f;
+						gradientLeft = -charInfo.Border * 0.5f;
+						gradientRight = 1.0f + charInfo.Border * 0.5f;
 						break;
 					}
 
@@ -387,38 +385,38 @@ namespace PrivoDex.TextMesh
 					{
 					case EVerticalGradientTiling.container:
 						// 0 being the bottom of the rect we are rendering to, and 1 the top
-						lcon_ = (vertTLy - rect.yMin) * verticalCoefficient;
-						kcon_ = (vertBLy - rect.yMin) * verticalCoefficient;
+						gradientBottom = (vertTLy - rect.yMin) * verticalCoefficient;
+						gradientTop = (vertBLy - rect.yMin) * verticalCoefficient;
 						break;
 					case EVerticalGradientTiling.line:
 					default:
 						// 0 being the bottom of the text line, and 1 being the top
-						lcon_ = 1.0f - (charInfo.OffsetY + charInfo.Height) + charInfo.Border;
-						kcon_ = 1.0f - (charInfo.OffsetY) + charInfo.Border;
+						gradientBottom = 1.0f - (charInfo.OffsetY + charInfo.Height) + charInfo.Border;
+						gradientTop = 1.0f - (charInfo.OffsetY) + charInfo.Border;
 						break;
 					case EVerticalGradientTiling.quad:
 						// 0 being the bottom of the quad, and 1 the top of the quad
 						// the quad is the glyph + outline
-						lcon_ = -charInfo.Border * 0.5f;
-						kcon_ = 1.0f + charInfo.Border * 0.5f;
+						gradientBottom = -charInfo.Border * 0.5f;
+						gradientTop = 1.0f + charInfo.Border * 0.5f;
 						break;
 					}
 
 					// The Data
-					dataArray[num].m_PositionMin.x = vertBLx;
-					dataArray[num].m_PositionMax.x = vertBRx;
-					dataArray[num].m_PositionMin.y = vertTLy;
-					dataArray[num].m_PositionMax.y = vertBLy;
-					dataArray[num].m_SkewAmount = skew;
-					dataArray[num].m_UV0Min.x = charInfo.TextureOffsetX;
-					dataArray[num].m_UV0Min.y = charInfo.TextureOffsetY;
-					dataArray[num].m_UV0Max.x = charInfo.TextureOffsetX + charInfo.TextureTilingX;
-					dataArray[num].m_UV0Max.y = charInfo.TextureOffsetY + charInfo.TextureTilingY;
-					dataArray[num].m_UV1x = effect;
-					dataArray[num].m_UV1y0    = PackGradientCoords(icon_ + skewCoefficient, kcon_);
-					dataArray[num].m_UV1y1    = PackGradientCoords(jcon_ + skewCoefficient, kcon_);
-					dataArray[num].m_UV1y2    = PackGradientCoords(jcon_, lcon_);
-					dataArray[num].m_UV1y3    = PackGradientCoords(icon_, lcon_);
+					dataArray[i].m_PositionMin.x = vertBLx;
+					dataArray[i].m_PositionMax.x = vertBRx;
+					dataArray[i].m_PositionMin.y = vertTLy;
+					dataArray[i].m_PositionMax.y = vertBLy;
+					dataArray[i].m_SkewAmount = skew;
+					dataArray[i].m_UV0Min.x = charInfo.TextureOffsetX;
+					dataArray[i].m_UV0Min.y = charInfo.TextureOffsetY;
+					dataArray[i].m_UV0Max.x = charInfo.TextureOffsetX + charInfo.TextureTilingX;
+					dataArray[i].m_UV0Max.y = charInfo.TextureOffsetY + charInfo.TextureTilingY;
+					dataArray[i].m_UV1x = effect;
+					dataArray[i].m_UV1y0    = PackGradientCoords(gradientLeft + skewCoefficient, gradientTop);
+					dataArray[i].m_UV1y1    = PackGradientCoords(gradientRight + skewCoefficient, gradientTop);
+					dataArray[i].m_UV1y2    = PackGradientCoords(gradientRight, gradientBottom);
+					dataArray[i].m_UV1y3    = PackGradientCoords(gradientLeft, gradientBottom);
 
 				}
 
