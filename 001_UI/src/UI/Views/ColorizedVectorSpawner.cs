@@ -107,37 +107,37 @@ namespace UI.Views
 
             // The rest of the calcs.
             float lightness = max + min;
-            float h1 = 1f - Mathf.Abs(lightness - 1f);
+            float maxChroma = 1f - Mathf.Abs(lightness - 1f);
             // Saturation is c / (1 - |2L - 1|), with the shift added and clamped to 0..1.
-            float s = Mathf.Clamp01(c / h1 + saturationShift); 
-            float h2;
+            float s = Mathf.Clamp01(c / maxChroma + saturationShift); 
+            float hue;
             if (max == input.r)
             {
-                h2 = ((input.g - input.b) / c) % 6.0f;
+                hue = ((input.g - input.b) / c) % 6.0f;
             }
             else if (max == input.g)
             {
-                h2 = (input.b - input.r) / c + 2.0f;
+                hue = (input.b - input.r) / c + 2.0f;
             }
             else
             {
-                h2 = (input.r - input.g) / c + 4.0f;
+                hue = (input.r - input.g) / c + 4.0f;
             }
 
             // Shift now.
-            h2 += hueShift;
+            hue += hueShift;
             // This wraps the hue into the range 0 to 6. For example, 6.5 becomes 0.5, and -0.5
             // becomes 5.5.
-            h2 = (h2 % 6.0f) + (h2 < 0 ? 6 : 0); 
+            hue = (hue % 6.0f) + (hue < 0 ? 6 : 0); 
 
             // (2) SHIFT. 
-            float gay = h1 * s;
-            float gay2 = Mathf.Clamp01(Mathf.Abs(h2 - 3f) - 1f) * gay;
-            float gay3 = Mathf.Clamp01(2f - Mathf.Abs(h2 - 2f)) * gay;
-            float gay4 = Mathf.Clamp01(2f - Mathf.Abs(h2 - 4f)) * gay;
-            float gay5 = 0.5f * (lightness - gay); 
+            float newChroma = maxChroma * s;
+            float red = Mathf.Clamp01(Mathf.Abs(hue - 3f) - 1f) * newChroma;
+            float green = Mathf.Clamp01(2f - Mathf.Abs(hue - 2f)) * newChroma;
+            float blue = Mathf.Clamp01(2f - Mathf.Abs(hue - 4f)) * newChroma;
+            float lightnessOffset = 0.5f * (lightness - newChroma); 
 
-            return new Color(gay2 + gay5, gay3 + gay5, gay4 + gay5, input.a); 
+            return new Color(red + lightnessOffset, green + lightnessOffset, blue + lightnessOffset, input.a); 
     	}
 
         private static void HslShiftArray(Color32[] input, float hueShift, float saturationShift)
@@ -161,36 +161,36 @@ namespace UI.Views
                 {
                     // The rest of the calcs.
                     float lightness = max + min;
-                    float h1 = 1f - Mathf.Abs(lightness - 1f);
-                    float s = Mathf.Clamp01(c / h1 + saturationShift);
+                    float maxChroma = 1f - Mathf.Abs(lightness - 1f);
+                    float s = Mathf.Clamp01(c / maxChroma + saturationShift);
 
                     // Final lookup val.
-                    float h2; 
+                    float hue; 
                     if (max == cur.r)
                     {
-                        h2 = ((cur.g - cur.b) / c) % 6.0f;
+                        hue = ((cur.g - cur.b) / c) % 6.0f;
                     }
                     else if (max == cur.g)
                     {
-                        h2 = (cur.b - cur.r) / c + 2.0f;
+                        hue = (cur.b - cur.r) / c + 2.0f;
                     }
                     else
                     {
-                        h2 = (cur.r - cur.g) / c + 4.0f;
+                        hue = (cur.r - cur.g) / c + 4.0f;
                     }
 
                     // Do the shift.
-                    h2 += hueShift;
-                    h2 = (h2 % 6.0f) + (h2 < 0 ? 6 : 0); 
+                    hue += hueShift;
+                    hue = (hue % 6.0f) + (hue < 0 ? 6 : 0); 
 
                     // (2) SHIFT.
-                    float gay = h1 * s;
-                    float gay2 = Mathf.Clamp01(Mathf.Abs(h2 - 3f) - 1f) * gay;
-                    float gay3 = Mathf.Clamp01(2f - Mathf.Abs(h2 - 2f)) * gay;
-                    float gay4 = Mathf.Clamp01(2f - Mathf.Abs(h2 - 4f)) * gay;
-                    float gay5 = 0.5f * (lightness - gay); 
+                    float newChroma = maxChroma * s;
+                    float red = Mathf.Clamp01(Mathf.Abs(hue - 3f) - 1f) * newChroma;
+                    float green = Mathf.Clamp01(2f - Mathf.Abs(hue - 2f)) * newChroma;
+                    float blue = Mathf.Clamp01(2f - Mathf.Abs(hue - 4f)) * newChroma;
+                    float lightnessOffset = 0.5f * (lightness - newChroma); 
 
-                    input[i] = new Color(gay2 + gay5, gay3 + gay5, gay4 + gay5, cur.a);
+                    input[i] = new Color(red + lightnessOffset, green + lightnessOffset, blue + lightnessOffset, cur.a);
                 }
             }
         }
