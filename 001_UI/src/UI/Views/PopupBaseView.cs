@@ -29,7 +29,7 @@ namespace UI.Views
 				{
 					// With no controller passed to init, the nearest PopupNavigationController
 					// among the parents is looked up on the first open.
-					m_PopupController = GetComponentInParent<PopupNavigationController>() as PopupNavigationController;
+					m_PopupController = GetComponentInParent<PopupNavigationController>();
 				}
 				
 				

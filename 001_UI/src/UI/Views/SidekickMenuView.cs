@@ -45,7 +45,7 @@ namespace UI.Views
 			sidekickViewList = new List<SidekickMenuItemView>();
 			for(int i = 0; i < numSidekicks; ++i)
 			{
-				newSidekickMenuItem = GameObject.Instantiate(sidekickItemPrefab) as GameObject;
+				newSidekickMenuItem = GameObject.Instantiate(sidekickItemPrefab);
 				
 				if(null != newSidekickMenuItem)
 				{
