@@ -48,9 +48,9 @@ namespace UI.Views
         /// <summary>
         /// Template argument {0} is the reward and {1} is the prestige point power.
         /// </summary>
-        public void SetPrestigeReward(string reward, string presitgePointPower)
+        public void SetPrestigeReward(string reward, string prestigePointPower)
         {
-            bodyText.SetTemplateText(string.Format(TextLocalizationHelper.ExpandLocPlaceholders(prestigeMessage), reward, presitgePointPower));
+            bodyText.SetTemplateText(string.Format(TextLocalizationHelper.ExpandLocPlaceholders(prestigeMessage), reward, prestigePointPower));
         }
 
         /// <summary>

@@ -40,7 +40,7 @@ namespace UI.Views
         /// Does nothing while the object is inactive; a zero or negative time hides the timer and
         /// marks the ability inactive.
         /// </summary>
-        public void UpdateView(TimeSpan currentTime, TimeSpan maxTime, bool adAvalible)
+        public void UpdateView(TimeSpan currentTime, TimeSpan maxTime, bool adAvailable)
         {
             if (!gameObject.activeSelf)
             {
@@ -66,7 +66,7 @@ namespace UI.Views
             if (m_EffectAnimator != null)
             {
                 m_EffectAnimator.SetBool("isActive", isActive);
-                m_EffectAnimator.SetBool("isAvailable", adAvalible);
+                m_EffectAnimator.SetBool("isAvailable", adAvailable);
                 // The connected flag is read live each update, so losing the network changes the
                 // effect without any other trigger.
                 m_EffectAnimator.SetBool("isConnected", Application.internetReachability != NetworkReachability.NotReachable);
