@@ -28,8 +28,8 @@ namespace UI.Views
             // Scroll credits
             for ( int i = 0; i < creditLines.Length; ++i )
             {
-                RectTransform transform = creditLines[i].rectTransform;
-                transform.localPosition += new Vector3(0, scrollSpeed * Time.deltaTime, 0);
+                RectTransform lineTransform = creditLines[i].rectTransform;
+                lineTransform.localPosition += new Vector3(0, scrollSpeed * Time.deltaTime, 0);
             }
 
             if ( creditLines[m_CurrentViewLine].rectTransform.localPosition.y > threshHoldHeight )

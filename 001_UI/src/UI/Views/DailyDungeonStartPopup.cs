@@ -91,18 +91,18 @@ namespace UI.Views
 			string headerString = dungeonData.isMale ? maleHeaderLocString : femaleHeaderLocString;
 			// Takes the first name of the last enemy in the list; both lists must be non-empty.
 			string bandmateName = dungeonData.enemyDataList[dungeonData.enemyDataList.Count - 1].nameAndEraList[0].enemyName;
-			string headerPattern = HfxLocalization.UI.TextLocalizationHelper.ExpandLocPlaceholders(headerString);
+			string pattern = HfxLocalization.UI.TextLocalizationHelper.ExpandLocPlaceholders(headerString);
 			// The localized pattern must contain a {0} slot; a brace that is not a valid slot
 			// makes string.Format throw.
-			headerText.SetTemplateText( string.Format(headerPattern, bandmateName));
-			headerPattern = HfxLocalization.UI.TextLocalizationHelper.ExpandLocPlaceholders(ownedLocString); 
-			ownedText.SetTemplateText( string.Format(headerPattern, bandmateName));
-			headerPattern = HfxLocalization.UI.TextLocalizationHelper.ExpandLocPlaceholders(comeBackLocString); 
+			headerText.SetTemplateText( string.Format(pattern, bandmateName));
+			pattern = HfxLocalization.UI.TextLocalizationHelper.ExpandLocPlaceholders(ownedLocString); 
+			ownedText.SetTemplateText( string.Format(pattern, bandmateName));
+			pattern = HfxLocalization.UI.TextLocalizationHelper.ExpandLocPlaceholders(comeBackLocString); 
 			// Both texts get the same hoursOrDaysRemaining value; the unit comes from the
 			// localized pattern.
-			comeBackText.SetTemplateText(string.Format(headerPattern, hoursOrDaysRemaining.ToString()));
-			headerPattern = HfxLocalization.UI.TextLocalizationHelper.ExpandLocPlaceholders(daysToGoLocString); 
-			daysToGoText.SetTemplateText(string.Format(headerPattern, hoursOrDaysRemaining.ToString()));
+			comeBackText.SetTemplateText(string.Format(pattern, hoursOrDaysRemaining.ToString()));
+			pattern = HfxLocalization.UI.TextLocalizationHelper.ExpandLocPlaceholders(daysToGoLocString); 
+			daysToGoText.SetTemplateText(string.Format(pattern, hoursOrDaysRemaining.ToString()));
 
 			//setup the reward views
 

@@ -184,18 +184,18 @@ namespace UI.Views
 
                     // The pointer sits on the top edge of the target, or the bottom edge when
                     // inverted; X is the mean of the four corners, i.e. the centre.
-                    float bottomCornersYPos = !m_IsInverted ? float.MinValue : float.MaxValue;
+                    float edgeYPos = !m_IsInverted ? float.MinValue : float.MaxValue;
                     float xSum = 0;
 
                     for (int i = 0; i < s_FourCorners.Length; i++)
                     {
                         // Keeps the highest corner Y normally and the lowest when inverted.
-                        bottomCornersYPos = m_IsInverted ? Mathf.Min(bottomCornersYPos, s_FourCorners[i].y) : Mathf.Max(bottomCornersYPos, s_FourCorners[i].y);
+                        edgeYPos = m_IsInverted ? Mathf.Min(edgeYPos, s_FourCorners[i].y) : Mathf.Max(edgeYPos, s_FourCorners[i].y);
 
                         xSum += s_FourCorners[i].x;
                     }
 
-                    targetPos = new Vector2(xSum / s_FourCorners.Length, bottomCornersYPos);
+                    targetPos = new Vector2(xSum / s_FourCorners.Length, edgeYPos);
                 }
                 else
                 {
