@@ -152,7 +152,7 @@ namespace UI.Controllers
 			m_InventoryView.ClearInventorySlot( index );
 		}
 
-		void UpdateHCTextField(int hcAmout) {
+		void UpdateHCTextField(int hcAmount) {
 		}
 
 		void OnDisplayHardCurrency() {
