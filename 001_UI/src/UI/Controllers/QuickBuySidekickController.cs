@@ -34,7 +34,7 @@ namespace UI.Controllers
             }
         }
 
-        private SideKickInfoModel m_SidekickIntoModel { get { return m_DataContainer.sideKickInfoModel; } }
+        private SideKickInfoModel m_SidekickInfoModel { get { return m_DataContainer.sideKickInfoModel; } }
 
         private QuickBuySidekickView m_MainView;
 
@@ -52,7 +52,7 @@ namespace UI.Controllers
             m_CurrencyModel.onSoftCurrencyChangedEvent += (gold) => { UpdateView(); };
             m_MenuModel.onDenominationChanged += UpdateView;
 
-            m_SidekickIntoModel.onShowSideKickInfoEvent += OnSidekickPurchased;
+            m_SidekickInfoModel.onShowSideKickInfoEvent += OnSidekickPurchased;
 
             m_QuickBuyModel.onInit += UpdateView;
 
@@ -93,13 +93,13 @@ namespace UI.Controllers
 
         public void UpdateView()
         {
-            SidekickModel lastPurchasedSidkickModel = m_SidekickModelList[m_QuickBuyModel.lastPurchasedSidekickId];
+            SidekickModel lastPurchasedSidekickModel = m_SidekickModelList[m_QuickBuyModel.lastPurchasedSidekickId];
             m_MainView.UpdateView(
                 m_SidekickData[m_QuickBuyModel.lastPurchasedSidekickId].quickBuyGraphic,
-                (lastPurchasedSidkickModel.level > 0),
-                lastPurchasedSidkickModel.nextLevelIncrement,
-                (!lastPurchasedSidkickModel.isBurnedOut ? lastPurchasedSidkickModel.canAfford : false),
-                lastPurchasedSidkickModel.GetNextSkillProgress()
+                (lastPurchasedSidekickModel.level > 0),
+                lastPurchasedSidekickModel.nextLevelIncrement,
+                (!lastPurchasedSidekickModel.isBurnedOut ? lastPurchasedSidekickModel.canAfford : false),
+                lastPurchasedSidekickModel.GetNextSkillProgress()
             );
         }
 
