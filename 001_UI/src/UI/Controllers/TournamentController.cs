@@ -145,10 +145,10 @@ namespace UI.Controllers
 
                 m_View.statusPopupView.ClearItems( );
 
-                // previousPlayerRank holds the previous entry's level, not a rank. Equal levels
+                // previousLevel holds the previous entry's level. Equal levels
                 // share a rank and rankInc counts the ties, giving competition ranking: levels 9,
                 // 7, 7, 5 rank as 1, 2, 2, 4.
-                int rank = 0, previousPlayerRank = int.MaxValue, rankInc = 0, previousRankChange = 0;
+                int rank = 0, previousLevel = int.MaxValue, rankInc = 0, previousRankChange = 0;
                 bool playerSpawned = false;
 
                 int playerLevel = m_TournamentModel.playerMaxLevel;
@@ -164,7 +164,7 @@ namespace UI.Controllers
                     // first.
                     if ( false == playerSpawned && playerLevel >= opponentLevel )
                     {
-                        if ( playerLevel < previousPlayerRank )
+                        if ( playerLevel < previousLevel )
                         {
                             rank += rankInc + 1;
                             rankInc = 0;
@@ -183,19 +183,19 @@ namespace UI.Controllers
                         // opened.
                         m_TournamentModel.playersPreviousTournamentRank = m_PlayerRank;
 
-                        previousPlayerRank = playerLevel;
+                        previousLevel = playerLevel;
                         m_View.statusPopupView.AddNewItemView( rank, m_TournamentModel.GetPlayerName( ), playerLevel.ToString( ), true, previousRankChange );
                         playerSpawned = true;
                     }
 
-                    if ( opponentLevel < previousPlayerRank )
+                    if ( opponentLevel < previousLevel )
                     {
                         rank += rankInc + 1;
                         rankInc = 0;
                     }
                     else rankInc++;
 
-                    previousPlayerRank = opponentLevel;
+                    previousLevel = opponentLevel;
                     if ( m_TournamentModel.opponents[i].previousRank == 0 )
                         previousRankChange = 0;
                     else previousRankChange = m_TournamentModel.opponents[i].previousRank - rank;
@@ -208,7 +208,7 @@ namespace UI.Controllers
                 // If every opponent outranks the player, the player is added last.
                 if ( false == playerSpawned )
                 {
-                    if ( playerLevel < previousPlayerRank )
+                    if ( playerLevel < previousLevel )
                     {
                         rank += rankInc + 1;
                         rankInc = 0;
@@ -222,7 +222,7 @@ namespace UI.Controllers
                     else previousRankChange = m_TournamentModel.playersPreviousTournamentRank - m_PlayerRank;
                     m_TournamentModel.playersPreviousTournamentRank = m_PlayerRank;
 
-                    previousPlayerRank = playerLevel;
+                    previousLevel = playerLevel;
                     m_View.statusPopupView.AddNewItemView( rank, m_TournamentModel.GetPlayerName(), playerLevel.ToString(), true, previousRankChange );
                 }
 
@@ -239,7 +239,7 @@ namespace UI.Controllers
                 m_TournamentModel.SortOppoenentList( );
                 m_View.finishPopup.ClearItems( );
 
-                int rank = 0, previousPlayerRank = int.MaxValue, rankInc = 0, previousRankChange = 0;
+                int rank = 0, previousLevel = int.MaxValue, rankInc = 0, previousRankChange = 0;
                 bool playerSpawned = false;
 
                 int playerLevel = m_TournamentModel.playerMaxLevel;
@@ -252,7 +252,7 @@ namespace UI.Controllers
 
                     if ( false == playerSpawned && playerLevel >= opponentLevel )
                     {
-                        if ( playerLevel < previousPlayerRank )
+                        if ( playerLevel < previousLevel )
                         {
                             rank += rankInc + 1;
                             rankInc = 0;
@@ -267,19 +267,19 @@ namespace UI.Controllers
 
                         m_TournamentModel.playersPreviousTournamentRank = m_PlayerRank;
 
-                        previousPlayerRank = playerLevel;
+                        previousLevel = playerLevel;
                         m_View.finishPopup.AddNewItemView( rank, m_TournamentModel.GetPlayerName( ), playerLevel.ToString( ), true, previousRankChange );
                         playerSpawned = true;
                     }
 
-                    if ( opponentLevel < previousPlayerRank )
+                    if ( opponentLevel < previousLevel )
                     {
                         rank += rankInc + 1;
                         rankInc = 0;
                     }
                     else rankInc++;
 
-                    previousPlayerRank = opponentLevel;
+                    previousLevel = opponentLevel;
                     if ( m_TournamentModel.opponents[i].previousRank == 0 )
                         previousRankChange = 0;
                     else previousRankChange = m_TournamentModel.opponents[i].previousRank - rank;
@@ -291,7 +291,7 @@ namespace UI.Controllers
 
                 if ( false == playerSpawned )
                 {
-                    if ( playerLevel < previousPlayerRank )
+                    if ( playerLevel < previousLevel )
                     {
                         rank += rankInc + 1;
                         rankInc = 0;
@@ -305,7 +305,7 @@ namespace UI.Controllers
                     else previousRankChange = m_TournamentModel.playersPreviousTournamentRank - m_PlayerRank;
                     m_TournamentModel.playersPreviousTournamentRank = m_PlayerRank;
 
-                    previousPlayerRank = playerLevel;
+                    previousLevel = playerLevel;
                     m_View.finishPopup.AddNewItemView( rank, m_TournamentModel.GetPlayerName(), playerLevel.ToString(), true, previousRankChange );
                 }
 
