@@ -123,7 +123,7 @@ namespace UI.Controllers
                 model.LevelUp(false);
 
                 //Update everything that has to be updated after a purchase
-                UpdatePuchasedModels();
+                UpdatePurchasedModels();
                 UpdatePrestigePointsAndHC();
                 UpdateUpgradeDamage();
                 SetNumberOfFansToBeEarned();
@@ -135,7 +135,7 @@ namespace UI.Controllers
             }
         }
 
-        public void UpdatePuchasedModels()
+        public void UpdatePurchasedModels()
         {
             var perkList = new List<PerkData>();
             var levelList = new List<int>();
@@ -155,9 +155,9 @@ namespace UI.Controllers
             // The rows are reused, so each refresh replaces a row's listener rather than adding one.
             for (var i = 0; i < m_MainView.purchasedPerks.Count; i++)
             {
-                int weirdIndex = i;
+                int perkIndex = i;
                 m_MainView.purchasedPerks[i].levelUpBtn.onClick.RemoveAllListeners();
-                m_MainView.purchasedPerks[i].levelUpBtn.onClick.AddListener(() => OnPerkLevelupClicked(weirdIndex));
+                m_MainView.purchasedPerks[i].levelUpBtn.onClick.AddListener(() => OnPerkLevelupClicked(perkIndex));
                 // A row is enabled if either currency can pay, since the popup then lets the
                 // player choose.
                 var canDoSomething = m_RewindMenuModel.GetPurchasedPerks()[i].canAfford
@@ -199,7 +199,7 @@ namespace UI.Controllers
                     // Telemetry gets the same HC amount that was subtracted, read before LevelUp
                     // changes the cost.
                     m_DataContainer.telemetryModel.HCSpent("stage upgrade", model.perkData.m_PerkName, model.upgradeHCCost);
-                    upgradePerk(model, true);
+                    UpgradePerk(model, true);
                 }
             }
             else
@@ -207,7 +207,7 @@ namespace UI.Controllers
                 if (model.canAfford)
                 {
                     m_ProgressionModel.prestigePoints -= model.upgradeCost;
-                    upgradePerk(model, false);
+                    UpgradePerk(model, false);
                 }
             }
             m_MainView.HideSelectSacrificePopup();
@@ -218,11 +218,11 @@ namespace UI.Controllers
         /// Shared tail of every level-up: refreshes all menu figures after the level changes, so
         /// costs and affordability reflect the new level.
         /// </summary>
-        private void upgradePerk(PerkModel model, bool hc)
+        private void UpgradePerk(PerkModel model, bool hc)
         {
             model.LevelUp(hc);
 
-            UpdatePuchasedModels();
+            UpdatePurchasedModels();
             UpdatePrestigePointsAndHC();
             UpdateUpgradeDamage();
             SetNumberOfFansToBeEarned();
@@ -258,7 +258,7 @@ namespace UI.Controllers
             UpdatePrestigePointsAndHC();
             UpdateUpgradeDamage();
             SetNumberOfFansToBeEarned();
-            UpdatePuchasedModels();
+            UpdatePurchasedModels();
         }
 
         /// <summary>
@@ -361,9 +361,9 @@ namespace UI.Controllers
             // As with purchased perks, reopening the purchase screen replaces each row's listener.
             for (var i = 0; i < m_MainView.perksForSale.Count; i++)
             {
-                int weirdIndex = i;
+                int perkIndex = i;
                 m_MainView.perksForSale[i].purchaseButton.onClick.RemoveAllListeners();
-                m_MainView.perksForSale[i].purchaseButton.onClick.AddListener(() => OnPerkPurchased(weirdIndex));
+                m_MainView.perksForSale[i].purchaseButton.onClick.AddListener(() => OnPerkPurchased(perkIndex));
                 m_MainView.SetSellingEnabled(i, m_PerkModelList.Find(x => x.perkData == m_RewindMenuModel.GetPerksForSale()[i]).canAfford);
             }
 
