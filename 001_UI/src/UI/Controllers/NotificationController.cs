@@ -66,8 +66,7 @@ namespace UI.Controllers
 
         bool IsRegisteredForPush()
         {
-            int registered = MSDK.Notification_IsRegisteredForPush();
-            return registered != 0;
+            return MSDK.Notification_IsRegisteredForPush() != 0;
         }
 
         void ResetBadgeIconNumber()
@@ -246,10 +245,9 @@ namespace UI.Controllers
             if (m_TournamentModel.tournamentActive && m_TournamentModel.tournamentStartTime.AddDays(1).AddMinutes(5) > System.DateTime.UtcNow)
             {
                 CancelAndDeleteFinishedTournamentNotification();
-                DateTime date = m_TournamentModel.tournamentStartTime;
                 // The end reminder fires one day and five minutes after the tournament start time,
                 // measured against UtcNow; once that time has passed, none is scheduled.
-                DateTime newDate = date.AddDays(1).AddMinutes(5);
+                DateTime newDate = m_TournamentModel.tournamentStartTime.AddDays(1).AddMinutes(5);
 
                 TimeSpan timeToAdd = newDate - System.DateTime.UtcNow;
 

@@ -85,8 +85,7 @@ namespace UI.Controllers
 
         public void OnSidekickAttack()
         {
-            var DPS = m_SidekickModel.strikeDamage;
-            m_EnemyModel.TakeDamage(DPS, false, false, false);
+            m_EnemyModel.TakeDamage(m_SidekickModel.strikeDamage, false, false, false);
 
         }
 
