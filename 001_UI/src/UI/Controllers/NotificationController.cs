@@ -181,13 +181,13 @@ namespace UI.Controllers
 
                 if (amount > 0)
                 {
-                    string notMessage = m_MainView.idleGoldNotificationMessage;
+                    string message = m_MainView.idleGoldNotificationMessage;
                     // "{X}" in the message template is replaced with the formatted predicted
                     // amount for that offset.
-                    notMessage = notMessage.Replace("{X}", NumberStringGenerator.GetString(amount));
+                    message = message.Replace("{X}", NumberStringGenerator.GetString(amount));
 
                     MSDK.msdk_LocalNotification notification = MSDK.Notification_CreateLocalNotification();
-                    MSDK.Notification_SetBody(notification, notMessage);
+                    MSDK.Notification_SetBody(notification, message);
                     MSDK.Notification_SetFireTime(notification, (uint)time.TotalSeconds);
                     MSDK.Notification_AddKeyValue(notification, "type", "Gold");
                     MSDK.Notification_SetTitle(notification, "Rock Gods Tap Tour");
@@ -216,9 +216,9 @@ namespace UI.Controllers
                 // only day listed, delayDays stays at 7, the same weekday next week.
                 for (int i = 0; i < m_TournamentData.tournamentDays.Count; ++i)
                 {
-                    int weekday = ((int)m_TournamentData.tournamentDays[i] - (int)date.DayOfWeek + 7) % 7;
+                    int daysUntil = ((int)m_TournamentData.tournamentDays[i] - (int)date.DayOfWeek + 7) % 7;
                     if (m_TournamentData.tournamentDays[i] != date.DayOfWeek)
-                        delayDays = Math.Min(delayDays, weekday);
+                        delayDays = Math.Min(delayDays, daysUntil);
                 }
 
                 // The reminder fires one second after local midnight on the target day. The offset
@@ -458,12 +458,12 @@ namespace UI.Controllers
                 // This is the time left until UTC midnight, passed to the popup in whole hours.
                 // For example, at 22:30 UTC it is 1 h 30 m, and Hours gives 1.
                 DateTime tomorrow = System.DateTime.UtcNow.AddDays(1).Date;
-                TimeSpan date = tomorrow.Subtract(System.DateTime.UtcNow);
+                TimeSpan timeLeft = tomorrow.Subtract(System.DateTime.UtcNow);
 
                 m_MainView.m_DailyDungeonView.popup.ShowStartScreen();
                 m_MainView.m_DailyDungeonView.popup.SetupPopup(
                     m_DailyDungeonModel.currentyDailyDungeonData, m_DailyDungeonCommonData.rewards,
-                    m_DailyDungeonModel.consecutiveDays, date.Hours);
+                    m_DailyDungeonModel.consecutiveDays, timeLeft.Hours);
 
                 m_MainView.m_DailyDungeonView.popup.OpenPopup();
             }
