@@ -144,8 +144,8 @@ namespace UI.Controllers
             int guitarVariationNotifications = 0;
             for (int i = 0; i < m_GuitarVariationDataList.Count; i++)
             {
-                GuitarVariationData bodyVariationData = m_GuitarVariationDataList[i];
-                VariationModel model = m_VariationModelList.Find(x => x.variationData == bodyVariationData);
+                GuitarVariationData guitarVariationData = m_GuitarVariationDataList[i];
+                VariationModel model = m_VariationModelList.Find(x => x.variationData == guitarVariationData);
                 if (model.shouldNotify)
                 {
                     guitarVariationNotifications++;
@@ -155,8 +155,8 @@ namespace UI.Controllers
             int bandanaVariationNotifications = 0;
             for (int i = 0; i < m_BandanaVariationDataList.Count; i++)
             {
-                BandanaVariationData bodyVariationData = m_BandanaVariationDataList[i];
-                VariationModel model = m_VariationModelList.Find(x => x.variationData == bodyVariationData);
+                BandanaVariationData bandanaVariationData = m_BandanaVariationDataList[i];
+                VariationModel model = m_VariationModelList.Find(x => x.variationData == bandanaVariationData);
                 if (model.shouldNotify)
                 {
                     bandanaVariationNotifications++;
