@@ -91,21 +91,21 @@ namespace UI.Controllers
             );
 
             m_MainView.guitarVolumeSlider.onValueChanged.AddListener(
-                delegate(float action)
+                delegate(float value)
                 {
                     SetGuitarVolume();
                 }
             );
 
             m_MainView.bandmateVolumeSlider.onValueChanged.AddListener(
-                delegate(float action)
+                delegate(float value)
                 {
                     SetBandmateVolume();
                 }
             );
 
             m_MainView.sidekickVolumeSlider.onValueChanged.AddListener(
-                delegate(float action)
+                delegate(float value)
                 {
                     SetSidekickVolume();
                 }
