@@ -141,7 +141,7 @@ namespace UI.Controllers
 
                 m_View.statusPopupView.SetTimeRemaining( m_TournamentModel.tournamentEndTime.Subtract( DateTime.UtcNow ) );
 
-                m_TournamentModel.SortOppoenentList( );
+                m_TournamentModel.SortOpponentList( );
 
                 m_View.statusPopupView.ClearItems( );
 
@@ -236,7 +236,7 @@ namespace UI.Controllers
             {
                 // Uses the same ranking rules as the status popup, and also sets the m_PlayerRank
                 // that the prize display and claim button rely on.
-                m_TournamentModel.SortOppoenentList( );
+                m_TournamentModel.SortOpponentList( );
                 m_View.finishPopup.ClearItems( );
 
                 int rank = 0, previousPlayerRank = int.MaxValue, rankInc = 0, previousRankChange = 0;

@@ -23,7 +23,7 @@ namespace UI.Models
         #region Keys
         const string k_NoSaveDataString = "NOSAVEDATA";
         const string k_TournamentDifficultyLevelKey = "tournament_difficulty_level_key";
-        const string k_TournementActiveKey = "tournament_active_key";
+        const string k_TournamentActiveKey = "tournament_active_key";
         const string k_TournamentCompleteKey = "tournament_complete_key";
         const string k_TournamentStartTimeKey = "tournament_start_time_key";
         const string k_RewardClaimedKey = "reward_claimed_key";
@@ -216,7 +216,7 @@ namespace UI.Models
             }
         }
 
-        public void SortOppoenentList()
+        public void SortOpponentList()
         {
             int time = (int)elapsedTournamentTime.TotalSeconds;
             opponents = (from x in opponents orderby x.GetLevel(time) select x).Reverse().ToArray();
@@ -226,11 +226,11 @@ namespace UI.Models
         {
             get
             {
-				return m_PersistentData.GetValue(k_TournementActiveKey, false);
+				return m_PersistentData.GetValue(k_TournamentActiveKey, false);
             }
             private set
             {
-				m_PersistentData.SetValue(k_TournementActiveKey, value);
+				m_PersistentData.SetValue(k_TournamentActiveKey, value);
             }
         }
 
@@ -395,11 +395,11 @@ namespace UI.Models
             }
         }
 
-        void OnNewStageReached(int stangeNumber)
+        void OnNewStageReached(int stageNumber)
         {
             if (tournamentActive)
             {
-                playerMaxLevel = Mathf.Max(playerMaxLevel, stangeNumber);
+                playerMaxLevel = Mathf.Max(playerMaxLevel, stageNumber);
             }
         }
 
