@@ -164,8 +164,7 @@ namespace UI.Models
                 {
                     opponents = (TournamentOpponent[])bf.Deserialize(file);
 
-                    int length = opponents.Length;
-                    if (length != m_TournamentData.numberOfOpponents)
+                    if (opponents.Length != m_TournamentData.numberOfOpponents)
                     {
                         return false;
                     }
@@ -332,7 +331,7 @@ namespace UI.Models
                 if (m_StatTrackingModel[EStatType.Encores] < 1.0)
                     return false;
 
-                if (m_StatTrackingModel[EStatType.HighestGigReached] < (double)m_TournamentData.minGigToStart)
+                if (m_StatTrackingModel[EStatType.HighestGigReached] < m_TournamentData.minGigToStart)
                     return false;
 
                 if (CheckOnlineForTournament())
@@ -453,11 +452,10 @@ namespace UI.Models
                     m_CollectableManagerModel.SpawnHardCurrencyCoins((int)prize.rewardAmount);
                     break;
                 case EEventRewardType.SoftCurrency:
-                    int level = playerMaxLevel;
-                    double value = prize.rewardAmount * m_CurrencyModel.ApplyMultipliers(m_ProgressionModel.GetValueDroppedForProgressionState(level));
+                    double value = prize.rewardAmount * m_CurrencyModel.ApplyMultipliers(m_ProgressionModel.GetValueDroppedForProgressionState(playerMaxLevel));
 					int softCoinNumber = 20;
                     m_CollectableManagerModel.spawnSCCoinsEvent(softCoinNumber,
-                        value / (double)softCoinNumber, 0);
+                        value / softCoinNumber, 0);
                     break;
                 case EEventRewardType.UncommonConsumable:
                     m_CollectableManagerModel.SpawnConsummable(m_DropRateModel.GetRandomConsumable(EConsumableRarity.Uncommon));
