@@ -21,7 +21,7 @@ namespace UI.Models
 		public ConnectPopupButton connectPopupButton;
 		
 		DataContainer m_DataContainer;
-		PersistentData m_PersistenData;
+		PersistentData m_PersistentData;
 		ViewUpdateEvents m_UpdateEvents;
 		List<Queue<OnboardingSequence>> m_SequenceQueues;
 
@@ -131,7 +131,7 @@ namespace UI.Models
 		public OnboardingModel(DataContainer dCont, PersistentData persistentData, ViewUpdateEvents updateEvents )
 		{
 			m_DataContainer = dCont;
-			m_PersistenData = persistentData;
+			m_PersistentData = persistentData;
 			m_UpdateEvents = updateEvents;
 
 			m_SequenceQueues = new List<Queue<OnboardingSequence>>();
@@ -154,30 +154,30 @@ namespace UI.Models
 			// Queues advance on their own, so steps in different queues can progress in parallel.
 			// Order within a queue is the order the player meets them.
 			m_SequenceQueues.Add(new Queue<OnboardingSequence>());
-			m_SequenceQueues[0].Enqueue( new IdleGoldSequence(m_DataContainer, m_PersistenData, "idle_gold_sequence_") );
+			m_SequenceQueues[0].Enqueue( new IdleGoldSequence(m_DataContainer, m_PersistentData, "idle_gold_sequence_") );
 
 			m_SequenceQueues.Add(new Queue<OnboardingSequence>());
-			m_SequenceQueues[1].Enqueue( new StartTappingOnboardingSequence(m_DataContainer, m_PersistenData, "start_tapping_sequence_"));
-			m_SequenceQueues[1].Enqueue( new UpgradeMainHeroSequence(m_DataContainer, m_PersistenData, "update_main_hero_sequence_"));
-			m_SequenceQueues[1].Enqueue( new QuickBuyMainHeroSequence(m_DataContainer, m_PersistenData, "quickbuy_main_hero_sequence_"));
-			m_SequenceQueues[1].Enqueue( new PurchaseSidekickSequence(m_DataContainer, m_PersistenData, "purchase_first_sidekick_sequence_"));
-			m_SequenceQueues[1].Enqueue( new QuickBuySidekickSequence(m_DataContainer, m_PersistenData, "quickbuy_sidekick_sequence_"));
-			m_SequenceQueues[1].Enqueue( new PurchasePlayerSkillSequence(m_DataContainer, m_PersistenData, "purchase_hero_skill_sequence_"));
-			m_SequenceQueues[1].Enqueue( new FirstEncoreSequence(m_DataContainer, m_PersistenData, "first_encore_sequence_"));
-			m_SequenceQueues[1].Enqueue( new BonusMultiplierSequence( m_DataContainer, m_PersistenData, "bonus_multiplier_sequence_") );
+			m_SequenceQueues[1].Enqueue( new StartTappingOnboardingSequence(m_DataContainer, m_PersistentData, "start_tapping_sequence_"));
+			m_SequenceQueues[1].Enqueue( new UpgradeMainHeroSequence(m_DataContainer, m_PersistentData, "update_main_hero_sequence_"));
+			m_SequenceQueues[1].Enqueue( new QuickBuyMainHeroSequence(m_DataContainer, m_PersistentData, "quickbuy_main_hero_sequence_"));
+			m_SequenceQueues[1].Enqueue( new PurchaseSidekickSequence(m_DataContainer, m_PersistentData, "purchase_first_sidekick_sequence_"));
+			m_SequenceQueues[1].Enqueue( new QuickBuySidekickSequence(m_DataContainer, m_PersistentData, "quickbuy_sidekick_sequence_"));
+			m_SequenceQueues[1].Enqueue( new PurchasePlayerSkillSequence(m_DataContainer, m_PersistentData, "purchase_hero_skill_sequence_"));
+			m_SequenceQueues[1].Enqueue( new FirstEncoreSequence(m_DataContainer, m_PersistentData, "first_encore_sequence_"));
+			m_SequenceQueues[1].Enqueue( new BonusMultiplierSequence( m_DataContainer, m_PersistentData, "bonus_multiplier_sequence_") );
 
 			m_SequenceQueues.Add(new Queue<OnboardingSequence>());
-			m_SequenceQueues[2].Enqueue( new FailBossSequence(m_DataContainer, m_PersistenData, "fail_boss_sequence_"));
-			m_SequenceQueues[2].Enqueue( new SidekickBurnoutSequence(m_DataContainer, m_PersistenData, "sidekick_burnout_sequence_"));
+			m_SequenceQueues[2].Enqueue( new FailBossSequence(m_DataContainer, m_PersistentData, "fail_boss_sequence_"));
+			m_SequenceQueues[2].Enqueue( new SidekickBurnoutSequence(m_DataContainer, m_PersistentData, "sidekick_burnout_sequence_"));
 
 
 			//Consumables
 			m_SequenceQueues.Add(new Queue<OnboardingSequence>());
-			m_SequenceQueues[3].Enqueue( new ConsumablesSequence( m_DataContainer, m_PersistenData, "consumables_sequence_" ) );
-			m_SequenceQueues[3].Enqueue( new MaxInventorySequence( m_DataContainer, m_PersistenData, "max_inventorty_sequence_" ) );
+			m_SequenceQueues[3].Enqueue( new ConsumablesSequence( m_DataContainer, m_PersistentData, "consumables_sequence_" ) );
+			m_SequenceQueues[3].Enqueue( new MaxInventorySequence( m_DataContainer, m_PersistentData, "max_inventorty_sequence_" ) );
 
 			m_SequenceQueues.Add(new Queue<OnboardingSequence>());
-			m_SequenceQueues[4].Enqueue( new RateGameSequence(m_DataContainer, m_PersistenData, "rate_game_sequence_" ) );
+			m_SequenceQueues[4].Enqueue( new RateGameSequence(m_DataContainer, m_PersistentData, "rate_game_sequence_" ) );
 
 			foreach (Queue<OnboardingSequence> seq in m_SequenceQueues )
 			{
