@@ -66,7 +66,7 @@ namespace UI.Models
 		private BuffPopupModel m_BuffPopupModel => m_DataContainer.buffPopupModel;
 		private GameplayModel m_GameplayModel => m_DataContainer.gameplayModel;
 		private DailyDungeonModel m_DailyDungeonModel => m_DataContainer.dailyDungeonModel;
-		public IdleFarmModel m_IdleFarmMode => m_DataContainer.idleFarmModel;
+		public IdleFarmModel m_IdleFarmModel => m_DataContainer.idleFarmModel;
 
 		/// <summary>
 		/// Reverses a running effect, then clears the start so IsActive is false afterwards.
@@ -240,7 +240,7 @@ namespace UI.Models
 						int progression = (m_GameplayModel.currentState == EGameplayState.DailyBoss || m_GameplayModel.currentState == EGameplayState.DailyProgression) ? m_DailyDungeonModel.difficultyLevel : m_ProgressionModel.stageProgression;
 						// The larger of one predicted idle day and 120 * 24 boosted drops. It pays
 						// out as 10 coins of 10% each, so the total equals idleCollected.
-						double idleCollected = Math.Max(m_IdleFarmMode.PredictIdleCurrencyCollected(TimeSpan.FromDays(1)), 120 * 24 * m_CurrencyModel.ApplyMultipliers(m_FormulaData.CalculateEnemyGoldDropped(progression)));
+						double idleCollected = Math.Max(m_IdleFarmModel.PredictIdleCurrencyCollected(TimeSpan.FromDays(1)), 120 * 24 * m_CurrencyModel.ApplyMultipliers(m_FormulaData.CalculateEnemyGoldDropped(progression)));
 						m_CollectableManagerModel.SpawnSoftCurrencyCoins(10, idleCollected * 0.1, 0);
 						break;
 					}
