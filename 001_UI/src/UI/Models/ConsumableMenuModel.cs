@@ -78,8 +78,8 @@ namespace UI.Models
 		/// </summary>
 		private int m_SlotsPurchased
 		{
-			get { return m_Persistentdata.GetValue(k_SlotsPurchasedKey, 0); }
-			set { m_Persistentdata.SetValue(k_SlotsPurchasedKey, value); }
+			get { return m_PersistentData.GetValue(k_SlotsPurchasedKey, 0); }
+			set { m_PersistentData.SetValue(k_SlotsPurchasedKey, value); }
 		}
 
 		/// <summary>

@@ -18,7 +18,7 @@ namespace UI.Models
 
 		protected ViewUpdateEvents m_UpdateEvents;
 		protected DataContainer m_DataContainer;
-		protected PersistentData m_Persistentdata;
+		protected PersistentData m_PersistentData;
 
 		string m_DenominationKey = "Denomination_Key";
 
@@ -36,7 +36,7 @@ namespace UI.Models
 
 		public MenuModel( DataContainer dCont, ViewUpdateEvents updateEvents, PersistentData persistentData)
 		{
-			m_Persistentdata = persistentData;
+			m_PersistentData = persistentData;
 			m_DataContainer = dCont;
 			m_UpdateEvents = updateEvents;
 		}
@@ -110,12 +110,12 @@ namespace UI.Models
 			get
 			{
 				// Defaults to one when nothing is saved.
-				return (EDenomination) m_Persistentdata.GetValue(m_DenominationKey, (int)EDenomination.one);
+				return (EDenomination) m_PersistentData.GetValue(m_DenominationKey, (int)EDenomination.one);
 			}
 			
 			set
 			{
-				m_Persistentdata.SetValue(m_DenominationKey, (int)value);
+				m_PersistentData.SetValue(m_DenominationKey, (int)value);
 			}
 		}
 
