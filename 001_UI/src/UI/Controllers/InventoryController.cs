@@ -99,7 +99,7 @@ namespace UI.Controllers
             m_PopupBkgView.ClosePopup();
             if (success) {
                 m_DataContainer.interstitialAdModel.premiumPurchaseMade = true;
-               m_ShopMenuModel.TryPurchaseSlockUnlock();
+               m_ShopMenuModel.TryPurchaseSlotUnlock();
             }
         }
 
