@@ -54,7 +54,7 @@ namespace UI.Controllers
             SidekickModel sidekickModel = m_SidekickModelList[sidekickID];
 
             m_ViewData.sidekickName = sidekickModel.heroName;
-            m_ViewData.instrumentName = sidekickModel.instumentName;
+            m_ViewData.instrumentName = sidekickModel.instrumentName;
             m_ViewData.level = NumberStringGenerator.GetString(sidekickModel.level);
             m_ViewData.damage = NumberStringGenerator.GetString(sidekickModel.totalDps);
             m_ViewData.damagePercentage = NumberStringGenerator.GetString(sidekickModel.dpsPercentage);

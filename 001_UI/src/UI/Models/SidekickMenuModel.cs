@@ -53,9 +53,9 @@ namespace UI.Models
 		{
 			for (int i = 0; i < m_SidekickModelList.Count; i++)
 			{
-				if (!m_SidekickModelList[i].isVisable && (i == 0 || m_SidekickModelList[i].isPurchased || m_SidekickModelList[i - 1].isPurchased))
+				if (!m_SidekickModelList[i].isVisible && (i == 0 || m_SidekickModelList[i].isPurchased || m_SidekickModelList[i - 1].isPurchased))
 				{
-					m_SidekickModelList[i].isVisable = true;
+					m_SidekickModelList[i].isVisible = true;
 				}
 				m_SidekickModelList[i].UpdateModel();
 			}

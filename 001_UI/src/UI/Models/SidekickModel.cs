@@ -54,7 +54,7 @@ namespace UI.Models
 
 		public SidekickData sidekickData { get { return m_DataContainer.sidekickDataList[m_ID];  } }
 		public string heroName { get { return sidekickData.heroName; } }
-		public string instumentName { get { return sidekickData.instrumentName; } }
+		public string instrumentName { get { return sidekickData.instrumentName; } }
 		public  double baseCost { get{ return sidekickData.baseCost; } }
 		public  double startingDPS {get{ return sidekickData.startingDPS; } }
 		public  Sprite boughtGraphic {get{ return sidekickData.boughtGraphic; } }
@@ -273,7 +273,7 @@ namespace UI.Models
 		}
 
 		private string m_KeyIsHidden = "is_hidden";
-		public bool isVisable
+		public bool isVisible
 		{
 			// Reads the "is_hidden" key despite the property name. It defaults to false, and Init
 			// sets it to true only for id 0 on a fresh sidekick.
@@ -361,7 +361,7 @@ namespace UI.Models
 			if (level == 0) 
 			{
 				costumeId = 0;
-				isVisable = (m_ID == 0);
+				isVisible = (m_ID == 0);
 				nextLevelCost = baseCost;
 
 			if( isBurnedOut && onBurnoutStart != null) 
@@ -415,7 +415,7 @@ namespace UI.Models
 			int new_increment = 0;
 
             // Hidden sidekicks keep their previous cost and increment values.
-            if(!isVisable) 
+            if(!isVisible) 
 				return;
 
 			if(level == 0)

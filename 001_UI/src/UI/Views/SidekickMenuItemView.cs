@@ -60,7 +60,7 @@ namespace UI.Views
                 {
                     heroImage = (!model.canAfford) ? model.unboughtGraphic : model.boughtGraphic;
                 }
-                isVisible = model.isVisable;
+                isVisible = model.isVisible;
                 canAfford = model.canAfford;
                 isBurnedOut = model.isBurnedOut;
                 // Only exactly zero counts as complete; any remaining fraction of a second keeps
