@@ -65,7 +65,7 @@ namespace UI.Controllers
 				m_MainView.popup.ShowClaimScreen();
 				// consecutiveDays is clamped at 0 for display, but daysLeft above uses the
 				// unclamped value.
-				m_MainView.popup.SetupPopup(m_DailyDungeonModel.currentyDailyDungeonData, m_DailyDungeonCommonData.rewards, Mathf.Max(0, m_DailyDungeonModel.consecutiveDays), daysLeft);
+				m_MainView.popup.SetupPopup(m_DailyDungeonModel.currentDailyDungeonData, m_DailyDungeonCommonData.rewards, Mathf.Max(0, m_DailyDungeonModel.consecutiveDays), daysLeft);
 				m_MainView.popup.OpenPopup();
 			}
 		}
@@ -75,7 +75,7 @@ namespace UI.Controllers
 			DailyDungeonView.StateData ret;
 
 			//Check if the start milestone has been reached
-			if (m_StatTrackingModel[StatTrackingData.EStatType.HighestGigReached] < m_DailyDungeonModel.currentyDailyDungeonData.minStartingDifficultyLevel ||
+			if (m_StatTrackingModel[StatTrackingData.EStatType.HighestGigReached] < m_DailyDungeonModel.currentDailyDungeonData.minStartingDifficultyLevel ||
 				m_GameplayModel.currentState == EGameplayState.DailyBoss ||
 				m_GameplayModel.currentState == EGameplayState.DailyProgression)
 			{
@@ -106,7 +106,7 @@ namespace UI.Controllers
 			// A run already started today with every enemy beaten reopens the claim screen instead
 			// of offering a new start.
 			if(	m_DailyDungeonModel.lastDailyStartedDate.Date == DateTime.UtcNow.Date &&
-				m_DailyDungeonModel.dailyBattleProgression == m_DailyDungeonModel.currentyDailyDungeonData.enemyDataList.Count)
+				m_DailyDungeonModel.dailyBattleProgression == m_DailyDungeonModel.currentDailyDungeonData.enemyDataList.Count)
 			{
 				OnLeaveDungeon(true);
 			}
@@ -116,7 +116,7 @@ namespace UI.Controllers
 				m_MainView.popup.ShowStartScreen();
 				// Only the Hours component is passed, so 1 day 3 hours remaining shows as 3, and
 				// anything under an hour shows as 0.
-				m_MainView.popup.SetupPopup(m_DailyDungeonModel.currentyDailyDungeonData, m_DailyDungeonCommonData.rewards, m_DailyDungeonModel.consecutiveDays, remainingTime.Hours);
+				m_MainView.popup.SetupPopup(m_DailyDungeonModel.currentDailyDungeonData, m_DailyDungeonCommonData.rewards, m_DailyDungeonModel.consecutiveDays, remainingTime.Hours);
 				m_MainView.popup.OpenPopup();
 			}
 		}

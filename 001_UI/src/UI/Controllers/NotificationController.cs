@@ -464,7 +464,7 @@ namespace UI.Controllers
 
                 m_MainView.m_DailyDungeonView.popup.ShowStartScreen();
                 m_MainView.m_DailyDungeonView.popup.SetupPopup(
-                    m_DailyDungeonModel.currentyDailyDungeonData, m_DailyDungeonCommonData.rewards,
+                    m_DailyDungeonModel.currentDailyDungeonData, m_DailyDungeonCommonData.rewards,
                     m_DailyDungeonModel.consecutiveDays, date.Hours);
 
                 m_MainView.m_DailyDungeonView.popup.OpenPopup();

@@ -90,13 +90,13 @@ namespace UI.Models
 		/// <summary>
 		/// Base 50 plus extra levels [0, 2, 5] at progression 2 gives 55.
 		/// </summary>
-		public int difficultyLevel => baseDifficultyLevel + currentyDailyDungeonData.extraDifficultyLevels[dailyBattleProgression];
+		public int difficultyLevel => baseDifficultyLevel + currentDailyDungeonData.extraDifficultyLevels[dailyBattleProgression];
 
 		/// <summary>
 		/// Picks content by UTC day of month: with 7 entries, day 15 gives index 1. The order
 		/// restarts at each month boundary.
 		/// </summary>
-		public DailyDungeonData currentyDailyDungeonData => m_DailyDungeonData[DateTime.UtcNow.Day % m_DailyDungeonData.Count];
+		public DailyDungeonData currentDailyDungeonData => m_DailyDungeonData[DateTime.UtcNow.Day % m_DailyDungeonData.Count];
 		public bool dailyDungeonStarted => lastDailyStartedDate.Date == DateTime.UtcNow.Date;
 
 		public TimeSpan timeRemaining
@@ -112,14 +112,14 @@ namespace UI.Models
 		/// <summary>
 		/// The last enemy in the list is the boss.
 		/// </summary>
-		public bool isFightingBoss => dailyBattleProgression == currentyDailyDungeonData.enemyDataList.Count - 1;
+		public bool isFightingBoss => dailyBattleProgression == currentDailyDungeonData.enemyDataList.Count - 1;
 
 		/// <summary>
 		/// Needs progression past the last enemy and a completion dated today (UTC).
 		/// </summary>
-		public bool isComplete => dailyBattleProgression >= currentyDailyDungeonData.enemyDataList.Count && lastDailyCompletedDate.Date == DateTime.UtcNow.Date;
+		public bool isComplete => dailyBattleProgression >= currentDailyDungeonData.enemyDataList.Count && lastDailyCompletedDate.Date == DateTime.UtcNow.Date;
 
-		public EnemyData currentEnemyData => currentyDailyDungeonData.enemyDataList[dailyBattleProgression];
+		public EnemyData currentEnemyData => currentDailyDungeonData.enemyDataList[dailyBattleProgression];
 
 		/// <summary>
 		/// Indexed by the streak, so the streak must stay below rewards.Count.
@@ -159,7 +159,7 @@ namespace UI.Models
 				case EEventRewardType.SoftCurrency:
 				{
 					// Uses the hardest extra level of the day, whatever the current progression.
-					int progression = baseDifficultyLevel + currentyDailyDungeonData.extraDifficultyLevels[currentyDailyDungeonData.extraDifficultyLevels.Count - 1];
+					int progression = baseDifficultyLevel + currentDailyDungeonData.extraDifficultyLevels[currentDailyDungeonData.extraDifficultyLevels.Count - 1];
 					double value = reward.rewardAmount * m_CurrencyModel.ApplyMultipliers(m_ProgressionModel.GetValueDroppedForProgressionState(progression));
 					// 20 coins that together are worth value.
 					m_CollectableManagerModel.spawnSCCoinsEvent(20 , value / 20, 0);
@@ -212,24 +212,24 @@ namespace UI.Models
 
 			if (onDailyDungeonEntered != null)
 			{
-				m_UpdateEvents.AddEvent(() => { onDailyDungeonEntered(currentyDailyDungeonData); });
+				m_UpdateEvents.AddEvent(() => { onDailyDungeonEntered(currentDailyDungeonData); });
 			}
 			
-			m_EraTransitionModel.TriggerEraTransition(currentyDailyDungeonData.eraFullName);
-			m_CrowdModel.SetCrowdColor(currentyDailyDungeonData.crowdTintColor);
+			m_EraTransitionModel.TriggerEraTransition(currentDailyDungeonData.eraFullName);
+			m_CrowdModel.SetCrowdColor(currentDailyDungeonData.crowdTintColor);
 
 			// Only the first entry of a UTC day resets progress and difficulty. Re-entries resume.
 			if (!dailyDungeonStarted)
 			{
 				dailyBattleProgression = 0;
 				// Highest stage 100 at factor 0.5 with a minimum of 10 gives 50.
-				baseDifficultyLevel = Mathf.Max(currentyDailyDungeonData.minStartingDifficultyLevel, (int)(m_StatTrackingModel[Data.StatTrackingData.EStatType.HighestGigReached] * currentyDailyDungeonData.startingLevelFactor));
+				baseDifficultyLevel = Mathf.Max(currentDailyDungeonData.minStartingDifficultyLevel, (int)(m_StatTrackingModel[Data.StatTrackingData.EStatType.HighestGigReached] * currentDailyDungeonData.startingLevelFactor));
 				lastDailyStartedDate = DateTime.UtcNow;
 				m_PersistentData.SetValue(k_NumberOfTimesDailyStarted, 0);
 			}
 			
 			// On the last enemy, the challenge goes straight to the boss state.
-			m_GameplayModel.SetGameplayState((dailyBattleProgression < currentyDailyDungeonData.enemyDataList.Count - 1 ? EGameplayState.DailyProgression : EGameplayState.DailyBoss));
+			m_GameplayModel.SetGameplayState((dailyBattleProgression < currentDailyDungeonData.enemyDataList.Count - 1 ? EGameplayState.DailyProgression : EGameplayState.DailyBoss));
 		}
 	}
 }

@@ -368,7 +368,7 @@ namespace UI.Models
                     {
                         // Pre-increment, then compare with the last index. With 5 enemies, the
                         // fifth fight starts the daily boss when the count reaches 4.
-                        if((++m_DailyDungeonModel.dailyBattleProgression) == m_DailyDungeonModel.currentyDailyDungeonData.enemyDataList.Count - 1)
+                        if((++m_DailyDungeonModel.dailyBattleProgression) == m_DailyDungeonModel.currentDailyDungeonData.enemyDataList.Count - 1)
                         {
                             m_GameplayModel.SetGameplayState(EGameplayState.DailyBoss);
                         }
