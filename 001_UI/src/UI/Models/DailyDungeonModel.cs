@@ -103,9 +103,8 @@ namespace UI.Models
 		{
 			get
 			{
-				var timeToday = TimeSpan.FromDays(1);
 				// Time left until UTC midnight.
-				return timeToday.Subtract(DateTime.UtcNow.TimeOfDay);
+				return TimeSpan.FromDays(1).Subtract(DateTime.UtcNow.TimeOfDay);
 			}
 		}
 
