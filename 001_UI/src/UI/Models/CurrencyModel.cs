@@ -200,7 +200,7 @@ namespace UI.Models
 		{
 			int progression = m_DataContainer.progressionModel.stageProgression;
 			// Rounds stage up to a multiple of 5: 12 becomes 15, 15 stays 15, 0 stays 0.
-			progression = ((int)(5 * Math.Ceiling((double)(progression / 5d))));
+			progression = ((int)(5 * Math.Ceiling(progression / 5d)));
 			var goldAmount = m_FormulaData.CalculateEnemyGoldDropped(progression);
 			goldAmount *= m_FormulaData.m_BossGoldMultiplier;
 			goldAmount *= bossGoldMultiplier;
