@@ -20,13 +20,13 @@ namespace UI.Models
 		private IOnlineController m_OnlineService;
 		private uint m_StoreItemId;
 
-		public PerkModel( PerkData perkData, PerkTier perkTier, PersistentData persistentData, DataContainer dCont, ViewUpdateEvents vue, IOnlineController onlineService )
+		public PerkModel( PerkData perkData, PerkTier perkTier, PersistentData persistentData, DataContainer dCont, ViewUpdateEvents updateEvents, IOnlineController onlineService )
 		{
 			m_PerkData = perkData;
 			m_PersistentData = persistentData;
 			m_DataContainer = dCont;
 			m_Tier = perkTier;
-			m_UpdateEvents = vue;
+			m_UpdateEvents = updateEvents;
 			m_OnlineService = onlineService;
 			// The online service must be ready when the constructor runs, because the store id is
 			// looked up here.
