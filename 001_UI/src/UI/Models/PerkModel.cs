@@ -30,7 +30,7 @@ namespace UI.Models
 			m_OnlineService = onlineService;
 			// The online service must be ready when the constructor runs, because the store id is
 			// looked up here.
-			fetchStoreId();
+			FetchStoreId();
 		}
 
 		public PerkData perkData { get { return m_PerkData; } }
@@ -41,16 +41,16 @@ namespace UI.Models
 		private ConsumableDropRateModel m_DropRateModel { get { return m_DataContainer.dropRateModel; } }
 		private List<SidekickModel> m_SidekickModelList { get { return m_DataContainer.sidekickModelList; } }
 
-		private void fetchStoreId()
+		private void FetchStoreId()
 		{
 			m_StoreItemId = 0;
 			// A max level of 0 means no cap, so uncapped perks and perks with more than one level
 			// get a store id; single-level perks keep 0.
 			if( this.m_PerkData.m_MaxLevel==0 || this.m_PerkData.m_MaxLevel>1)//we need to fetch store info if the level can be greater than one.
 			{
-				StoreData StoreDataStruct = m_OnlineService.GetStoreData(DateTime.UtcNow);
+				StoreData storeData = m_OnlineService.GetStoreData(DateTime.UtcNow);
 				StoreData.Item storeItemForPerk = null;
-				foreach( StoreData.Item item in StoreDataStruct.database.m_itemDict.Values )
+				foreach( StoreData.Item item in storeData.database.m_itemDict.Values )
 				{
 					// Matches on any parameter value equal to the perk's hard-currency tag; the
 					// first match wins.
