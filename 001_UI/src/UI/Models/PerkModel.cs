@@ -133,8 +133,7 @@ namespace UI.Models
 			{
 				// Cube root of the prestige cost plus 10: an upgrade cost of 1000 gives floor(10 +
 				// 10) = 20.
-				int cost = Mathf.FloorToInt(10 + Mathf.Pow(upgradeCost,1.0f/3.0f));
-				return cost;
+				return Mathf.FloorToInt(10 + Mathf.Pow(upgradeCost,1.0f/3.0f));
 			}
 		}
 
@@ -169,7 +168,7 @@ namespace UI.Models
 
 				// Must agree with the increments in LevelUp(): the sum of the base bonus plus the
 				// per-level steps equals this total.
-				return perkData.m_BaseBonusAmount + ( double )( ( level - 1 ) * perkData.m_BonusAmountPerLevel );
+				return perkData.m_BaseBonusAmount + ( ( level - 1 ) * perkData.m_BonusAmountPerLevel );
 			}
 		}
 
