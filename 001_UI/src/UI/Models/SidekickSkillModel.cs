@@ -20,14 +20,14 @@ namespace UI.Models
 		private int m_HeroId;
         private int m_UnlockLevel;
 
-		public SidekickSkillModel(SidekickSkillData skillData, DataContainer dc, int id, int ul, PersistentData persistentData)
+		public SidekickSkillModel(SidekickSkillData skillData, DataContainer dCont, int id, int unlockLevel, PersistentData persistentData)
         {
-			m_DataContainer = dc;
+			m_DataContainer = dCont;
             m_PersistentData = persistentData;
 
             m_SkillData = skillData;
 			m_HeroId = id;
-            m_UnlockLevel = ul;
+            m_UnlockLevel = unlockLevel;
         }
 
 		public SidekickSkillData skillData { get{ return m_SkillData; } }
