@@ -37,11 +37,11 @@ namespace UI.Models
 		ViewUpdateEvents m_UpdateEvents;
 		PersistentData m_PersistentData;
 
-		public InventoryModel(DataContainer dc, ViewUpdateEvents ue, PersistentData pd)
+		public InventoryModel(DataContainer dCont, ViewUpdateEvents updateEvents, PersistentData persistentData)
 		{
-			m_DataContainer = dc;
-			m_UpdateEvents = ue;
-			m_PersistentData = pd;
+			m_DataContainer = dCont;
+			m_UpdateEvents = updateEvents;
+			m_PersistentData = persistentData;
 		}
 
 		List<ConsumableData> m_ConsumableDataList
