@@ -84,7 +84,7 @@ namespace UI.Models
 				StatChangedEvent callback = callbackTable[type];
 
                 // Called on every write, including the per-frame playtime update.
-                m_DataContainer.storeAchievementModel.updateStoreAchievement(type);
+                m_DataContainer.storeAchievementModel.UpdateStoreAchievement(type);
 
 				if (callback != null)
 				{

@@ -12,7 +12,7 @@ namespace UI.Models
     public class StoreAchievementModel
     {
         bool isFirstEncoreStarted;
-        bool istwentyFiveOutfitsStarted;
+        bool isTwentyFiveOutfitsStarted;
         bool isGig500Started;
         bool isPlay7DaysStarted;
         bool isBandmate250Started;
@@ -32,7 +32,7 @@ namespace UI.Models
         }
 
         #region Updates
-        public void updateStoreAchievement(StatTrackingData.EStatType Type)
+        public void UpdateStoreAchievement(StatTrackingData.EStatType Type)
         {
             // Only these statistics can unlock an achievement, so other writes skip the checks.
             if (Type == StatTrackingData.EStatType.HighestBandmateLevel
@@ -64,9 +64,9 @@ namespace UI.Models
                     m_OnlineService.UpdateAchievement((AsynCallStatus status) => OnUpdateStoreAchievementComplete(status), m_StoreAchievementData[2], 100, null);
                 }
                 if (m_StatTrackingModel[StatTrackingData.EStatType.OutfitsCollected] >= 25
-                    && !istwentyFiveOutfitsStarted)
+                    && !isTwentyFiveOutfitsStarted)
                 {
-                    istwentyFiveOutfitsStarted = true;
+                    isTwentyFiveOutfitsStarted = true;
                     m_OnlineService.UpdateAchievement((AsynCallStatus status) => OnUpdateStoreAchievementComplete(status), m_StoreAchievementData[1], 100, null);
                 }
                 if (m_StatTrackingModel[StatTrackingData.EStatType.Encores] >= 1
