@@ -11,7 +11,7 @@ namespace UI.Models.OnboardingSequences
     public class FirstEncoreSequence : OnboardingSequence
     {
         private PerkModel m_TargetPerk;
-        private bool m_stageUpgradePurchased = false;
+        private bool m_StageUpgradePurchased = false;
         private bool m_StageUpgradeHighlighted = false;
         private bool m_EncoreComplete = false;
         private bool m_PopupShown = false;
@@ -78,7 +78,7 @@ namespace UI.Models.OnboardingSequences
                             m_TargetPerk.onPerkUnlocked += OnPerkUnlocked;
                             m_StageUpgradeHighlighted = true;
                         }
-                        else if (m_stageUpgradePurchased)
+                        else if (m_StageUpgradePurchased)
                         {
                             EndSequence(true);
                         }
@@ -112,7 +112,7 @@ namespace UI.Models.OnboardingSequences
 
         private void OnPerkPurchased()
         {
-            m_stageUpgradePurchased = true;
+            m_StageUpgradePurchased = true;
         }
 
         protected override void EndSequenceHelper()
@@ -137,7 +137,7 @@ namespace UI.Models.OnboardingSequences
             m_PopupComplete = true;
             // If the perk already has a level when the popup closes, the purchase counts as done
             // and the upgrade highlight only appears for one check.
-            m_stageUpgradePurchased = m_TargetPerk.level > 0;
+            m_StageUpgradePurchased = m_TargetPerk.level > 0;
         }
 
         private void OnEncore()

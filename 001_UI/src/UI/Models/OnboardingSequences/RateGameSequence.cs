@@ -10,7 +10,7 @@ namespace UI.Models.OnboardingSequences
     public class RateGameSequence : OnboardingSequence
     {
         private Button.ButtonClickedEvent m_ConfirmedClickEvent;
-        private Button.ButtonClickedEvent m_DeclincedClickEvent;
+        private Button.ButtonClickedEvent m_DeclinedClickEvent;
         private const int k_TargetStage = 76;
         private bool m_Confirmed = false;
         private bool m_PopupComplete = false;
@@ -58,13 +58,13 @@ namespace UI.Models.OnboardingSequences
                 m_ConfirmedClickEvent.AddListener(ConfirmClickHandler);
             }
             else if (label == EOnboardingSequenceLabel.ConnectDeclineButton) {
-                m_DeclincedClickEvent = clickedEvent;
-                m_DeclincedClickEvent.AddListener(DeclineClickHandler);
+                m_DeclinedClickEvent = clickedEvent;
+                m_DeclinedClickEvent.AddListener(DeclineClickHandler);
             }
 
             // The handler stays subscribed until both confirm and decline buttons are captured, in
             // either order.
-            if (m_ConfirmedClickEvent != null && m_DeclincedClickEvent != null) {
+            if (m_ConfirmedClickEvent != null && m_DeclinedClickEvent != null) {
                 m_MainModel.connectPopupButton -= OnPopupConnect;
             }
         }
@@ -85,7 +85,7 @@ namespace UI.Models.OnboardingSequences
             // Both events must have been captured before ending; each is assigned only in
             // OnPopupConnect.
             m_ConfirmedClickEvent.RemoveListener(ConfirmClickHandler);
-            m_DeclincedClickEvent.RemoveListener(DeclineClickHandler);
+            m_DeclinedClickEvent.RemoveListener(DeclineClickHandler);
         }
     }
 }
