@@ -33,7 +33,7 @@ namespace UI.Models.OnboardingSequences
         }
 
 #region event handlers
-        private void OnInventoryItemAddedCB(int id)
+        private void OnInventoryItemAddedCB(int index)
         {
             OnInventoryItemAdded();
         }

@@ -110,7 +110,7 @@ namespace UI.Models.OnboardingSequences
             }
         }
 
-        private void OnSidekickLeveledUpCB(int level)
+        private void OnSidekickLeveledUpCB(int id)
         {
             OnSidekickLevelup();
         }
