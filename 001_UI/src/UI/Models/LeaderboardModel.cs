@@ -246,7 +246,7 @@ namespace UI.Models
 					levelsInBurst[0] += remainingLevels;
 				}
 
-				Int32[] secondPerLevelArray = new Int32[numberOfBursts];
+				Int32[] burstDurationsInSeconds = new Int32[numberOfBursts];
 				Int32[] levelDurationInSeconds = new Int32[numberOfBursts];
 
 				for(Int32 j = 0; j < numberOfBursts; ++j)
@@ -254,8 +254,8 @@ namespace UI.Models
 					Int32 baseBurstDurationInSeconds = UnityEngine.Random.Range(m_ArtificialOpponentData.minBurstDurationInSeconds, m_ArtificialOpponentData.maxBurstDurationInSeconds);
 					Int32 burstDurationInSeconds = baseBurstDurationInSeconds + (Int32)(UnityEngine.Random.Range(m_ArtificialOpponentData.minSecondsPerLevel, m_ArtificialOpponentData.maxSecondsPerLevel) * levelsInBurst[j]);
 
-					secondPerLevelArray[j] = burstDurationInSeconds;
-					levelDurationInSeconds[j] = secondPerLevelArray[j] / levelsInBurst[j];
+					burstDurationsInSeconds[j] = burstDurationInSeconds;
+					levelDurationInSeconds[j] = burstDurationsInSeconds[j] / levelsInBurst[j];
 				}
 
 				Int32[] burstStartSeconds = new Int32[numberOfBursts];
