@@ -200,7 +200,7 @@ namespace UI.Models
 
 				// The level count is never below lowestMaximumLevel and otherwise scales
 				// tournament difficulty by a curve sample.
-				Int32 opponentMaxLevel = (Int32)Mathf.Max((float)m_ArtificialOpponentData.lowestMaximumLevel,m_TournamentModel.tournamentDifficultyLevel*opponentMaxLevelModifier);
+				Int32 opponentMaxLevel = (Int32)Mathf.Max(m_ArtificialOpponentData.lowestMaximumLevel,m_TournamentModel.tournamentDifficultyLevel*opponentMaxLevelModifier);
 
 				opponentArray[i].times  = new Int32[opponentMaxLevel];
 
