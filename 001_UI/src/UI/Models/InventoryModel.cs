@@ -82,7 +82,7 @@ namespace UI.Models
 			}
 			
 			// Slots that were never written read back as -1, so they count as empty.
-			int consumableIndex = m_PersistentData.GetValue( m_KeyInventorySlot+index.ToString(), -1 );
+			int consumableIndex = m_PersistentData.GetValue( m_KeyInventorySlot+index.ToString(), (int)EConsumableFetchResult.EmptySlot );
 			
 			if ( consumableIndex == (int)EConsumableFetchResult.EmptySlot )
 			{
