@@ -244,7 +244,7 @@ namespace UI.Controllers
             {
                 // Any successful real-money purchase sets premiumPurchaseMade.
                 m_DataContainer.interstitialAdModel.premiumPurchaseMade = true;
-                m_ShopMenuModel.TryPurchaseSlotUnlock();
+                m_ShopMenuModel.TryPurchaseSlockUnlock();
             }
         }
 

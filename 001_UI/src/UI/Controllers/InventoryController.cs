@@ -99,7 +99,7 @@ namespace UI.Controllers
             m_PopupBkgView.ClosePopup();
             if (success) {
                 m_DataContainer.interstitialAdModel.premiumPurchaseMade = true;
-               m_ShopMenuModel.TryPurchaseSlotUnlock();
+               m_ShopMenuModel.TryPurchaseSlockUnlock();
             }
         }
 

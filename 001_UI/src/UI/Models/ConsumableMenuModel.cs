@@ -184,7 +184,7 @@ namespace UI.Models
 		/// <summary>
 		/// Called once the store reports the slot unlock paid.
 		/// </summary>
-		public void TryPurchaseSlotUnlock()
+		public void TryPurchaseSlockUnlock()
 		{
 			m_SlotsPurchased += unlockSlotPurchase.slots;
 			m_InventoryModel.maxSlots += unlockSlotPurchase.slots;
