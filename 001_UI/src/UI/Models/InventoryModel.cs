@@ -37,11 +37,11 @@ namespace UI.Models
 		ViewUpdateEvents m_UpdateEvents;
 		PersistentData m_PersistentData;
 
-		public InventoryModel(DataContainer dc, ViewUpdateEvents ue, PersistentData pd)
+		public InventoryModel(DataContainer dCont, ViewUpdateEvents updateEvents, PersistentData persistentData)
 		{
-			m_DataContainer = dc;
-			m_UpdateEvents = ue;
-			m_PersistentData = pd;
+			m_DataContainer = dCont;
+			m_UpdateEvents = updateEvents;
+			m_PersistentData = persistentData;
 		}
 
 		List<ConsumableData> m_ConsumableDataList
@@ -82,7 +82,7 @@ namespace UI.Models
 			}
 			
 			// Slots that were never written read back as -1, so they count as empty.
-			int consumableIndex = m_PersistentData.GetValue( m_KeyInventorySlot+index.ToString(), -1 );
+			int consumableIndex = m_PersistentData.GetValue( m_KeyInventorySlot+index.ToString(), (int)EConsumableFetchResult.EmptySlot );
 			
 			if ( consumableIndex == (int)EConsumableFetchResult.EmptySlot )
 			{

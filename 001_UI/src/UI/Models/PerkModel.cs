@@ -20,17 +20,17 @@ namespace UI.Models
 		private IOnlineController m_OnlineService;
 		private uint m_StoreItemId;
 
-		public PerkModel( PerkData perkData, PerkTier perkTier, PersistentData persistentData, DataContainer dCont, ViewUpdateEvents vue, IOnlineController onlineService )
+		public PerkModel( PerkData perkData, PerkTier perkTier, PersistentData persistentData, DataContainer dCont, ViewUpdateEvents updateEvents, IOnlineController onlineService )
 		{
 			m_PerkData = perkData;
 			m_PersistentData = persistentData;
 			m_DataContainer = dCont;
 			m_Tier = perkTier;
-			m_UpdateEvents = vue;
+			m_UpdateEvents = updateEvents;
 			m_OnlineService = onlineService;
 			// The online service must be ready when the constructor runs, because the store id is
 			// looked up here.
-			fetchStoreId();
+			FetchStoreId();
 		}
 
 		public PerkData perkData { get { return m_PerkData; } }
@@ -41,16 +41,16 @@ namespace UI.Models
 		private ConsumableDropRateModel m_DropRateModel { get { return m_DataContainer.dropRateModel; } }
 		private List<SidekickModel> m_SidekickModelList { get { return m_DataContainer.sidekickModelList; } }
 
-		private void fetchStoreId()
+		private void FetchStoreId()
 		{
 			m_StoreItemId = 0;
 			// A max level of 0 means no cap, so uncapped perks and perks with more than one level
 			// get a store id; single-level perks keep 0.
 			if( this.m_PerkData.m_MaxLevel==0 || this.m_PerkData.m_MaxLevel>1)//we need to fetch store info if the level can be greater than one.
 			{
-				StoreData StoreDataStruct = m_OnlineService.GetStoreData(DateTime.UtcNow);
+				StoreData storeData = m_OnlineService.GetStoreData(DateTime.UtcNow);
 				StoreData.Item storeItemForPerk = null;
-				foreach( StoreData.Item item in StoreDataStruct.database.m_itemDict.Values )
+				foreach( StoreData.Item item in storeData.database.m_itemDict.Values )
 				{
 					// Matches on any parameter value equal to the perk's hard-currency tag; the
 					// first match wins.
@@ -133,8 +133,7 @@ namespace UI.Models
 			{
 				// Cube root of the prestige cost plus 10: an upgrade cost of 1000 gives floor(10 +
 				// 10) = 20.
-				int cost = Mathf.FloorToInt(10 + Mathf.Pow(upgradeCost,1.0f/3.0f));
-				return cost;
+				return Mathf.FloorToInt(10 + Mathf.Pow(upgradeCost,1.0f/3.0f));
 			}
 		}
 
@@ -169,7 +168,7 @@ namespace UI.Models
 
 				// Must agree with the increments in LevelUp(): the sum of the base bonus plus the
 				// per-level steps equals this total.
-				return perkData.m_BaseBonusAmount + ( double )( ( level - 1 ) * perkData.m_BonusAmountPerLevel );
+				return perkData.m_BaseBonusAmount + ( ( level - 1 ) * perkData.m_BonusAmountPerLevel );
 			}
 		}
 

@@ -23,7 +23,7 @@ namespace UI.Models
         #region Keys
         const string k_NoSaveDataString = "NOSAVEDATA";
         const string k_TournamentDifficultyLevelKey = "tournament_difficulty_level_key";
-        const string k_TournementActiveKey = "tournament_active_key";
+        const string k_TournamentActiveKey = "tournament_active_key";
         const string k_TournamentCompleteKey = "tournament_complete_key";
         const string k_TournamentStartTimeKey = "tournament_start_time_key";
         const string k_RewardClaimedKey = "reward_claimed_key";
@@ -164,8 +164,7 @@ namespace UI.Models
                 {
                     opponents = (TournamentOpponent[])bf.Deserialize(file);
 
-                    int length = opponents.Length;
-                    if (length != m_TournamentData.numberOfOpponents)
+                    if (opponents.Length != m_TournamentData.numberOfOpponents)
                     {
                         return false;
                     }
@@ -216,7 +215,7 @@ namespace UI.Models
             }
         }
 
-        public void SortOppoenentList()
+        public void SortOpponentList()
         {
             int time = (int)elapsedTournamentTime.TotalSeconds;
             opponents = (from x in opponents orderby x.GetLevel(time) select x).Reverse().ToArray();
@@ -226,11 +225,11 @@ namespace UI.Models
         {
             get
             {
-				return m_PersistentData.GetValue(k_TournementActiveKey, false);
+				return m_PersistentData.GetValue(k_TournamentActiveKey, false);
             }
             private set
             {
-				m_PersistentData.SetValue(k_TournementActiveKey, value);
+				m_PersistentData.SetValue(k_TournamentActiveKey, value);
             }
         }
 
@@ -332,7 +331,7 @@ namespace UI.Models
                 if (m_StatTrackingModel[EStatType.Encores] < 1.0)
                     return false;
 
-                if (m_StatTrackingModel[EStatType.HighestGigReached] < (double)m_TournamentData.minGigToStart)
+                if (m_StatTrackingModel[EStatType.HighestGigReached] < m_TournamentData.minGigToStart)
                     return false;
 
                 if (CheckOnlineForTournament())
@@ -395,11 +394,11 @@ namespace UI.Models
             }
         }
 
-        void OnNewStageReached(int stangeNumber)
+        void OnNewStageReached(int stageNumber)
         {
             if (tournamentActive)
             {
-                playerMaxLevel = Mathf.Max(playerMaxLevel, stangeNumber);
+                playerMaxLevel = Mathf.Max(playerMaxLevel, stageNumber);
             }
         }
 
@@ -453,11 +452,10 @@ namespace UI.Models
                     m_CollectableManagerModel.SpawnHardCurrencyCoins((int)prize.rewardAmount);
                     break;
                 case EEventRewardType.SoftCurrency:
-                    int level = playerMaxLevel;
-                    double value = prize.rewardAmount * m_CurrencyModel.ApplyMultipliers(m_ProgressionModel.GetValueDroppedForProgressionState(level));
+                    double value = prize.rewardAmount * m_CurrencyModel.ApplyMultipliers(m_ProgressionModel.GetValueDroppedForProgressionState(playerMaxLevel));
 					int softCoinNumber = 20;
                     m_CollectableManagerModel.spawnSCCoinsEvent(softCoinNumber,
-                        value / (double)softCoinNumber, 0);
+                        value / softCoinNumber, 0);
                     break;
                 case EEventRewardType.UncommonConsumable:
                     m_CollectableManagerModel.SpawnConsummable(m_DropRateModel.GetRandomConsumable(EConsumableRarity.Uncommon));
