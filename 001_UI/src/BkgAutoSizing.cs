@@ -14,7 +14,7 @@ public class BkgAutoSizing : MonoBehaviour {
     private void OnEnable()
     {
         m_Camera = GetComponent<Camera>();
-        SetOrthoGraphapicSize();
+        SetOrthographicSize();
     }
     
     private void OnDisable()
@@ -24,14 +24,14 @@ public class BkgAutoSizing : MonoBehaviour {
         m_Camera = null;
     }
 
-    private void SetOrthoGraphapicSize()
+    private void SetOrthographicSize()
     {
         // The half-height follows a line through (0.5625, 6.67) and (0.75, 5.95), with slope
         // -3.84. Aspect 0.667 gives about 6.27.
         float slope = (orthoSizeFor34 - orthoSizeFor69) / (k_AspectRatioFor3_4 - k_AspectRatioFor9_16);
         float halfHeight = orthoSizeFor69 + (slope * (m_Camera.aspect - k_AspectRatioFor9_16));
-        float h = halfHeight * m_Camera.aspect;
-        m_Camera.projectionMatrix = Matrix4x4.Ortho(-h, h, -halfHeight, halfHeight, m_Camera.nearClipPlane, m_Camera.farClipPlane);		
+        float halfWidth = halfHeight * m_Camera.aspect;
+        m_Camera.projectionMatrix = Matrix4x4.Ortho(-halfWidth, halfWidth, -halfHeight, halfHeight, m_Camera.nearClipPlane, m_Camera.farClipPlane);		
     }
 
 }
