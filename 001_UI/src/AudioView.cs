@@ -72,7 +72,7 @@ public class AudioView : MonoBehaviour
     /// Index into the current song's tags; it only advances during play and is reset near the loop
     /// end.
     /// </summary>
-    private int i;
+    private int m_TagIndex;
     private int pitchChange;
     private float pitch;
 
@@ -90,10 +90,10 @@ public class AudioView : MonoBehaviour
         sidekickId = sidekick;
 
         // Advances to the first tag whose time is still ahead, or to the end of the list, so
-        // tags[i - 1] is the last tag already reached; before the first tag, the first is used.
-        while (i < m_SongData[currentSong].tags.Length && m_GuitarSource.time > m_SongData[currentSong].tags[i].seconds)
+        // tags[m_TagIndex - 1] is the last tag already reached; before the first tag, the first is used.
+        while (m_TagIndex < m_SongData[currentSong].tags.Length && m_GuitarSource.time > m_SongData[currentSong].tags[m_TagIndex].seconds)
         {
-            i++;
+            m_TagIndex++;
         }       
 
         // If the sidekick is a vocal do the following.
@@ -102,13 +102,13 @@ public class AudioView : MonoBehaviour
             // Range is the tag's pitchChange minus the min to plus the max offset; the absolute
             // value keeps the semitone count non-negative, so notes never go below the clip's base
             // pitch.
-            pitchChange = Mathf.Abs(UnityEngine.Random.Range(m_SongData[currentSong].tags[Mathf.Max(i - 1, 0)].pitchChange - pitchMinVocal, m_SongData[currentSong].tags[Mathf.Max(i - 1, 0)].pitchChange + pitchMaxVocal));
+            pitchChange = Mathf.Abs(UnityEngine.Random.Range(m_SongData[currentSong].tags[Mathf.Max(m_TagIndex - 1, 0)].pitchChange - pitchMinVocal, m_SongData[currentSong].tags[Mathf.Max(m_TagIndex - 1, 0)].pitchChange + pitchMaxVocal));
             pitch = Mathf.Pow(noteDifference, pitchChange);
         }
 
         else 
         {
-            pitchChange = Mathf.Abs(UnityEngine.Random.Range(m_SongData[currentSong].tags[Mathf.Max(i - 1, 0)].pitchChange - pitchMinInstrument, m_SongData[currentSong].tags[Mathf.Max(i - 1, 0)].pitchChange + pitchMaxInstrument));
+            pitchChange = Mathf.Abs(UnityEngine.Random.Range(m_SongData[currentSong].tags[Mathf.Max(m_TagIndex - 1, 0)].pitchChange - pitchMinInstrument, m_SongData[currentSong].tags[Mathf.Max(m_TagIndex - 1, 0)].pitchChange + pitchMaxInstrument));
             pitch = Mathf.Pow(noteDifference, pitchChange);
         }
 
@@ -226,8 +226,8 @@ public class AudioView : MonoBehaviour
         // the first tag's pitch, ready for the next loop.
         if (m_GuitarSource.time + 1 > m_SongData[currentSong].song.length)
         {
-            i = 0;
-            m_SidekickSource[sidekickId].pitch = Mathf.Pow(noteDifference, m_SongData[currentSong].tags[i].pitchChange);
+            m_TagIndex = 0;
+            m_SidekickSource[sidekickId].pitch = Mathf.Pow(noteDifference, m_SongData[currentSong].tags[m_TagIndex].pitchChange);
         }
     }
 
