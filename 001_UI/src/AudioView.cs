@@ -276,8 +276,7 @@ public class AudioView : MonoBehaviour
         {
             if (intensity > -1)
             {
-                var newClip = musicClips[intensity];
-                m_CurrentBandClip = newClip;
+                m_CurrentBandClip = musicClips[intensity];
                 switch(m_CurrentBandClip.loadState)
                 {
                     // An unloaded clip only starts loading here; m_LastIntensity is left unchanged
