@@ -226,8 +226,8 @@ public class DataContainer : MonoBehaviour
       {
         string key = "perk_model_" + perkIndex;
         ++perkIndex;
-        PersistentData data2 = onlineServices.GetPersistentSavedDataValue(key, true, false);
-        PerkModel perkModel = new PerkModel(perkTiers[tierIndex].m_Perks[perkListIndex], perkTiers[tierIndex], data2, this, updateEvents, onlineServices);
+        PersistentData perkPersistentData = onlineServices.GetPersistentSavedDataValue(key, true, false);
+        PerkModel perkModel = new PerkModel(perkTiers[tierIndex].m_Perks[perkListIndex], perkTiers[tierIndex], perkPersistentData, this, updateEvents, onlineServices);
         m_PerkModelList.Add(perkModel);
       }
     }
@@ -235,8 +235,8 @@ public class DataContainer : MonoBehaviour
     for (int i = 0; i < consumableData.Count; ++i)
     {
       string key = "consumable_model_persistent_data_key_" + i;
-      PersistentData data2 = onlineServices.GetPersistentSavedDataValue(key, true, false);
-      m_ConsumableModelList.Add(new ConsumableModel(i, this, updateEvents, data2));
+      PersistentData consumablePersistentData = onlineServices.GetPersistentSavedDataValue(key, true, false);
+      m_ConsumableModelList.Add(new ConsumableModel(i, this, updateEvents, consumablePersistentData));
     }
 
     // These models take no saved data, so they start fresh every time.
@@ -321,8 +321,8 @@ public class DataContainer : MonoBehaviour
     m_StatTrackingModel = new StatTrackingModel(this, statTrackingModelPersistentData, updateEvents);
 
     string dailyDungeonModelKey = "daily_dungeon_model_key";
-    PersistentData persistentData3 = onlineServices.GetPersistentSavedDataValue(dailyDungeonModelKey, true, false);
-    m_DailyDungeonModel = new DailyDungeonModel(this, persistentData3, updateEvents);
+    PersistentData dailyDungeonModelPersistentData = onlineServices.GetPersistentSavedDataValue(dailyDungeonModelKey, true, false);
+    m_DailyDungeonModel = new DailyDungeonModel(this, dailyDungeonModelPersistentData, updateEvents);
 
     string gameplayModelKey = "gameplay_model_key";
     PersistentData gameplayModelPersistentData = onlineServices.GetPersistentSavedDataValue(gameplayModelKey, true, false);
