@@ -116,7 +116,7 @@ public class DataContainer : MonoBehaviour
   public ConsumableMenuModel shopMenuModel { get { return m_ShopMenuModel; } }
   public HeroInfoModel heroInfoModel { get { return m_HeroInfoModel; } }
   public SideKickInfoModel sideKickInfoModel { get { return m_SideKickInfoModel; } }
-  public OnboardingModel onbaordingModel { get { return m_OnboardingModel; } }
+  public OnboardingModel onboardingModel { get { return m_OnboardingModel; } }
   public InventoryModel inventoryModel { get { return m_InventoryModel; } }
   public ConsumableDropRateModel dropRateModel { get { return m_DropRateModel; } }
   public QuickBuyHeroModel quickBuyHeroModel { get { return m_QuickBuyHeroModel; } }

@@ -231,7 +231,7 @@ namespace Tests.Game
             Run(m_Scene, "wait 0.5");
             data.currencyModel.AddSoftCurrency(100);
             Run(m_Scene, "wait 0.5");
-            Assert.Equal("UpgradeMainHeroSequence", data.onbaordingModel.currentSequence?.GetType().Name);
+            Assert.Equal("UpgradeMainHeroSequence", data.onboardingModel.currentSequence?.GetType().Name);
         }
 
         [Fact]

@@ -102,7 +102,7 @@ namespace Tests.Game
             Run(m_Scene, "tap", "wait 3");
             data.currencyModel.AddSoftCurrency(data.formulaData.CalculateHeroCost(1) + data.formulaData.CalculateHeroCost(2) - data.currencyModel.softCurrency);
             Run(m_Scene, "click m_MenuButtons[0]/menuButton", "click heroItemView/upgradeButton", "click closeBtn", "wait 0.5");
-            Assert.Equal("QuickBuyMainHeroSequence", data.onbaordingModel.currentSequence?.GetType().Name);
+            Assert.Equal("QuickBuyMainHeroSequence", data.onboardingModel.currentSequence?.GetType().Name);
             Run(m_Scene, "click QuickBuyMainHeroView/levelUpButton");
             Assert.Equal(3, data.heroModel.level);
             Assert.Equal(0d, data.currencyModel.softCurrency);

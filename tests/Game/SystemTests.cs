@@ -128,18 +128,18 @@ namespace Tests.Game
             {
                 row.trigger?.Invoke();
                 Run(scene, "wait 0.5");
-                OnboardingSequence current = d.onbaordingModel.currentSequence;
+                OnboardingSequence current = d.onboardingModel.currentSequence;
                 Assert.Equal(row.sequence, current?.GetType().Name);
                 row.complete?.Invoke();
                 Run(scene, "wait 0.5", row.popup == null ? "" : "click " + row.popup, "wait 0.5");
                 row.after?.Invoke();
                 Run(scene, "wait 0.5");
-                Assert.Equal((row.sequence, false, row.sequence != "IdleGoldSequence"), (row.sequence, current == d.onbaordingModel.currentSequence, current.isComplete));
+                Assert.Equal((row.sequence, false, row.sequence != "IdleGoldSequence"), (row.sequence, current == d.onboardingModel.currentSequence, current.isComplete));
             }
             Assert.Empty(UnityHost.exceptions);
             scene.Command("quit", Console.Out);
             GameScene next = StartGame();
-            Assert.Null(next.dataContainer.onbaordingModel.currentSequence);
+            Assert.Null(next.dataContainer.onboardingModel.currentSequence);
             Assert.DoesNotContain("startTappingObject", Run(next));
         }
 

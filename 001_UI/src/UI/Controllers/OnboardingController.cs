@@ -32,7 +32,7 @@ namespace UI.Controllers
             m_MainView.rateGamePopup.declineClickEvent.AddListener(m_MainView.HideRateGamePopup);
         }
 
-        OnboardingModel m_OnboardingModel => m_DataContainer.onbaordingModel;
+        OnboardingModel m_OnboardingModel => m_DataContainer.onboardingModel;
         HeroModel m_HeroModel => m_DataContainer.heroModel;
         CurrencyModel m_CurrencyModel => m_DataContainer.currencyModel;
         /// <summary>

@@ -20,7 +20,7 @@ namespace UI.Controllers
 
         private MainHeroMenuModel m_MenuModel { get { return m_DataContainer.mainHeroMenuModel; } }
 
-        private OnboardingModel m_OnboardingModel { get { return m_DataContainer.onbaordingModel; } }
+        private OnboardingModel m_OnboardingModel { get { return m_DataContainer.onboardingModel; } }
 
         private StatTrackingModel m_StatTrackingModel
         {

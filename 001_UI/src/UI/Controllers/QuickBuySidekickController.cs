@@ -24,7 +24,7 @@ namespace UI.Controllers
 
         private List<SidekickData> m_SidekickData { get { return m_DataContainer.sidekickDataList; } }
 
-        private OnboardingModel m_OnboardingModel { get { return m_DataContainer.onbaordingModel; } }
+        private OnboardingModel m_OnboardingModel { get { return m_DataContainer.onboardingModel; } }
 
         private StatTrackingModel m_StatTrackingModel
         {

@@ -74,7 +74,7 @@ namespace UI.Controllers
         List<PerkModel>           m_PerkModelList         { get { return m_DataContainer.perkModelList; } }
         FormulaData               m_FormulaData           { get { return m_DataContainer.formulaData; } }
         StatTrackingModel         m_StatTrackingModel     { get { return m_DataContainer.statTrackingModel; } }
-        OnboardingModel           m_OnboardingModel       { get { return m_DataContainer.onbaordingModel; } }
+        OnboardingModel           m_OnboardingModel       { get { return m_DataContainer.onboardingModel; } }
         TournamentGhostRecordingModel m_GhostModel        { get { return m_DataContainer.ghostModel; } }
         TournamentModel           m_TournamentModel       { get { return m_DataContainer.tournamentModel; } }
 

@@ -33,7 +33,7 @@ namespace UI.Models.OnboardingSequences
         #region getters
         protected OnboardingModel m_MainModel
         {
-            get {return m_DataContainer.onbaordingModel;}
+            get {return m_DataContainer.onboardingModel;}
         }
         
         public bool isComplete
