@@ -41,7 +41,7 @@ namespace Assets.Scripts
 	    private QuickBuySidekickController m_QuickBuySidekickController;
 		private IOnlineController onlineServices;
 		private BuffPopupController m_BuffPopupController;
-		private bool m_OnlineServiceInitialialized;
+		private bool m_OnlineServiceInitialized;
 		private DailyDungeonController m_DailyDungeonController;
 		private NotificationController m_NotificationController;
 		private LeaderboardController m_LeaderboardController;
@@ -110,7 +110,7 @@ namespace Assets.Scripts
 				dataContainer.Init(onlineServices, viewUpdateEvents);
 
 			    // This flag gates saving, the resume handling and the idle gold popup.
-			    m_OnlineServiceInitialialized = true;
+			    m_OnlineServiceInitialized = true;
 
                 //Unity is bad and refuses to find anythign thats marked as include in build....
 				var gameplayViews = uiRoot.GetComponentsInChildren<GameplayView>(true);
@@ -125,15 +125,15 @@ namespace Assets.Scripts
 				var skillViews = uiRoot.GetComponentsInChildren<SkillView>(true);
 				var consumableViews = uiRoot.GetComponentsInChildren<ConsumableView>(true);
 				var inventoryViews = uiRoot.GetComponentsInChildren<InventoryView>(true);
-				var InventoryView = inventoryViews[0];
+				var inventoryView = inventoryViews[0];
 				var buffPopupViews = uiRoot.GetComponentsInChildren<BuffPopupView>(true);
 				BuffPopupView buffView = buffPopupViews[0];
 				var idleGoldPopupViews = uiRoot.GetComponentsInChildren<IdleGoldPopupView>(true);
 				IdleGoldPopupView idleGoldView = idleGoldPopupViews[0];
 			    var activeAbilityViews = uiRoot.GetComponentsInChildren<ActiveAbilityMasterView>(true);
 			    ActiveAbilityMasterView activeAbilityMasterView = activeAbilityViews[0];
-				var notficationViews = uiRoot.GetComponentsInChildren<NotificationView>(true);
-				NotificationView notificationView = notficationViews[0];
+				var notificationViews = uiRoot.GetComponentsInChildren<NotificationView>(true);
+				NotificationView notificationView = notificationViews[0];
 				var heroMenuViews = uiRoot.GetComponentsInChildren<HeroMenuView>(true);
 				HeroMenuView heroMenuView = heroMenuViews[0];
 				var idleAbilityViews = uiRoot.GetComponentsInChildren<IdleAbilityView>(true);
@@ -211,8 +211,8 @@ namespace Assets.Scripts
 				// spawn children changes which view each sidekick uses.
 				for (int i = 0; i < dataContainer.sidekickDataList.Count; i++)
 				{
-					SidekickController m_sidekickController = new SidekickController(dataContainer, i, sidekickViews[i], audioView);
-					m_SidekickControllerList.Add(m_sidekickController);
+					SidekickController sidekickController = new SidekickController(dataContainer, i, sidekickViews[i], audioView);
+					m_SidekickControllerList.Add(sidekickController);
 				}
 
 				m_MenuButtonsController = new MenuButtonsController(dataContainer, menuButtonsView);
@@ -233,7 +233,7 @@ namespace Assets.Scripts
 			        Debug.LogException(exception);
 			    }
 
-			    SidekickInfoController m_SidekickInfoController = new SidekickInfoController(dataContainer, sidekickInfoView);
+			    SidekickInfoController sidekickInfoController = new SidekickInfoController(dataContainer, sidekickInfoView);
 				// The debug menu is the only view allowed to be absent; its controller stays null
 				// otherwise.
 				if (debugMenuViews.Length > 0)
@@ -249,8 +249,8 @@ namespace Assets.Scripts
 				EraTransistionController eraTransistionController = new EraTransistionController(dataContainer, eraTransistionView);
 
 				m_GameplayController = new GameplayController(dataContainer, gameplayView);
-				HeroInfoController m_HeroInfoController = new HeroInfoController(dataContainer, heroInfoView);
-				InventoryController m_InventoryController = new InventoryController(dataContainer, InventoryView, genericPopupView, onlineServices, consumableViews);
+				HeroInfoController heroInfoController = new HeroInfoController(dataContainer, heroInfoView);
+				InventoryController inventoryController = new InventoryController(dataContainer, inventoryView, genericPopupView, onlineServices, consumableViews);
 
 				OptionsMenuController optionsMenuController = new OptionsMenuController(dataContainer,  optionsMenuView, audioView, onlineServices);
 				
@@ -278,7 +278,7 @@ namespace Assets.Scripts
 
 				AchievementNotificationController achievementNotificationController = new AchievementNotificationController(dataContainer, achievementNotificationView);
 				achievementNotificationController.UpdateAchievementUnlocks(0);
-				DailyDungeonController m_DailyDungeonController = new DailyDungeonController(dataContainer, dailyDungeonViews[0]);
+				DailyDungeonController dailyDungeonController = new DailyDungeonController(dataContainer, dailyDungeonViews[0]);
 				m_NotificationController = new NotificationController(dataContainer, notificationView);
 
 				LeaderboardController leaderboardController = new LeaderboardController(dataContainer, leaderboardView, onlineServices);
@@ -373,7 +373,7 @@ namespace Assets.Scripts
 			else
 			{
 				// Resume work touches controllers that exist only after initialisation.
-				if (m_OnlineServiceInitialialized)
+				if (m_OnlineServiceInitialized)
 				{
 					m_IdleGoldPopupController.ShowViewIfNeeded();
 					m_RiftController.StartSession();
@@ -397,7 +397,7 @@ namespace Assets.Scripts
 		/// </summary>
 		private void SavePersistentDataToDisk()
 		{
-			if (m_OnlineServiceInitialialized)
+			if (m_OnlineServiceInitialized)
 			{
                 dataContainer.telemetryModel.UpdateConnectionTelemetry();
 				dataContainer.idleFarmModel.dateTime = DateTime.UtcNow; //Call date when user last interacted with app..
