@@ -87,10 +87,8 @@ namespace Assets.Scripts
 				// notification model is then not updated.
 				var customData = jsonCallBack ["custom"] as Dictionary<string, object>;
 
-				object tmp = customData ["type"];
-
 				// The cast needs "type" to be a JSON string.
-				callBackMessage = (string)tmp;
+				callBackMessage = (string)customData ["type"];
 				callBack = true;
 			}
 
