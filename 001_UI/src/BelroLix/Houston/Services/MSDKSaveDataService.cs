@@ -94,7 +94,7 @@ namespace BelroLix.Houston.Services
         {
             MSDK.msdk_UserProfileDomain userDomain = isPrivate ? MSDK.msdk_UserProfileDomain.MSDK_UP_PRIVATE : MSDK.msdk_UserProfileDomain.MSDK_UP_PUBLIC;
             MSDK.UserProfile_DeleteData(key, userDomain);
-            string s = MSDK.UserProfile_GetData(key, userDomain);
+            MSDK.UserProfile_GetData(key, userDomain);
         }
         #endregion ResetSaveData
 
@@ -156,9 +156,9 @@ namespace BelroLix.Houston.Services
                     TrimWhitespace(read);
                     if ((char)read.Peek() == '{')
                     {
-                        string split = ParseObj(read);
-                        if (split != null)
-                            savesObj.Add(split.ToString());
+                        string saveObject = ParseObj(read);
+                        if (saveObject != null)
+                            savesObj.Add(saveObject);
                     }
                     else
                     {
@@ -189,7 +189,7 @@ namespace BelroLix.Houston.Services
 
         static string ParseObj(StringReader reader)
         {
-            StringBuilder uu = new StringBuilder("");
+            StringBuilder objectText = new StringBuilder("");
 
             if (Convert.ToChar(reader.Peek()) != '{')
             {
@@ -200,24 +200,24 @@ namespace BelroLix.Houston.Services
             int braceCount = 1;
             while (0 < braceCount)
             {
-                uu.Append(Convert.ToChar(reader.Read()));
+                objectText.Append(Convert.ToChar(reader.Read()));
 
                 if (reader.Peek() != -1)
                 {
-                    char cx = Convert.ToChar(reader.Peek());
+                    char next = Convert.ToChar(reader.Peek());
 
-                    if (cx == '{')
+                    if (next == '{')
                     {
                         ++braceCount;
                     }
-                    if (cx == '}')
+                    if (next == '}')
                     {
                         --braceCount;
                         if (braceCount == 0)
                         {
                             // The closing brace is consumed here so the caller resumes after the
                             // object.
-                            uu.Append(Convert.ToChar(reader.Read()));
+                            objectText.Append(Convert.ToChar(reader.Read()));
                         }
                     }
                 }
@@ -228,7 +228,7 @@ namespace BelroLix.Houston.Services
                     return null;
                 }
             }
-            return uu.ToString();
+            return objectText.ToString();
         }
 
         static void TrimWhitespace(StringReader src)
