@@ -19,7 +19,7 @@ namespace BelroLix.Houston.Controllers
 
         private const string k_HighestLevelReachedKey = "highest_level_reached";
 
-        private MSDK.msdk_InitializationFields mSDKinitParams;
+        private MSDK.msdk_InitializationFields m_InitParams;
         private ICoroutineStarter m_CoroutineStarter;
         private DeviceSaveDataService m_SaveDataService;
         private MSDKStoreService m_StoreService;
@@ -39,22 +39,22 @@ namespace BelroLix.Houston.Controllers
         {
             m_CoroutineStarter = coroutineStarter;
 
-            mSDKinitParams = new MSDK.msdk_InitializationFields();
+            m_InitParams = new MSDK.msdk_InitializationFields();
             // The fields are filled with MSDK defaults first, so the mode, log level and key set
             // below override those defaults rather than being reset by them.
-            MSDK.InitializationFields_Init(mSDKinitParams);
-            mSDKinitParams.mode = msdkMode;
-            mSDKinitParams.minLogLevel = (uint)msdkLogLevel;
-            mSDKinitParams.sqliteKey = msdkSQLLiteKey;
+            MSDK.InitializationFields_Init(m_InitParams);
+            m_InitParams.mode = msdkMode;
+            m_InitParams.minLogLevel = (uint)msdkLogLevel;
+            m_InitParams.sqliteKey = msdkSQLLiteKey;
             using (AndroidJavaClass unityPlayerClass = new AndroidJavaClass(unityPlayerActivityClass))
             {
                 using (AndroidJavaObject activity = unityPlayerClass.GetStatic<AndroidJavaObject>(androidActivity))
                 {
-                    mSDKinitParams.vm = vmPtr; // point to the android vm
+                    m_InitParams.vm = vmPtr; // point to the android vm
                     // A JNI global reference is taken because the local reference from
                     // GetRawObject only lives as long as the using block, while MSDK keeps the
                     // activity pointer after the constructor returns.
-                    mSDKinitParams.androidActivity = AndroidJNI.NewGlobalRef(activity.GetRawObject()); // point to the current activity.
+                    m_InitParams.androidActivity = AndroidJNI.NewGlobalRef(activity.GetRawObject()); // point to the current activity.
                 }
             }
             m_ABTestingData = new ABTesting();
@@ -70,7 +70,7 @@ namespace BelroLix.Houston.Controllers
         {
             m_CoroutineStarter.ExecuteCoroutine(MSDKAsyncPoll(() =>
             {
-                MSDK.msdk_Init(mSDKinitParams);
+                MSDK.msdk_Init(m_InitParams);
             },
                 MSDK.msdk_StatusInit,
                 () =>
