@@ -267,8 +267,7 @@ namespace BelroLix.Houston.Controllers
                 foreach (string save in saveObjects)
                 {
                     // find the date
-                    int dateKeyLength = kDateKey.Length;
-                    int dateIndex = save.IndexOf(kDateKey) + dateKeyLength;
+                    int dateIndex = save.IndexOf(kDateKey) + kDateKey.Length;
                     int delimiterIndex = save.IndexOf(':', dateIndex) + 1;
                     int dateStart = save.IndexOf('\"', delimiterIndex);
                     // Every save object is assumed to carry an "msdk_date" key followed by a colon
@@ -316,8 +315,7 @@ namespace BelroLix.Houston.Controllers
         public static void DisplayAccountSelection(MSDK.msdk_ProfileInfo p_currentProfile, MSDK.msdk_ProfileInfo p_newProfile)
         {
             // MSDK chooses a profile (p_currentProfile), just submit the current profile.
-            MSDK.msdk_ProfileInfo l_UserProfile = p_currentProfile;
-            MSDK.UserProfile_OnAccountSelection(l_UserProfile);
+            MSDK.UserProfile_OnAccountSelection(p_currentProfile);
         }
 
         // Called when there is a conflict: two profiles exist and MSDK thinks the user wants to merge!
