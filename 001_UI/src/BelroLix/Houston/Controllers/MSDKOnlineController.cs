@@ -162,7 +162,7 @@ namespace BelroLix.Houston.Controllers
             network = MSDK.msdk_NetworkId.MSDK_NETWORKID_PLAYER;
             if (MSDK.SocialConnection_IsConnected(network) == MSDK.MSDK_TRUE)
             {
-                MSDK.msdk_UserInfo userInfo = MSDK.SocialConnection_GetInfo(network);
+                MSDK.SocialConnection_GetInfo(network);
                 // Marks that a connection succeeded once, so OnResume knows to reconnect.
                 // DisconnectSocialNetwork clears the flag.
                 m_SocialConnectInited = true;
@@ -240,7 +240,7 @@ namespace BelroLix.Houston.Controllers
             }
             m_SaveDataService = new DeviceSaveDataService(persistentPath);
 
-            string gamePlayModel = MSDK.UserProfile_GetData("gameplay_model", MSDK.msdk_UserProfileDomain.MSDK_PROFILEDOMAIN_GAMEDATA);
+            MSDK.UserProfile_GetData("gameplay_model", MSDK.msdk_UserProfileDomain.MSDK_PROFILEDOMAIN_GAMEDATA);
 
             //Do the store init here since there could be items unspent, need to credit the user
             m_StoreService = new MSDKStoreService(m_CoroutineStarter);

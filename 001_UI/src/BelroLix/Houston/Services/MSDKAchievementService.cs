@@ -59,7 +59,7 @@ namespace BelroLix.Houston.Services
 				network = MSDK.msdk_NetworkId.GOOGLE;
 			#endif
 			
-			MSDK.msdk_UserAchievement[] achievements = MSDK.Achievement_ResultAchievement(network);
+			MSDK.Achievement_ResultAchievement(network);
 			
 			//It's required to manually release the temporary load from memory.
 			MSDK.Achievement_ReleaseAchievements(network);
