@@ -45,16 +45,14 @@ public class StringParticleManager : MonoBehaviour
         Vector2 spawnPoint = damageParticleSpawnLocation + new Vector2(UnityEngine.Random.Range(-spreadXHalf, spreadXHalf), UnityEngine.Random.Range(-spreadYHalf, spreadYHalf));
 
         Vector2 worldPoint = uiCamera.ViewportToWorldPoint(spawnPoint);
-        string fireDamageString = NumberStringGenerator.GetString(damage);
-        m_StringParticleAnim.FireParticle(fireDamageString, worldPoint, effectIndex);
+        m_StringParticleAnim.FireParticle(NumberStringGenerator.GetString(damage), worldPoint, effectIndex);
     }
 
     public void FireBonusGoldParticle()
     {
-        Vector2 spawnPoint = bonusGoldLocation;
         // Bonus gold uses effect index 3. bonusGoldLocation is passed without conversion, so it
         // must already be in UI world space.
-        m_StringParticleAnim.FireParticle(TextLocalizationHelper.ExpandLocPlaceholders(bonusGoldLocString), spawnPoint, 3);
+        m_StringParticleAnim.FireParticle(TextLocalizationHelper.ExpandLocPlaceholders(bonusGoldLocString), bonusGoldLocation, 3);
     }
 
     /// <summary>
