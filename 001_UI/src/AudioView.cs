@@ -174,7 +174,7 @@ public class AudioView : MonoBehaviour
         }
 
         // Loop length in seconds, e.g. 2,646,000 samples at 44,100 Hz gives 60 s.
-        m_LoopTime = (double)samples / (double)frequency;
+        m_LoopTime = (double)samples / frequency;
 
         m_SongData[currentSong].song.LoadAudioData();
 
