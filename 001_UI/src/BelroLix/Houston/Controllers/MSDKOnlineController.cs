@@ -19,7 +19,7 @@ namespace BelroLix.Houston.Controllers
 
         private const string k_HighestLevelReachedKey = "highest_level_reached";
 
-        private MSDK.msdk_InitializationFields mSDKinitParams;
+        private MSDK.msdk_InitializationFields m_InitParams;
         private ICoroutineStarter m_CoroutineStarter;
         private DeviceSaveDataService m_SaveDataService;
         private MSDKStoreService m_StoreService;
@@ -39,22 +39,22 @@ namespace BelroLix.Houston.Controllers
         {
             m_CoroutineStarter = coroutineStarter;
 
-            mSDKinitParams = new MSDK.msdk_InitializationFields();
+            m_InitParams = new MSDK.msdk_InitializationFields();
             // The fields are filled with MSDK defaults first, so the mode, log level and key set
             // below override those defaults rather than being reset by them.
-            MSDK.InitializationFields_Init(mSDKinitParams);
-            mSDKinitParams.mode = msdkMode;
-            mSDKinitParams.minLogLevel = (uint)msdkLogLevel;
-            mSDKinitParams.sqliteKey = msdkSQLLiteKey;
+            MSDK.InitializationFields_Init(m_InitParams);
+            m_InitParams.mode = msdkMode;
+            m_InitParams.minLogLevel = (uint)msdkLogLevel;
+            m_InitParams.sqliteKey = msdkSQLLiteKey;
             using (AndroidJavaClass unityPlayerClass = new AndroidJavaClass(unityPlayerActivityClass))
             {
                 using (AndroidJavaObject activity = unityPlayerClass.GetStatic<AndroidJavaObject>(androidActivity))
                 {
-                    mSDKinitParams.vm = vmPtr; // point to the android vm
+                    m_InitParams.vm = vmPtr; // point to the android vm
                     // A JNI global reference is taken because the local reference from
                     // GetRawObject only lives as long as the using block, while MSDK keeps the
                     // activity pointer after the constructor returns.
-                    mSDKinitParams.androidActivity = AndroidJNI.NewGlobalRef(activity.GetRawObject()); // point to the current activity.
+                    m_InitParams.androidActivity = AndroidJNI.NewGlobalRef(activity.GetRawObject()); // point to the current activity.
                 }
             }
             m_ABTestingData = new ABTesting();
@@ -70,7 +70,7 @@ namespace BelroLix.Houston.Controllers
         {
             m_CoroutineStarter.ExecuteCoroutine(MSDKAsyncPoll(() =>
             {
-                MSDK.msdk_Init(mSDKinitParams);
+                MSDK.msdk_Init(m_InitParams);
             },
                 MSDK.msdk_StatusInit,
                 () =>
@@ -162,7 +162,7 @@ namespace BelroLix.Houston.Controllers
             network = MSDK.msdk_NetworkId.MSDK_NETWORKID_PLAYER;
             if (MSDK.SocialConnection_IsConnected(network) == MSDK.MSDK_TRUE)
             {
-                MSDK.msdk_UserInfo userInfo = MSDK.SocialConnection_GetInfo(network);
+                MSDK.SocialConnection_GetInfo(network);
                 // Marks that a connection succeeded once, so OnResume knows to reconnect.
                 // DisconnectSocialNetwork clears the flag.
                 m_SocialConnectInited = true;
@@ -240,7 +240,7 @@ namespace BelroLix.Houston.Controllers
             }
             m_SaveDataService = new DeviceSaveDataService(persistentPath);
 
-            string gamePlayModel = MSDK.UserProfile_GetData("gameplay_model", MSDK.msdk_UserProfileDomain.MSDK_PROFILEDOMAIN_GAMEDATA);
+            MSDK.UserProfile_GetData("gameplay_model", MSDK.msdk_UserProfileDomain.MSDK_PROFILEDOMAIN_GAMEDATA);
 
             //Do the store init here since there could be items unspent, need to credit the user
             m_StoreService = new MSDKStoreService(m_CoroutineStarter);
@@ -267,8 +267,7 @@ namespace BelroLix.Houston.Controllers
                 foreach (string save in saveObjects)
                 {
                     // find the date
-                    int dateKeyLength = kDateKey.Length;
-                    int dateIndex = save.IndexOf(kDateKey) + dateKeyLength;
+                    int dateIndex = save.IndexOf(kDateKey) + kDateKey.Length;
                     int delimiterIndex = save.IndexOf(':', dateIndex) + 1;
                     int dateStart = save.IndexOf('\"', delimiterIndex);
                     // Every save object is assumed to carry an "msdk_date" key followed by a colon
@@ -316,8 +315,7 @@ namespace BelroLix.Houston.Controllers
         public static void DisplayAccountSelection(MSDK.msdk_ProfileInfo p_currentProfile, MSDK.msdk_ProfileInfo p_newProfile)
         {
             // MSDK chooses a profile (p_currentProfile), just submit the current profile.
-            MSDK.msdk_ProfileInfo l_UserProfile = p_currentProfile;
-            MSDK.UserProfile_OnAccountSelection(l_UserProfile);
+            MSDK.UserProfile_OnAccountSelection(p_currentProfile);
         }
 
         // Called when there is a conflict: two profiles exist and MSDK thinks the user wants to merge!
