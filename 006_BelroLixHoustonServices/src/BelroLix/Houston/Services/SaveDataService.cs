@@ -227,11 +227,11 @@ namespace BelroLix.Houston.Services
 		/// <param name="autoUpdate">If set to <c>true</c> auto update.</param>
 		private PersistentDataState CreatePersistentDataState( PersistentDataState.FlushDelegate flusher, bool autoUpdate)
 		{
-			PersistentDataState response =  new PersistentDataState(flusher,autoUpdate);
+			PersistentDataState state =  new PersistentDataState(flusher,autoUpdate);
 			// Every created state is kept so FlushToDisk can reach it. The list is only cleared
 			// when a cloud save replaces the local data.
-			m_AllDataStates.Add(response);
-			return response;
+			m_AllDataStates.Add(state);
+			return state;
 		}
 		
 
@@ -248,10 +248,10 @@ namespace BelroLix.Houston.Services
 			{
 				database.gameSave = new GameSaveData();
 				
-				String vStringPath = m_CachedSaveFolder + m_VersionKey;
-				if(File.Exists(vStringPath))
+				String versionFilePath = m_CachedSaveFolder + m_VersionKey;
+				if(File.Exists(versionFilePath))
 				{
-					String json = File.ReadAllText(vStringPath);
+					String json = File.ReadAllText(versionFilePath);
 					database.gameSave.privateSavedObjects[m_VersionKey] = PersistentData.CreatePersistentDataFromJSon( json, 
 				                                                                                                          CreatePersistentDataState(()=>{SavePersistentValue(m_VersionKey,true);},false) );
 				}
@@ -420,20 +420,20 @@ namespace BelroLix.Houston.Services
 					// FlushToDisk from writing stale data under reused keys.
 					m_AllDataStates.Clear();
 					database.gameSave = parsedData[0];
-                    foreach (var persistenObjs in database.gameSave.privateSavedObjects)
+                    foreach (var savedObject in database.gameSave.privateSavedObjects)
 					{
                         // Each adopted object gets a fresh state bound to its key, so later
                         // flushes write the cloud data to the local cache.
-                        PersistentDataState.FlushDelegate flush = ()=>{SavePersistentValue(persistenObjs.Key,isPrivate:true);};
+                        PersistentDataState.FlushDelegate flush = ()=>{SavePersistentValue(savedObject.Key,isPrivate:true);};
 						PersistentDataState state = CreatePersistentDataState(flush,false);
-                        persistenObjs.Value.PassdownPeristentState(state);
+                        savedObject.Value.PassdownPeristentState(state);
 					}
 
-                    foreach (var persistenObjs in database.gameSave.publicSavedObjects)
+                    foreach (var savedObject in database.gameSave.publicSavedObjects)
 					{
-                        PersistentDataState.FlushDelegate flush = ()=>{SavePersistentValue(persistenObjs.Key,isPrivate:false);};
+                        PersistentDataState.FlushDelegate flush = ()=>{SavePersistentValue(savedObject.Key,isPrivate:false);};
 						PersistentDataState state = CreatePersistentDataState(flush,false);
-                        persistenObjs.Value.PassdownPeristentState(state);
+                        savedObject.Value.PassdownPeristentState(state);
 					}
 
 					if(callback != null)

@@ -95,24 +95,24 @@ namespace BelroLix.Houston.Services
             int requiredVersionLength = requiredVersion.Length;
             int versionPos = 0;
             int requiredVersionPos = 0;
-            int nextVesionSeparatorPos = -1;
-            int nextRequiredVesionSeparatorPos = -1;
+            int nextVersionSeparatorPos = -1;
+            int nextRequiredVersionSeparatorPos = -1;
             
             // Components are compared left to right until both strings are used up. A side that is
             // exhausted keeps yielding empty components, which compare like non-numeric ones.
             do
             {
-                nextVesionSeparatorPos = version.IndexOf('.', versionPos);
-                nextRequiredVesionSeparatorPos = requiredVersion.IndexOf('.', requiredVersionPos);
+                nextVersionSeparatorPos = version.IndexOf('.', versionPos);
+                nextRequiredVersionSeparatorPos = requiredVersion.IndexOf('.', requiredVersionPos);
 
-                if (nextVesionSeparatorPos == -1)
+                if (nextVersionSeparatorPos == -1)
                 {
-                    nextVesionSeparatorPos = versionLength;
+                    nextVersionSeparatorPos = versionLength;
                 }
 
-                if (nextRequiredVesionSeparatorPos == -1)
+                if (nextRequiredVersionSeparatorPos == -1)
                 {
-                    nextRequiredVesionSeparatorPos = requiredVersionLength;
+                    nextRequiredVersionSeparatorPos = requiredVersionLength;
                 }
 
                 int versionSubComponent;
@@ -120,7 +120,7 @@ namespace BelroLix.Houston.Services
                 // number. Example: "1.2" against "1.2.0" gives MinValue against 0, so the result
                 // is false.
                 if (!Int32.TryParse(
-                       version.Substring(versionPos, nextVesionSeparatorPos - versionPos),
+                       version.Substring(versionPos, nextVersionSeparatorPos - versionPos),
                        NumberStyles.AllowLeadingWhite | NumberStyles.AllowTrailingWhite, CultureInfo.InvariantCulture,
                        out versionSubComponent))
                 {
@@ -130,7 +130,7 @@ namespace BelroLix.Houston.Services
 
                 int requiredVersionSubComponent;
                 if (!Int32.TryParse(
-                       requiredVersion.Substring(requiredVersionPos, nextRequiredVesionSeparatorPos - requiredVersionPos),
+                       requiredVersion.Substring(requiredVersionPos, nextRequiredVersionSeparatorPos - requiredVersionPos),
                        NumberStyles.AllowLeadingWhite | NumberStyles.AllowTrailingWhite, CultureInfo.InvariantCulture,
                        out requiredVersionSubComponent))
                 {
@@ -152,8 +152,8 @@ namespace BelroLix.Houston.Services
 
                 // The position is clamped to the length so that Substring never starts past the
                 // end of the string.
-                versionPos = Math.Min(nextVesionSeparatorPos + 1, versionLength);
-                requiredVersionPos = Math.Min(nextRequiredVesionSeparatorPos + 1, requiredVersionLength);
+                versionPos = Math.Min(nextVersionSeparatorPos + 1, versionLength);
+                requiredVersionPos = Math.Min(nextRequiredVersionSeparatorPos + 1, requiredVersionLength);
 
             } while (versionPos < versionLength || requiredVersionPos < requiredVersionLength);
 
