@@ -75,9 +75,8 @@ namespace BelroLix.Houston.Services
 
 			try
 			{
-				String unescapedString = JsonWriter.Serialize(gameAttributes);
 				// The score is sent as JSON in the query string, so it must be URL-escaped.
-				string score = WWW.EscapeURL(unescapedString);
+				string score = WWW.EscapeURL(JsonWriter.Serialize(gameAttributes));
 
 				string getURL = m_Database.gameEnvironment.leaderBoardURL +
 								"?action=register_score" +

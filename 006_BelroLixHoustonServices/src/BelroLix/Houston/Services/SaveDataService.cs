@@ -332,8 +332,7 @@ namespace BelroLix.Houston.Services
 			// a single "data" form field.
 			String gameData = database.gameSave.ToString();
 			
-			string escapedString = WWW.EscapeURL(gameData);
-			String content ="data="+escapedString;
+			String content ="data="+WWW.EscapeURL(gameData);
 			
 			String url = database.gameEnvironment.userProfileURL + 
 					"?action=game_set"+

@@ -87,8 +87,7 @@ namespace BelroLix.Houston.Services
                 {
                     // A reply that fails to deserialize is logged and the previous store data is
                     // kept. The callback still runs.
-                    JsonStoreData data = JsonReader.Deserialize<JsonStoreData>(response);
-                    m_Database.storeData = data;
+                    m_Database.storeData = JsonReader.Deserialize<JsonStoreData>(response);
                 }
                 catch (Exception e)
                 {
