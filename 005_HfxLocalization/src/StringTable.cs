@@ -146,13 +146,13 @@ namespace HfxLocalization
 			if(m_capacity < m_count + amountToAdd)
 			{
 				m_capacity = m_count + amountToAdd;
-				int[] newIds = m_ids;
+				int[] oldIds = m_ids;
 				m_ids = new int[m_capacity];
-				Array.Copy(newIds, m_ids, m_count);
-				newIds = null;
-				string[] newStrings = m_strings;
+				Array.Copy(oldIds, m_ids, m_count);
+				oldIds = null;
+				string[] oldStrings = m_strings;
 				m_strings = new string[m_capacity];
-				Array.Copy(newStrings, m_strings, m_count);
+				Array.Copy(oldStrings, m_strings, m_count);
 			}
 		}
 		

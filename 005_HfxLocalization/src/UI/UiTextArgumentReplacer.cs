@@ -60,11 +60,11 @@ namespace HfxLocalization.UI
 			// Grows the array to index + 1, keeping existing values; new slots are null.
 			if(m_Arguments == null || index >= m_Arguments.Length)
 			{
-				string[] newArgumentsArray = m_Arguments;
+				string[] oldArguments = m_Arguments;
 				m_Arguments = new string[index + 1];
-				if(newArgumentsArray != null)
+				if(oldArguments != null)
 				{
-					Array.Copy(newArgumentsArray, m_Arguments, newArgumentsArray.Length);
+					Array.Copy(oldArguments, m_Arguments, oldArguments.Length);
 				}
 			}
 			m_Arguments[index] = value;
