@@ -50,8 +50,7 @@ namespace HfxLocalization.UI
 			// See if any expansions are necessary
 			if(startIndex == 0 && maxLength >= template.Length)
 			{
-				int i = template.IndexOf(k_EscapeChar, startIndex);
-				if(i < 0)
+				if(template.IndexOf(k_EscapeChar, startIndex) < 0)
 				{
 					return template;
 				}
@@ -73,8 +72,7 @@ namespace HfxLocalization.UI
 			// See if any expansions are necessary
 			if(startIndex == 0 && maxLength >= template.Length)
 			{
-				int i = template.IndexOf(k_ArgEscapeChar, startIndex);
-				if(i < 0)
+				if(template.IndexOf(k_ArgEscapeChar, startIndex) < 0)
 				{
 					return template;
 				}
@@ -253,9 +251,7 @@ namespace HfxLocalization.UI
 				if(fallback.length > 1)
 				{
 					StringBuilderWrapper wrappedSb = new StringBuilderWrapper(sb);
-					Substring trueFallback;
-					trueFallback = new Substring(fallback, 1, fallback.length - 1);
-					UnescapeHelper.TryWriteUnescaped(trueFallback, wrappedSb, Substring.CreateSegment, FixedStringCodePointReplacement.questionMark.Replace, UnescapeHelper.RecoverEscape<Substring, StringBuilderWrapper>);
+					UnescapeHelper.TryWriteUnescaped(new Substring(fallback, 1, fallback.length - 1), wrappedSb, Substring.CreateSegment, FixedStringCodePointReplacement.questionMark.Replace, UnescapeHelper.RecoverEscape<Substring, StringBuilderWrapper>);
 				}
 			}
 			return null;
